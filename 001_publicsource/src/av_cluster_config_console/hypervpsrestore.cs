@@ -17,7 +17,6 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
     class HypervPSRestore
     {
         Runspace remoteRunSpace;
-        RunspaceConfiguration rcconfig;
 
         public void HypervPSInterface()
         {
@@ -25,8 +24,7 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
 
             try
             {
-                rcconfig = RunspaceConfiguration.Create();
-                remoteRunSpace = RunspaceFactory.CreateRunspace(rcconfig);
+                remoteRunSpace = RunspaceFactory.CreateRunspace();
 
                 remoteRunSpace.Open();
 

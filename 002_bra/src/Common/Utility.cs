@@ -23,14 +23,6 @@ namespace RENRILIO.FENDABEX.Common
         permissionCheckFailed,
         nodePermissionFailed
     };
-
-    public enum UNCFormatCheck
-    {
-        defaultFormat,
-        FQDNFormat,
-        IPFormat,
-        badFormat
-    }
    
  
 }

@@ -3,6 +3,23 @@ using System.Xml.Serialization;
 
 namespace RENRILIO.FENDABEX.WMI.MSCluster
 {
+    /// <summary>
+    /// One private property of a cluster resource to set: its name, its value as text and its type ("string" or "int").
+    /// </summary>
+    internal class MSClusterParameters
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+        public string Type { get; set; }
+
+        public MSClusterParameters(string name, string value, string type)
+        {
+            Name = name;
+            Value = value;
+            Type = type;
+        }
+    }
+
     internal enum ClusterStorageType
     {
         Unknown = -1,   //Storage type unkown

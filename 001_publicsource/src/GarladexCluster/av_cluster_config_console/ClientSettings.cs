@@ -1,12 +1,254 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 
 using RENRILIO.FENDABEX.WMI.MSCluster;
 
 namespace RENRILIO.FENDABEX.Common
 {
+    /// <summary>
+    /// Settings common to every kind of cluster client: where the client keeps its files, how its
+    /// agent service logs on and whether the client gets registered with the server once configured.
+    /// </summary>
+    class ClientSettingsBase
+    {
+        #region Private fields
+        private bool isInstalled = false;
+        private bool autoRegisterClient = true;
+        private string garladexClusterVarDir = ClusterConstants.NotAvailableStringConst;
+        private string garladexClusterSysDir = ClusterConstants.NotAvailableStringConst;
+        private string serviceStartName = ClusterConstants.NotAvailableStringConst;
+        private string servicePassword = ClusterConstants.NotAvailableStringConst;
+        private List<string> ipAddresses = new List<string>();
+        private List<string> dnsNames = new List<string>();
+        #endregion
+
+        #region Public properties
+        internal bool IsInstalled {
+            get { return isInstalled; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "ClientSettingsBase" + ".IsInstalled" + " from '" + isInstalled.ToString() + "' to '" + value.ToString() + "'.");
+                isInstalled = value;
+            }
+        }
+
+        /// <summary>
+        /// Get and set whether the client is brought online and registered once it is configured.
+        /// </summary>
+        internal bool AutoRegisterClient {
+            get { return autoRegisterClient; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "ClientSettingsBase" + ".AutoRegisterClient" + " from '" + autoRegisterClient.ToString() + "' to '" + value.ToString() + "'.");
+                autoRegisterClient = value;
+            }
+        }
+
+        internal string GarladexClusterVarDir {
+            get { return garladexClusterVarDir; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "ClientSettingsBase" + ".GarladexClusterVarDir" + " from '" + garladexClusterVarDir + "' to '" + value + "'.");
+                garladexClusterVarDir = value;
+            }
+        }
+
+        internal string GarladexClusterSysDir {
+            get { return garladexClusterSysDir; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "ClientSettingsBase" + ".GarladexClusterSysDir" + " from '" + garladexClusterSysDir + "' to '" + value + "'.");
+                garladexClusterSysDir = value;
+            }
+        }
+
+        /// <summary>
+        /// Get and set the account the agent service logs on as.
+        /// </summary>
+        internal string ServiceStartName {
+            get { return serviceStartName; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "ClientSettingsBase" + ".ServiceStartName" + " from '" + serviceStartName + "' to '" + value + "'.");
+                serviceStartName = value;
+            }
+        }
+
+        /// <summary>
+        /// Get and set the password of the agent service account; never written to the log.
+        /// </summary>
+        internal string ServicePassword {
+            get { return servicePassword; }
+            set { servicePassword = value; }
+        }
+
+        internal List<string> IpAddresses {
+            get { return ipAddresses; }
+            set { ipAddresses = value; }
+        }
+
+        internal List<string> DnsNames {
+            get { return dnsNames; }
+            set { dnsNames = value; }
+        }
+        #endregion
+
+        internal ClientSettingsBase()
+        {
+        }
+
+        internal virtual void Clear()
+        {
+            IsInstalled = false;
+            AutoRegisterClient = true;
+            GarladexClusterVarDir = ClusterConstants.NotAvailableStringConst;
+            GarladexClusterSysDir = ClusterConstants.NotAvailableStringConst;
+            ServiceStartName = ClusterConstants.NotAvailableStringConst;
+            ServicePassword = ClusterConstants.NotAvailableStringConst;
+            IpAddresses = new List<string>();
+            DnsNames = new List<string>();
+        }
+    }
+
+    /// <summary>
+    /// Client settings for a federated (virtual) cluster client such as the Exchange DAG client: the client
+    /// gets a cluster group of its own with an IP address and a network name.
+    /// </summary>
+    class FederatedClientSettings : ClientSettingsBase
+    {
+        #region Private fields
+        private string backupAgentIP = ClusterConstants.NotAvailableStringConst;
+        private string backupAgentMask = ClusterConstants.NotAvailableStringConst;
+        private string backupAgentName = ClusterConstants.NotAvailableStringConst;
+        private string clusterGroup = ClusterConstants.NotAvailableStringConst;
+        private string clusterAgentServiceResource = ClusterConstants.NotAvailableStringConst;
+        private string selectedClusterNetwork = ClusterConstants.NotAvailableStringConst;
+        #endregion
+
+        #region Public properties
+        internal string BackupAgentIP {
+            get { return backupAgentIP; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "FederatedClientSettings" + ".BackupAgentIP" + " from '" + backupAgentIP + "' to '" + value + "'.");
+                backupAgentIP = value;
+            }
+        }
+
+        internal string BackupAgentMask {
+            get { return backupAgentMask; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "FederatedClientSettings" + ".BackupAgentMask" + " from '" + backupAgentMask + "' to '" + value + "'.");
+                backupAgentMask = value;
+            }
+        }
+
+        internal string BackupAgentName {
+            get { return backupAgentName; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "FederatedClientSettings" + ".BackupAgentName" + " from '" + backupAgentName + "' to '" + value + "'.");
+                backupAgentName = value;
+            }
+        }
+
+        internal string ClusterGroup {
+            get { return clusterGroup; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "FederatedClientSettings" + ".ClusterGroup" + " from '" + clusterGroup + "' to '" + value + "'.");
+                clusterGroup = value;
+            }
+        }
+
+        internal string ClusterAgentServiceResource {
+            get { return clusterAgentServiceResource; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "FederatedClientSettings" + ".ClusterAgentServiceResource" + " from '" + clusterAgentServiceResource + "' to '" + value + "'.");
+                clusterAgentServiceResource = value;
+            }
+        }
+
+        internal string SelectedClusterNetwork {
+            get { return selectedClusterNetwork; }
+            set
+            {
+                Logging.LogCreate().Debug("Changing " + "FederatedClientSettings" + ".SelectedClusterNetwork" + " from '" + selectedClusterNetwork + "' to '" + value + "'.");
+                selectedClusterNetwork = value;
+            }
+        }
+        #endregion
+
+        internal FederatedClientSettings()
+        {
+        }
+
+        internal override void Clear()
+        {
+            base.Clear();
+            BackupAgentIP = ClusterConstants.NotAvailableStringConst;
+            BackupAgentMask = ClusterConstants.NotAvailableStringConst;
+            BackupAgentName = ClusterConstants.NotAvailableStringConst;
+            ClusterGroup = ClusterConstants.NotAvailableStringConst;
+            ClusterAgentServiceResource = ClusterConstants.NotAvailableStringConst;
+            SelectedClusterNetwork = ClusterConstants.NotAvailableStringConst;
+        }
+    }
+
+    /// <summary>
+    /// Client settings for the proxy file server client, a federated client of its own kind.
+    /// </summary>
+    class ProxyClientSettings : FederatedClientSettings
+    {
+    }
+
+    /// <summary>
+    /// The backup server the agents register with, and the agent's own settings for it.
+    /// The defaults are used wherever the cluster holds no configured agent to read them from.
+    /// </summary>
+    class GarladexServerSettings
+    {
+        #region Public properties
+        internal string GarladexServerName { get; set; }
+        internal string GarladexServerIP { get; set; }
+        internal string GarladexServerPortNumber { get; set; }
+        internal string GarladexAgentLocalPortNumber { get; set; }
+        internal string GarladexBackupDomain { get; set; }
+        internal string GarladexSysDir { get; set; }
+        internal string DefaultGarladexClusterVarDir { get; set; }
+        internal string NetBinIP { get; set; }
+
+        /// <summary>
+        /// True when the agent is given the server's name (--mcsaddr) rather than its IP address.
+        /// </summary>
+        internal bool UseServerNameNotIP { get; set; }
+
+        /// <summary>
+        /// Directories created while configuring, so that a failed configuration can remove them again.
+        /// </summary>
+        internal List<DirectoryInfo> CreatedDirectories { get; set; }
+        #endregion
+
+        internal GarladexServerSettings()
+        {
+            GarladexServerName = ClusterConstants.NotAvailableStringConst;
+            GarladexServerIP = ClusterConstants.NotAvailableStringConst;
+            GarladexServerPortNumber = ClusterConstants.DefaultGarladexServerPort;
+            GarladexAgentLocalPortNumber = ClusterConstants.DefaultGarladexLocalPort;
+            GarladexBackupDomain = ClusterConstants.DefaultGarladexClientDomain;
+            GarladexSysDir = string.Empty;
+            DefaultGarladexClusterVarDir = string.Empty;
+            NetBinIP = ClusterConstants.NotAvailableStringConst;
+            UseServerNameNotIP = true;
+            CreatedDirectories = new List<DirectoryInfo>();
+        }
+    }
+
     /// <summary>
     /// This is a base class for failover settings that will be inherited for always-on membership settings.
     /// </summary>
@@ -259,6 +501,67 @@ namespace RENRILIO.FENDABEX.Common
         internal SqlClientSettings()
         {
             ShareDisk = string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// A cluster group a plug-in can put its agent into: an availability group, or a SQL Server or SharePoint group.
+    /// </summary>
+    class AvailabilityGroup
+    {
+        internal string Name { get; set; }
+        internal List<string> Listeners { get; set; }
+
+        /// <summary>
+        /// True when the group already holds an agent resource.
+        /// </summary>
+        internal bool IsInstalled { get; set; }
+        internal List<string> NodeNames { get; set; }
+        internal string CurrentOwner { get; set; }
+        internal string ClusterGroup { get; set; }
+        internal string ResourceNetworkName { get; set; }
+        internal List<string> IpAddresses { get; set; }
+        internal List<string> DnsNames { get; set; }
+
+        internal AvailabilityGroup(string name, List<string> listeners, bool isInUse, List<string> nodes, string serviceName)
+        {
+            Name = name;
+            Listeners = listeners;
+            IsInstalled = isInUse;
+            NodeNames = nodes;
+            CurrentOwner = ClusterConstants.NotAvailableStringConst;
+            ClusterGroup = ClusterConstants.NotAvailableStringConst;
+            ResourceNetworkName = ClusterConstants.NotAvailableStringConst;
+            IpAddresses = new List<string>();
+            DnsNames = new List<string>();
+        }
+
+        internal AvailabilityGroup(string name, List<string> listeners, bool isInUse, List<string> nodes, string resourceName, string currentOwner, string clusterGroup, string resourceNetworkName)
+            : this(name, listeners, isInUse, nodes, resourceName)
+        {
+            CurrentOwner = currentOwner;
+            ClusterGroup = clusterGroup;
+            ResourceNetworkName = resourceNetworkName;
+        }
+
+        internal AvailabilityGroup(string name, List<string> listeners, bool isInUse, List<string> nodes, string serviceName, string currentOwner, MSClusterGroupService clusterGroupService)
+            : this(name, listeners, isInUse, nodes, serviceName)
+        {
+            CurrentOwner = currentOwner;
+            ClusterGroup = name;
+            IpAddresses = clusterGroupService.IpAddresses;
+            DnsNames = clusterGroupService.DnsNames;
+        }
+    }
+
+    class SqlGroup : AvailabilityGroup
+    {
+        internal List<ShareDisk> ShareDisks { get; set; }
+
+        internal SqlGroup(string name, List<string> listeners, bool isInUse, List<string> nodes, string serviceName, string currentOwner, List<ShareDisk> disks, MSClusterGroupService clusterGroupService)
+            : base(name, listeners, isInUse, nodes, serviceName, currentOwner, clusterGroupService)
+        {
+            ShareDisks = disks;
         }
     }
 

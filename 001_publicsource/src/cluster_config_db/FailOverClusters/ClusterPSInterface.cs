@@ -12,11 +12,9 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
  public class ClusterPSInterface
     {
   private Runspace remoteRunSpace;   // Runspace created by Powershell to use it outside powershell
-  private RunspaceConfiguration rcConfig;
         public ClusterPSInterface()   // constructor to load cluster power shell Module
         {
-            rcConfig = RunspaceConfiguration.Create();
-            remoteRunSpace = RunspaceFactory.CreateRunspace(rcConfig);
+            remoteRunSpace = RunspaceFactory.CreateRunspace();
             remoteRunSpace.Open();
             Pipeline pipeLine = remoteRunSpace.CreatePipeline();
             Command importCmd = new Command("Import-Module");

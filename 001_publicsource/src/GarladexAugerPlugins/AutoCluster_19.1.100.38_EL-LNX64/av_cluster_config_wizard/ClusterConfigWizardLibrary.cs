@@ -246,7 +246,7 @@ namespace RENRILIO.FENDABEX.Common
             {
                 if (!File.Exists(cmdFilePath))
                 {
-                    File.WriteAllText(cmdFilePath, cmdFlag);
+                    File.WriteAllText(cmdFilePath, cmdFlag + Environment.NewLine);
                     success = true;
                 }
                 else

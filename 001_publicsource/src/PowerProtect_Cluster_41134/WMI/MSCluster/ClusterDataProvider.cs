@@ -303,7 +303,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         if (type == "Virtual Machine Configuration")
                         {
                             // Discard non-csv vm's for CSV Browse type and vice versa
-                            if (browseType != VmBrowseType.All)
+                            if (browseType != VmBrowseType.ShowAll)
                             {
                                 string vmStoreRootPath = ClusterConstants.NotAvailableStringConst;
                                 if (vmMgmtObj["PrivateProperties"] != null)
@@ -340,7 +340,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         }
                        else
                         {
-                            if (browseType == VmBrowseType.All)
+                            if (browseType == VmBrowseType.ShowAll)
                             {
                                 Logging.LogCreate().Info(String.Format("Found the VM: {0}", vm.CsvGroupName));
                                 targetVmList.Add(vm);
@@ -387,7 +387,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                     mgmtObjCollection.Dispose();
                 }
             }
-            if (browseType != VmBrowseType.All)
+            if (browseType != VmBrowseType.ShowAll)
             {
                 targetVmList.Clear();
                 foreach (string vmguid in csvTypeVmList.Keys)
@@ -1005,7 +1005,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         {
             clusterCsvList = new List<MSClusterCSV>();
 
-            if (storageType == ClusterStorageType.FailoverClusterSharedVolumes)
+            if (storageType == ClusterStorageType.CSV)
             {
 
                 ManagementObjectCollection collection = QueryPropertyCollection("select * from MSCluster_ClusterSharedVolume");

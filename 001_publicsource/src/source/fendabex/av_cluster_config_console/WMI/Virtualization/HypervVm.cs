@@ -6,9 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using RENRILIO.FENDABEX.Common;
 using RENRILIO.FENDABEX.WMI.MSCluster;
-using RENRILIO.FENDABEX.Common.DataStructures.VM.Info;
-using RENRILIO.FENDABEX.Common.Exceptions;
-using RENRILIO.FENDABEX.Common.XML;
 
 namespace RENRILIO.FENDABEX.WMI.Virtualization
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
-using System.Xml.XmlConfiguration;
 using System.Xml.Serialization;
 using System.Management;
 using RENRILIO.FENDABEX.WMI;
@@ -45,6 +44,74 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
             GarladexServerPortNumber = ClusterConstants.NotAvailableStringConst;
             GarladexAgentLocalPortNumber = ClusterConstants.NotAvailableStringConst;
             BackupAgentServiceName = ClusterConstants.NotAvailableStringConst;
+        }
+    }
+
+    /// <summary>
+    /// A cluster resource group (MSCluster_ResourceGroup) as read from WMI, with the attributes that
+    /// only the WMI class has on top of the cluster group service.
+    /// </summary>
+    class MSClusterGroupService : ClusterGroupService
+    {
+        /// <summary>
+        /// MSCluster_ResourceGroup State values.
+        /// </summary>
+        public enum ResourceGroupCurrentState
+        {
+            Unknown = -1,
+            Online = 0,
+            Offline = 1,
+            Failed = 2,
+            PartialOnline = 3,
+            Pending = 4
+        }
+
+        /// <summary>
+        /// MSCluster_ResourceGroup GroupType values.
+        /// </summary>
+        public enum ClusterGroupTypes : ulong
+        {
+            CoreCluster = 1,
+            AvailableStorage = 2,
+            Temporary = 3,
+            ClusterSharedVolume = 4,
+            ClusterStoragePool = 5,
+            FileServer = 100,
+            PrintServer = 101,
+            DhcpServer = 102,
+            Dtc = 103,
+            Msmq = 104,
+            Wins = 105,
+            StandAloneDfs = 106,
+            GenericApplication = 107,
+            GenericService = 108,
+            GenericScript = 109,
+            IScsiNameService = 110,
+            VirtualMachine = 111,
+            TsSessionBroker = 112,
+            IScsiTarget = 113,
+            ScaleoutFileServer = 114,
+            VMReplicaBroker = 115,
+            TaskScheduler = 116,
+            ClusterUpdateAgent = 117,
+            ScaleoutCluster = 118,
+            StorageReplica = 119,
+            Unknown = 9999
+        }
+
+        public Int64 FailbackWindowEnd { get; set; }
+        public Int64 FailbackWindowStart { get; set; }
+        public UInt64 FailoverPeriod { get; set; }
+        public Int64 FailoverThreshold { get; set; }
+        public string InstallDate { get; set; }
+
+        public MSClusterGroupService()
+        {
+            FailbackWindowEnd = 0;
+            FailbackWindowStart = 0;
+            FailoverPeriod = 0;
+            FailoverThreshold = 0;
+            InstallDate = ClusterConstants.NotAvailableStringConst;
         }
     }
 
