@@ -791,7 +791,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         {
             bool retVal = false;
 
-            if (this.OsVersion >= ClusterConfigData.OSVersionType.Server2012 || this.OsVersion >= ClusterConfigData.OSVersionType.Server2012R2)
+            if (this.OsVersion >= ClusterConfigData.OSVersionType.Win2012 || this.OsVersion >= ClusterConfigData.OSVersionType.Win2012R2)
             {
                 retVal = true;
             }

@@ -374,14 +374,14 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 using (StreamWriter sw = new StreamWriter(cmdFilePath, true))
                 {
                     // Add `--federated' cmdline for federated backup support
-                    if (cmdTextLines == null || !cmdTextLines.DoesFlagExistInTextline(ClusterConstants.federatedFlag))
+                    if (cmdTextLines == null || !Helpers.DoesFlagExistInTextline(cmdTextLines, ClusterConstants.federatedFlag))
                     {
                         sw.WriteLine(ClusterConstants.federatedFlag);
                     }
 
                     if (IsIpLessClusterConfiguration)
                     {
-                        if (cmdTextLines == null || !cmdTextLines.DoesFlagExistInTextline(ClusterConstants.proxyForDAGflag))
+                        if (cmdTextLines == null || !Helpers.DoesFlagExistInTextline(cmdTextLines, ClusterConstants.proxyForDAGflag))
                         {
                             sw.WriteLine(ClusterConstants.proxyForDAGflag);
                         }
@@ -393,7 +393,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         if (cn.OverwriteIP == true)
                         {
                             flagToAdd = "--clusternode=" + cn.Name + "(" + cn.SelectedIP + ") ";
-                            if (cmdTextLines == null || !cmdTextLines.DoesFlagExistInTextline(flagToAdd))
+                            if (cmdTextLines == null || !Helpers.DoesFlagExistInTextline(cmdTextLines, flagToAdd))
                             {
                                 sw.WriteLine(flagToAdd);
                             }
@@ -460,7 +460,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 // Lets read all the lines, we need this to avoid duplicate entries
                 string[] cmdTextLines = System.IO.File.ReadAllLines(cmdPath);
-                flagPresent = cmdTextLines.DoesFlagExistInTextline(flag);
+                flagPresent = Helpers.DoesFlagExistInTextline(cmdTextLines, flag);
             }
             return flagPresent;
         }
@@ -755,11 +755,11 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     Resource1.clusterServiceDisplayNamePrefix, Resource1.AppFullName) + CurrentClusterData.ClusterName;
                 string serviceDescription = String.Format(
                     Resource1.clusterServiceDescriptionPrefix, Resource1.AppFullName) + CurrentClusterData.ClusterName;
-                string serviceStartName = (CurrentPlugIn.VirtualClientSettings.ServiceStartName).IsStringUninitialized() ?
+                string serviceStartName = Helpers.IsStringUninitialized(CurrentPlugIn.VirtualClientSettings.ServiceStartName) ?
                                             ClusterConstants.SystemAccountName : CurrentPlugIn.VirtualClientSettings.ServiceStartName;
-                string servicePassword = (CurrentPlugIn.VirtualClientSettings.ServicePassword).IsStringUninitialized() ?
+                string servicePassword = Helpers.IsStringUninitialized(CurrentPlugIn.VirtualClientSettings.ServicePassword) ?
                                             string.Empty : CurrentPlugIn.VirtualClientSettings.ServicePassword;
-                string nodeString = nodes.ConvertStringArrayToString();
+                string nodeString = Helpers.ConvertStringArrayToString(nodes);
                 status = string.Format(Resource1.Status_Creating_Service_Named, CurrentClusterData.BackupAgentServiceName,
                             serviceDisplayName, nodeString);
                 Program.Logger.Info(status);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RENRILIO.FENDABEX.Common;
-using RENRILIO.FENDABEX.Common.PlugIn;
+using static RENRILIO.FENDABEX.Common.PlugIn;
 using RENRILIO.FENDABEX.WMI.MSCluster;
 using System.IO;
 

@@ -133,7 +133,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 switch (step)
                 {
-                    case WorkFlowFailover.InstallSteps.CreateNewAgentOnNode:
+                    case WorkFlowFailover.InstallSteps.CreateAvagentClusterResource:
                         {
                             if (base.DeleteClusterResource(agentResourceName))
                             {
@@ -172,7 +172,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             }
                          }
                         break;
-                    case WorkFlowFailover.InstallSteps.InstallAgentOnNode:
+                    case WorkFlowFailover.InstallSteps.CreateAvagentService:
                         {
                             if (base.DeleteAgentServiceOnNodes(nodes, agentServiceName))
                             {
@@ -194,11 +194,11 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         }
                         break;
 
-                    case WorkFlowFailover.InstallSteps.StartBackupAvAgent:
+                    case WorkFlowFailover.InstallSteps.StartBackupAvagent:
                         Program.Logger.Info(Resources.Resource1.Info_NoWork_Needed_StartBackupAvagent);
                         break;
 
-                    case WorkFlowFailover.InstallSteps.Checkregistration:
+                    case WorkFlowFailover.InstallSteps.CheckRegistration:
                         Program.Logger.Info(Resources.Resource1.Info_NoWork_Needed_Checkregistration);
                         break;
 

@@ -8,7 +8,7 @@ using RENRILIO.FENDABEX.ClusterConfig.Console.Resources;
 using System.Threading;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using RENRILIO.FENDABEX.Common.PlugIn;
+using static RENRILIO.FENDABEX.Common.PlugIn;
 
 
 namespace RENRILIO.FENDABEX.ClusterConfig.Console
@@ -84,7 +84,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 //Construct "avagent" service on every cluster node with help of powershell
                 //ClientSettings.Nodes need to be set, so if it is not set yet, here will setup it.
                 if (ClientSettings.Nodes == null || ClientSettings.Nodes.Length < 1)
-                    ClientSettings.Nodes = ConstructNodes();
+                    ClientSettings.Nodes = ConstructNodes(true);
 
                 this.ConstructAgentServiceParameters();
                 this.ConstructPluginParameters();
