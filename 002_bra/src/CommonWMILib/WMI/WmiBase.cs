@@ -23,7 +23,8 @@ namespace RENRILIO.FENDABEX.WMI
         #region Constructors
         internal WmiBase()
         {
-            OS = System.Environment.OSVersion;
+            foreach (ManagementObject os in new ManagementObjectSearcher("SELECT Version FROM Win32_OperatingSystem").Get())
+                OS = new System.OperatingSystem(PlatformID.Win32NT, new Version((string)os["Version"]));
         }
         #endregion
 

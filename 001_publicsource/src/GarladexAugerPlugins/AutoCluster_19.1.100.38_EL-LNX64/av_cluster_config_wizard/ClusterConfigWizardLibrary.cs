@@ -371,7 +371,7 @@ namespace RENRILIO.FENDABEX.Common
                         }
                     }
 
-                    if (instDir.Length < 2 || instDir[1] != ':' || !(Directory.Exists(instDir)))
+                    if (!Path.IsPathFullyQualified(instDir) || !(Directory.Exists(instDir)))
                     {
                         success = false;
                     }
@@ -431,7 +431,7 @@ namespace RENRILIO.FENDABEX.Common
                 }
 
                 // Check to see if the install directory string obtained before the fs is correct
-                if (installPath.Length < 2 || installPath[1] != ':' || !(Directory.Exists(installPath)))
+                if (!Path.IsPathFullyQualified(installPath) || !(Directory.Exists(installPath)))
                 {
                     success = false;
                 }

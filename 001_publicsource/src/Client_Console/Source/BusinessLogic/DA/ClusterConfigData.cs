@@ -294,6 +294,7 @@ namespace RENRILIO.FENDABEX.Common
                {
 
                    string name = obj["Name"].ToString();
+                   currentOS = new OperatingSystem(PlatformID.Win32NT, new Version(obj["Version"].ToString()));
 
                    string[] arr = name.Split('|');
 

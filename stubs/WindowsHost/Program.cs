@@ -1,0 +1,10 @@
+namespace WindowsHost
+{
+    internal static class Program
+    {
+        internal static int Main(string[] args)
+        {
+            return 0;
+        }
+    }
+}
