@@ -379,9 +379,22 @@ namespace System.Management
             return obj;
         }
 
-        internal void Fill(XElement instance, List<string> selected)
+        internal void Fill(XElement instance, List<string> selected, XElement ns = null)
         {
             ClassNameValue = (string)instance.Attribute("Class");
+            for (string cls = ClassNameValue; ns != null && cls != null; )
+            {
+                XElement schema = ns.Elements("Class").FirstOrDefault(c => string.Equals((string)c.Attribute("Name"), cls, StringComparison.OrdinalIgnoreCase));
+                foreach (XElement declared in schema == null ? Enumerable.Empty<XElement>() : schema.Elements("P"))
+                {
+                    string name = (string)declared.Attribute("Name");
+                    if (HostState.Property(instance, name) == null && (selected == null || selected.Contains(name, StringComparer.OrdinalIgnoreCase)))
+                    {
+                        Declare(name, (string)declared.Attribute("Type"), null);
+                    }
+                }
+                cls = schema == null ? null : (string)schema.Attribute("Base");
+            }
             foreach (XElement p in instance.Elements("P"))
             {
                 string name = (string)p.Attribute("Name");
@@ -430,7 +443,7 @@ namespace System.Management
             obj.NamespaceValue = (string)ns.Attribute("Name");
             obj.RelativePathValue = Cim.RelativePath(instance);
             obj.Path = new ManagementPath(obj.ToString());
-            obj.Fill(instance, selected);
+            obj.Fill(instance, selected, ns);
             return obj;
         }
 
@@ -458,7 +471,7 @@ namespace System.Management
             ServerValue = HostState.MachineName(machine);
             NamespaceValue = (string)ns.Attribute("Name");
             RelativePathValue = Cim.RelativePath(instance);
-            Fill(instance, null);
+            Fill(instance, null, ns);
         }
 
         /// <summary>

@@ -1,10 +1,160 @@
+// Stand-in Windows host: not part of the product. The command line that the stand-in native support
+// library (native/av_cluster_config_support.c) runs for each of its exports: "dotnet WindowsHost.dll
+// <export> <arguments>", node lists given as a count followed by the names. Exit code 0 is success.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
 namespace WindowsHost
 {
     internal static class Program
     {
         internal static int Main(string[] args)
         {
-            return 0;
+            try
+            {
+                Queue<string> arguments = new Queue<string>(args.Skip(1));
+                switch (args.Length > 0 ? args[0] : string.Empty)
+                {
+                    case "install_agent_service_on_nodes":
+                        {
+                            List<string> nodes = Nodes(arguments);
+                            string name = arguments.Dequeue(), display = arguments.Dequeue(), description = arguments.Dequeue(), startName = arguments.Dequeue();
+                            HostState.Update(doc => nodes.ForEach(node => Services.InstallAgent(doc, node, name, display, description, startName)));
+                            break;
+                        }
+                    case "delete_agent_service_on_nodes":
+                        {
+                            List<string> nodes = Nodes(arguments);
+                            string name = arguments.Dequeue();
+                            HostState.Update(doc => nodes.ForEach(node => Services.Delete(doc, node, name)));
+                            break;
+                        }
+                    case "create_cluster_group_network_resource":
+                        {
+                            string group = arguments.Dequeue(), agentResource = arguments.Dequeue(), networkNodeName = arguments.Dequeue(), networkResource = arguments.Dequeue();
+                            string ip = arguments.Dequeue(), ipResource = arguments.Dequeue(), clusterNetwork = arguments.Dequeue(), netmask = arguments.Dequeue(), family = arguments.Dequeue();
+                            HostState.Update(doc => CreateGroupWithNetworkName(doc, group, networkNodeName, networkResource, ip, ipResource, clusterNetwork, netmask, family));
+                            break;
+                        }
+                    case "create_agent_resource_in_group":
+                        {
+                            string group = arguments.Dequeue(), resource = arguments.Dequeue(), service = arguments.Dequeue(), networkResource = arguments.Dequeue(), parameters = arguments.Dequeue();
+                            HostState.Update(doc => CreateAgentResource(doc, group, resource, service, networkResource, parameters));
+                            break;
+                        }
+                    case "start_backup_agent":
+                        {
+                            string resource = arguments.Dequeue();
+                            HostState.Update(doc => ClusterHost.BringOnline(doc, ClusterHost.Namespace(doc), ClusterHost.Resource(ClusterHost.Namespace(doc), resource)));
+                            break;
+                        }
+                    case "check_registration":
+                        return Agent.IsRegistered(arguments.Dequeue()) ? 0 : 1;
+                    case "uninitialize_agent":
+                        {
+                            string resource = arguments.Dequeue();
+                            HostState.Update(doc => Uninitialize(doc, resource));
+                            break;
+                        }
+                    case "delete_cluster_resource":
+                        {
+                            string resource = arguments.Dequeue();
+                            HostState.Update(doc => ClusterHost.DeleteResource(doc, ClusterHost.Namespace(doc), resource));
+                            break;
+                        }
+                    case "delete_cluster_group":
+                        {
+                            string group = arguments.Dequeue();
+                            HostState.Update(doc => ClusterHost.DeleteGroup(doc, ClusterHost.Namespace(doc), group));
+                            break;
+                        }
+                    case "get_network_resources_from_plugins_group":
+                        {
+                            XDocument doc = HostState.Load();
+                            XElement ns = ClusterHost.Namespace(doc);
+                            XElement networkName = ClusterHost.ResourcesOf(ns, ClusterHost.Group(ns, arguments.Dequeue())).FirstOrDefault(r => HostState.Text(r, "Type") == "Network Name");
+                            if (networkName == null)
+                            {
+                                return 1;
+                            }
+                            Console.WriteLine(HostState.Text(networkName, "Name"));
+                            break;
+                        }
+                    case "set_prefix":
+                        {
+                            string prefix = arguments.Dequeue();
+                            HostState.Update(doc => doc.Root.SetAttributeValue("Prefix", prefix));
+                            break;
+                        }
+                    default:
+                        Console.Error.WriteLine("WindowsHost: unknown command '" + (args.Length > 0 ? args[0] : string.Empty) + "'.");
+                        return 2;
+                }
+                return 0;
+            }
+            catch (Exception ex) when (ex is HostException || ex is System.IO.IOException || ex is InvalidOperationException)
+            {
+                Console.Error.WriteLine("WindowsHost: " + ex.Message);
+                return 1;
+            }
+        }
+
+        private static List<string> Nodes(Queue<string> arguments)
+        {
+            int count = int.Parse(arguments.Dequeue());
+            List<string> nodes = new List<string>();
+            for (int i = 0; i < count; i++)
+            {
+                nodes.Add(arguments.Dequeue());
+            }
+            return nodes;
+        }
+
+        /// <summary>
+        /// A new group owned by this machine, holding an IP address resource and a network name that depends on it.
+        /// </summary>
+        private static void CreateGroupWithNetworkName(XDocument doc, string group, string networkNodeName, string networkResource, string ip, string ipResource, string clusterNetwork, string netmask, string family)
+        {
+            XElement ns = ClusterHost.Namespace(doc);
+            if (!HostState.Instances(ns, "MSCluster_Network").Any(n => string.Equals(HostState.Text(n, "Name"), clusterNetwork, StringComparison.OrdinalIgnoreCase)))
+            {
+                throw new HostException("The cluster network '" + clusterNetwork + "' was not found.");
+            }
+            ClusterHost.CreateGroup(ns, group, HostState.LocalName);
+            ClusterHost.CreateResource(ns, group, ipResource, family, "Address", "string", ip, "SubnetMask", "string", netmask, "Network", "string", clusterNetwork, "EnableDhcp", "uint32", 0);
+            ClusterHost.CreateResource(ns, group, networkResource, "Network Name", "Name", "string", networkNodeName, "DnsName", "string", networkNodeName);
+            ClusterHost.AddDependency(ns, networkResource, ipResource);
+        }
+
+        /// <summary>
+        /// The agent's Generic Service resource in a group, depending on the group's network name resource.
+        /// </summary>
+        private static void CreateAgentResource(XDocument doc, string group, string resource, string service, string networkResource, string parameters)
+        {
+            XElement ns = ClusterHost.Namespace(doc);
+            if (!string.IsNullOrEmpty(networkResource) && ClusterHost.GroupOf(ns, ClusterHost.Resource(ns, networkResource)) != ClusterHost.Group(ns, group))
+            {
+                throw new HostException("The network name resource '" + networkResource + "' is not in the group '" + group + "'.");
+            }
+            ClusterHost.CreateResource(ns, group, resource, "Generic Service", "ServiceName", "string", service, "StartupParameters", "string", parameters, "UseNetworkName", "uint32", 1);
+            if (!string.IsNullOrEmpty(networkResource))
+            {
+                ClusterHost.AddDependency(ns, resource, networkResource);
+            }
+        }
+
+        /// <summary>
+        /// Takes the agent resource offline and deregisters its client from the backup server.
+        /// </summary>
+        private static void Uninitialize(XDocument doc, string resourceName)
+        {
+            XElement ns = ClusterHost.Namespace(doc);
+            XElement resource = ClusterHost.Resource(ns, resourceName);
+            ClusterHost.TakeOffline(doc, ns, resource);
+            XElement group = ClusterHost.GroupOf(ns, resource);
+            Agent.Deregister(doc, HostState.Text(ClusterHost.PrivateProperties(resource), "StartupParameters"), group == null ? resourceName : ClusterHost.NetworkName(ns, group));
         }
     }
 }

@@ -51,7 +51,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             String avagentServiceName = ClientSettings.ServiceName;
             String avagentClusterGroupResourceName = ClientSettings.ClusterGroupAgentResourceName;
             String avagentServiceDisplayName = ClientSettings.ServiceDisplayName;
-            String avagentServiceDescription = string.Format(Resource1.clusterServiceResourcePrefix, Resource1.AppFullName) + ClientSettings.ClusterGroupName;
+            String avagentServiceDescription = string.Format(Resource1.clusterServiceDescriptionPrefix, Resource1.AppFullName) + ClientSettings.ClusterGroupName;
             String avagentServiceStartName = Helpers.IsStringUninitialized(ClientSettings.ServiceStartName) ? ClusterConstants.SystemAccountName : ClientSettings.ServiceStartName;
             String avagentServicePassword = Helpers.IsStringUninitialized(ClientSettings.ServicePassword) ? String.Empty : ClientSettings.ServicePassword;
             String clusterGroupNetworkResourceName = ClientSettings.ClusterGroupNetworkName;
@@ -189,7 +189,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
             foreach (ClusterGroupService service in this.CurrentClusterData.ClusterGroupServices)
             {
-                if (ClientSettings.ServiceName.EndsWith(service.Name))
+                if (bRet && ClientSettings.ServiceName.EndsWith(service.Name))
                 {
                     Program.Logger.Debug(string.Format("Service '{0}' successfully installed.", service.Name));
                     service.IsInstalled = true;
