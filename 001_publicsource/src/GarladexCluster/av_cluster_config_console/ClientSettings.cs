@@ -460,7 +460,7 @@ namespace RENRILIO.FENDABEX.Common
         {
             AvailabilityForInstall = false;
             SelectedGroupListener = ClusterConstants.NotAvailableStringConst;
-            SelectedGroupListener = ClusterConstants.NotAvailableStringConst;
+            CurrentOwner = ClusterConstants.NotAvailableStringConst;
         }
 
         internal override void Clear()
@@ -468,7 +468,7 @@ namespace RENRILIO.FENDABEX.Common
             base.Clear();
             AvailabilityForInstall = false;
             SelectedGroupListener = ClusterConstants.NotAvailableStringConst;
-            SelectedGroupListener = ClusterConstants.NotAvailableStringConst;
+            CurrentOwner = ClusterConstants.NotAvailableStringConst;
         }
     }
 

@@ -384,7 +384,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         {
             Logging logger = Logging.LogCreate();
             logger.Debug(System.Reflection.MethodBase.GetCurrentMethod().Name);
-            bool success = false;
+            bool success = true;
             string msg = string.Empty;
             
             if (ClusterConfigData.USE_TEST_DATA)
@@ -504,7 +504,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
 
                             String src = String.Empty;
-                            src = ClientSettings.CidBinFiles.Find (s => s.Contains (clientSettings.CurrentOwner));
+                            src = ClientSettings.CidBinFiles.Find (s => s.StartsWith (@"\\" + clientSettings.CurrentOwner + @"\", StringComparison.OrdinalIgnoreCase));
                             success = PopulateNode(src, ClientSettings.CidBinFiles);
                         }
                         Program.Logger.Debug(msg);
