@@ -50,6 +50,57 @@ namespace WindowsHost
                             HostState.Update(doc => ClusterHost.BringOnline(doc, ClusterHost.Namespace(doc), ClusterHost.Resource(ClusterHost.Namespace(doc), resource)));
                             break;
                         }
+                    case "add_agents":
+                        {
+                            List<string> nodes = Nodes(arguments);
+                            string pinInclude = arguments.Dequeue();
+                            HostState.Update(doc => AgentsOf(doc, pinInclude).ForEach(agent => nodes.Where(node => Services.Find(doc, node, ServiceOf(agent)) == null).ToList()
+                                .ForEach(node => Services.InstallAgent(doc, node, ServiceOf(agent), ServiceOf(agent), string.Empty, null))));
+                            break;
+                        }
+                    case "uninstall_agents":
+                        {
+                            List<string> nodes = Nodes(arguments);
+                            string pinInclude = arguments.Dequeue();
+                            HostState.Update(doc =>
+                            {
+                                List<XElement> agents = AgentsOf(doc, pinInclude);
+                                if (agents.Count == 0)
+                                {
+                                    throw new HostException("No agent with the plug-ins '" + pinInclude + "' is configured.");
+                                }
+                                agents.ForEach(agent => UninstallAgent(doc, agent, nodes));
+                            });
+                            break;
+                        }
+                    case "uninstall_agent_run":
+                        {
+                            List<string> nodes = Nodes(arguments);
+                            arguments.Dequeue();
+                            string resource = arguments.Dequeue();
+                            HostState.Update(doc => UninstallAgent(doc, ClusterHost.Resource(ClusterHost.Namespace(doc), resource), nodes));
+                            break;
+                        }
+                    case "install_agents":
+                        {
+                            List<string> nodes = Nodes(arguments);
+                            string[] a = Enumerable.Range(0, 19).Select(i => arguments.Dequeue()).ToArray();
+                            bool activate = arguments.Dequeue() == "1";
+                            HostState.Update(doc =>
+                            {
+                                nodes.ForEach(node => Services.InstallAgent(doc, node, a[3], a[4], a[5], a[6]));
+                                if (!string.IsNullOrEmpty(a[12]))
+                                {
+                                    CreateGroupWithNetworkName(doc, a[8], a[10], a[11], a[12], a[13], a[14], a[15], a[16]);
+                                }
+                                CreateAgentResource(doc, a[8], a[9], a[3], a[11], a[17]);
+                                if (activate)
+                                {
+                                    ClusterHost.BringOnline(doc, ClusterHost.Namespace(doc), ClusterHost.Resource(ClusterHost.Namespace(doc), a[9]));
+                                }
+                            });
+                            break;
+                        }
                     case "check_registration":
                         return Agent.IsRegistered(arguments.Dequeue()) ? 0 : 1;
                     case "uninitialize_agent":
@@ -142,6 +193,48 @@ namespace WindowsHost
             if (!string.IsNullOrEmpty(networkResource))
             {
                 ClusterHost.AddDependency(ns, resource, networkResource);
+            }
+        }
+
+        private static string ServiceOf(XElement agent)
+        {
+            return HostState.Text(ClusterHost.PrivateProperties(agent), "ServiceName");
+        }
+
+        /// <summary>
+        /// The agent resources whose --pin_include is the given list of plug-in pin files.
+        /// </summary>
+        private static List<XElement> AgentsOf(XDocument doc, string pinInclude)
+        {
+            return HostState.Instances(ClusterHost.Namespace(doc), "MSCluster_Resource")
+                .Where(r => HostState.Text(r, "Type") == "Generic Service" &&
+                    string.Equals(Agent.Flag(HostState.Text(ClusterHost.PrivateProperties(r), "StartupParameters"), "pin_include"), pinInclude, StringComparison.OrdinalIgnoreCase))
+                .ToList();
+        }
+
+        /// <summary>
+        /// Removes an agent: deregisters it, deletes its resource (and the group when nothing but the client's
+        /// network resources is left in it), its services on the nodes and its registration file.
+        /// </summary>
+        private static void UninstallAgent(XDocument doc, XElement agent, List<string> nodes)
+        {
+            XElement ns = ClusterHost.Namespace(doc);
+            string parameters = HostState.Text(ClusterHost.PrivateProperties(agent), "StartupParameters");
+            XElement group = ClusterHost.GroupOf(ns, agent);
+            Uninitialize(doc, HostState.Text(agent, "Name"));
+            ClusterHost.DeleteResource(doc, ns, HostState.Text(agent, "Name"));
+            if (group != null && ClusterHost.ResourcesOf(ns, group).All(r => new[] { "IP Address", "IPv6 Address", "Network Name" }.Contains(HostState.Text(r, "Type"))))
+            {
+                ClusterHost.DeleteGroup(doc, ns, HostState.Text(group, "Name"));
+            }
+            foreach (string node in nodes.Where(n => Services.Find(doc, n, ServiceOf(agent)) != null))
+            {
+                Services.Delete(doc, node, ServiceOf(agent));
+            }
+            string varDir = Agent.Flag(parameters, "vardir");
+            if (!string.IsNullOrEmpty(varDir))
+            {
+                System.IO.File.Delete(Agent.VarFile(varDir, Agent.CidFile));
             }
         }
 

@@ -297,10 +297,10 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         varPath = cimv2DataProvider.GetProductPath(proxyNodeSelected, ClusterConstants.baseClientName);
 
                     if (string.IsNullOrEmpty(varPath))
-                        return null;
+                        return InstallPath;
                     varPath = varPath.Replace(':', '$');
-                    varPath.TrimEnd(new char[] { '\\' });
-                    InstallPath = "\\\\" + proxyNodeSelected + "\\" + varPath + "\\var\\";
+                    varPath = varPath.TrimEnd(new char[] { '\\' });
+                    InstallPath = "\\\\" + proxyNodeSelected + "\\" + varPath + "\\var";
                 }
             }
             catch (Exception ex)

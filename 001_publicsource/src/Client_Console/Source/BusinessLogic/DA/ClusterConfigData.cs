@@ -252,6 +252,7 @@ namespace RENRILIO.FENDABEX.Common
                     break;
                 case OSVersionType.Win8:
                 case OSVersionType.Win2012:
+                case OSVersionType.Win2012R2:
                 case OSVersionType.Win2016:
                 case OSVersionType.Win10:
                 case OSVersionType.Win2019:
