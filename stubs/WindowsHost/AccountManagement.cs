@@ -51,6 +51,51 @@ namespace System.DirectoryServices.AccountManagement
 
         public void Dispose() { }
     }
+
+    /// <summary>
+    /// An account of the domain; computer accounts are named without their trailing $.
+    /// </summary>
+    public class Principal : IDisposable
+    {
+        internal Principal(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        public void Dispose() { }
+    }
+
+    /// <summary>
+    /// A group of the domain: the accounts whose Groups list names it.
+    /// </summary>
+    public class GroupPrincipal : Principal
+    {
+        private readonly PrincipalContext context;
+
+        private GroupPrincipal(PrincipalContext context, string name) : base(name)
+        {
+            this.context = context;
+        }
+
+        private static bool IsMember(XElement account, string group)
+        {
+            return ((string)account.Attribute("Groups") ?? string.Empty).Split(';').Any(g => string.Equals(g.Trim(), group, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public static GroupPrincipal FindByIdentity(PrincipalContext context, string identityValue)
+        {
+            bool exists = context.Domain(HostState.Load()).Elements("Account").Any(a => IsMember(a, identityValue));
+            return exists ? new GroupPrincipal(context, identityValue) : null;
+        }
+
+        public Principal[] GetMembers(bool recursive)
+        {
+            return context.Domain(HostState.Load()).Elements("Account").Where(a => IsMember(a, Name))
+                .Select(a => new Principal(((string)a.Attribute("Name")).TrimEnd('$'))).ToArray();
+        }
+    }
 }
 
 namespace System.DirectoryServices.ActiveDirectory

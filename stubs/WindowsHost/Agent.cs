@@ -72,7 +72,7 @@ namespace WindowsHost
                 Log(varDir, "ERROR <0000>: unable to contact the MCS at " + address + ":" + port + ".");
                 return;
             }
-            if (!server.Elements("Domain").Any(d => string.Equals((string)d.Attribute("Path"), domain, StringComparison.OrdinalIgnoreCase)))
+            if (!server.Elements("Domain").Any(d => string.Equals(((string)d.Attribute("Path")).TrimStart('/'), domain.TrimStart('/'), StringComparison.OrdinalIgnoreCase)))
             {
                 Log(varDir, "ERROR <0000>: MCS#112 the domain " + domain + " does not exist on the MCS.");
                 return;

@@ -128,7 +128,7 @@ namespace WindowsHost
             {
                 throw new HostException("The cluster group '" + name + "' already exists.");
             }
-            ns.Add(HostState.NewInstance("MSCluster_ResourceGroup", "Name", "string", name, "State", "uint32", Online, "OwnerNode", "string", ownerNode, "GroupType", "uint32", 9999, "Status", "string", "OK"));
+            ns.Add(HostState.NewInstance("MSCluster_ResourceGroup", "Name", "string", name, "State", "uint32", 0, "OwnerNode", "string", ownerNode, "GroupType", "uint32", 9999, "Status", "string", "OK"));
             Associate(ns, "MSCluster_NodeToActiveGroup", "GroupComponent", NodeRef(ownerNode), "PartComponent", GroupRef(name));
         }
 
@@ -170,6 +170,17 @@ namespace WindowsHost
                 throw new HostException("The resources '" + resourceName + "' and '" + dependsOn + "' are not in the same group.");
             }
             Associate(ns, "MSCluster_ResourceToDependentResource", "Antecedent", ResourceRef(HostState.Text(antecedent, "Name")), "Dependent", ResourceRef(HostState.Text(resource, "Name")));
+        }
+
+        /// <summary>
+        /// Removes every dependency of a resource on other resources.
+        /// </summary>
+        public static void ClearDependencies(XElement ns, XElement resource)
+        {
+            foreach (XElement association in Cim.References(ns, resource).Where(r => r.Value == "Dependent" && (string)r.Key.Attribute("Class") == "MSCluster_ResourceToDependentResource").Select(r => r.Key).ToList())
+            {
+                association.Remove();
+            }
         }
 
         private static void RemoveAssociations(XElement ns, XElement instance)

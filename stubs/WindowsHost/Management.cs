@@ -223,7 +223,7 @@ namespace System.Management
 
         public object Value
         {
-            get { return owner.Values[Name]; }
+            get { return owner.GetPropertyValue(Name); }
             set { owner.SetPropertyValue(Name, value); }
         }
 

@@ -394,7 +394,7 @@ namespace RENRILIO.FENDABEX.Common
                     else
                     {
 
-                        Logging.LogCreate().Debug(String.Format("Detect similar flag '{0}', so ignore it"));
+                        Logging.LogCreate().Debug(String.Format("Detect similar flag '{0}', so ignore it", line));
                     }
 
                 }

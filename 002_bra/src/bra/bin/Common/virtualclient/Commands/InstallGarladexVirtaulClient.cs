@@ -265,9 +265,10 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
                 if (GarladexServerIpAddress != null)
                 {
-                    validateIpAddress(GarladexServerIpAddress);
+                    IPAddressType clientAddressType = ipAddrType;
+                    bRetValue = validateIpAddress(GarladexServerIpAddress);
+                    ipAddrType = clientAddressType;
                     garladexServerName = GarladexServerIpAddress;
-                    bRetValue = true;
                 }
                 else
                 {
@@ -330,6 +331,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             catch (Exception ex)
             {
                 Logging.LogCreate().Error("Unable to validate Var dir due to the following error : " + ex.Message);
+                retValue = false;
             }
             return retValue;
         }

@@ -1,6 +1,10 @@
+using System;
+using System.Linq;
 using System.Management.Automation;
 using System.Net;
+using System.Net.Sockets;
 using RENRILIO.FENDABEX.Common;
+using RENRILIO.FENDABEX.WMI.MSCluster;
 
 
 namespace RENRILIO.Garladex.VirtualClientConfig
@@ -10,6 +14,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
     {
 
         private VirtualClientConfig virtualclient = new VirtualClientConfig();
+        const string msgConfigure = "Changing RENRILIO Virtual Client";
         #region Input Parameters
                 
         /// <summary>
@@ -72,7 +77,94 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
         protected override void ProcessRecord()
         {
-            
-         }
+            try
+            {
+                Logging.LogCreate().Info("Entering Set-AvVirtualClient");
+                WriteProgress(new ProgressRecord(1, msgConfigure, "Gathering Cluster configuration information"));
+                if (!virtualclient.GetClusterName(Clustername))
+                {
+                    throw new Exception(string.Format("Failed to get cluster name : {0} ", Clustername));
+                }
+                virtualclient.GetClusterNode();
+                virtualclient.GetClusterResourceInfo(ClusterServiceName);
+                MSClusterGroupAgent current = GetCurrentAgent("windows.pin");
+                if (current == null)
+                {
+                    throw new Exception(string.Format("No virtual client is configured in the cluster group '{0}'", ClusterServiceName));
+                }
+
+                string ipAddress = IpAddress ?? current.BackupAgentIP;
+                string netMask = NetMask ?? current.BackupAgentMask;
+                string clientName = ClientNetworkName ?? current.BackupAgentName;
+                string serverName = GarladexServerIpAddress ?? GarladexServerDnsAddress ?? current.GarladexServerName;
+                int port = GarladexServerPortNumber != 0 ? GarladexServerPortNumber : int.Parse(current.GarladexServerPortNumber);
+                string domain = GarladexClientDomain ?? current.GarladexBackupDomain;
+                string plugin = PluginName ?? (GetCurrentAgent("avexvss.pin") != null ? "avexvss" : "hypervvss");
+
+                IPAddress address, mask;
+                int prefixLength;
+                if (!IPAddress.TryParse(ipAddress, out address) ||
+                    (address.AddressFamily == AddressFamily.InterNetwork ? !IPAddress.TryParse(netMask, out mask) : !int.TryParse(netMask, out prefixLength)))
+                {
+                    throw new ArgumentException(string.Format("Invalid IP Address '{0}' or Net Mask '{1}'", ipAddress, netMask));
+                }
+                if (port <= ClusterConstants.Min_Port_Number || port > ClusterConstants.Max_Port_Number)
+                {
+                    throw new ArgumentException("Invalid port number " + port);
+                }
+
+                VirtualClientConfig newclient;
+                if (plugin == "avexvss")
+                {
+                    newclient = new virtualClientDAGConfig(Vardir, serverName);
+                }
+                else if (plugin == "hypervvss")
+                {
+                    newclient = new VirtualClientCsvConfig(Vardir, serverName);
+                }
+                else
+                {
+                    throw new ArgumentException("Invalid Plugin " + plugin);
+                }
+
+                WriteProgress(new ProgressRecord(1, msgConfigure, "Removing the current virtual client"));
+                if (!virtualclient.DeregisterFromAvServer())
+                {
+                    throw new Exception("Failed to de-register from garladex server");
+                }
+                virtualclient.DeleteAvagentResource();
+                virtualclient.DeleteClusterResoruce();
+
+                WriteProgress(new ProgressRecord(1, msgConfigure, "Configuring the virtual client"));
+                newclient.GetClusterName(Clustername);
+                newclient.GetClusterNode();
+                newclient.clusterServiceName = ClusterServiceName;
+                if (!newclient.ValidateClusterNetwork(current.SelectedClusterNetwork, Clustername) || !newclient.createCmdFile() ||
+                    !newclient.CreateAvagentServiceOnNode() ||
+                    !newclient.AddClusterResource(clientName, ipAddress, netMask, address.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddressType.IPv6 : IPAddressType.IPv4) ||
+                    !newclient.configureAvagentService(port, domain))
+                {
+                    throw new Exception(string.Format("Failed to configure the virtual client '{0}'", clientName));
+                }
+                newclient.DisplayClusterGroup();
+            }
+            catch (Exception ex)
+            {
+                Logging.LogCreate().Error(string.Format("Set-AvVirtualClient Failed :{0} ", ex.Message));
+                WriteError(new ErrorRecord(ex, "Set-AvVirtualClient", ErrorCategory.InvalidArgument, ClusterServiceName));
+            }
+            Logging.CloseLog();
+        }
+
+        /// <summary>
+        /// The agent configured in the virtual client's cluster group for the given plug-in pin file, or null.
+        /// </summary>
+        private MSClusterGroupAgent GetCurrentAgent(string pinFile)
+        {
+            ClusterDataProvider provider = new ClusterDataProvider();
+            provider.AvAgentInfo = new GarladexAgentFlags(pinFile);
+            provider.QueryClusterGroupAgent();
+            return provider.WmiClusterGroupAgents.FirstOrDefault(agent => string.Equals(agent.ClusterGroup, ClusterServiceName, StringComparison.OrdinalIgnoreCase));
+        }
     }
 }
