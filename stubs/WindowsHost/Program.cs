@@ -15,7 +15,7 @@ namespace WindowsHost
             try
             {
                 Queue<string> arguments = new Queue<string>(args.Skip(1));
-                switch (args.Length > 0 ? args[0] : string.Empty)
+                switch (args.Length > 0 ? args[0].ToLowerInvariant() : string.Empty)
                 {
                     case "install_agent_service_on_nodes":
                         {
@@ -101,6 +101,36 @@ namespace WindowsHost
                             });
                             break;
                         }
+                    case "logon_user":
+                        {
+                            string user = arguments.Dequeue(), domain = arguments.Dequeue(), password = arguments.Dequeue();
+                            return Security.Logon(HostState.Load(), domain, user, password) ? 0 : 1;
+                        }
+                    case "open_policy":
+                        HostState.GetMachine(HostState.Load(), arguments.Dequeue());
+                        break;
+                    case "lookup_account":
+                        {
+                            string sid = Security.Sid(HostState.Load(), arguments.Dequeue());
+                            if (sid == null)
+                            {
+                                return 1;
+                            }
+                            Console.WriteLine(sid);
+                            break;
+                        }
+                    case "add_account_right":
+                        {
+                            string machine = arguments.Dequeue(), sid = arguments.Dequeue(), right = arguments.Dequeue();
+                            HostState.Update(doc => Security.AddAccountRight(doc, machine, sid, right));
+                            break;
+                        }
+                    case "regasm.exe":
+                        HostState.Update(doc => Security.RegAsm(doc, arguments.ToArray()));
+                        break;
+                    case "installutil.exe":
+                        HostState.Update(doc => Security.InstallUtil(doc, arguments.ToArray()));
+                        break;
                     case "check_registration":
                         return Agent.IsRegistered(arguments.Dequeue()) ? 0 : 1;
                     case "uninitialize_agent":

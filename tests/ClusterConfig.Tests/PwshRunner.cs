@@ -24,9 +24,9 @@ namespace ClusterConfig.Tests
             return dir;
         }
 
-        internal static string Run(HostSample sample, string script)
+        internal static string Run(HostSample sample, string script, string input = "")
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet") { WorkingDirectory = RepositoryRoot, RedirectStandardOutput = true, RedirectStandardError = true };
+            ProcessStartInfo start = new ProcessStartInfo("dotnet") { WorkingDirectory = RepositoryRoot, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
             foreach (string arg in new[] { "pwsh", "-NoProfile", "-NonInteractive", "-Command",
                 "$PSStyle.OutputRendering = 'PlainText'; [Environment]::CurrentDirectory = '" + sample.WorkDirectory + "'; Import-Module '" + Path.Combine(ModuleDirectory, "VirtualClientConfig.psd1") + "'; " + script })
             {
@@ -36,6 +36,8 @@ namespace ClusterConfig.Tests
             start.Environment["PSModulePath"] = ModuleDirectory;
             using (Process pwsh = Process.Start(start))
             {
+                pwsh.StandardInput.Write(input);
+                pwsh.StandardInput.Close();
                 System.Threading.Tasks.Task<string> error = pwsh.StandardError.ReadToEndAsync();
                 string output = pwsh.StandardOutput.ReadToEnd();
                 pwsh.WaitForExit();

@@ -132,7 +132,7 @@ namespace RENRILIO.FENDABEX.Common
                                         string lpszPassword,
                                         int dwLogonType,
                                         int dwLogonProvider,
-                                        out int phToken
+                                        out IntPtr phToken
             );
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace RENRILIO.FENDABEX.Common
         internal static extern int LsaFreeMemory(IntPtr Buffer);
 
         [DllImport("Kernel32.dll")]
-        private extern static Boolean CloseHandle(int handle);
+        private extern static Boolean CloseHandle(IntPtr handle);
 
         /// <summary>
         ///     Function which Validates credentials
@@ -270,7 +270,7 @@ namespace RENRILIO.FENDABEX.Common
                             username = username.Substring(pos + 1, username.Length - pos - 1);
                         }
 
-                        int token1;
+                        IntPtr token1;
                         bool loggedOn = LogonUser(
                                                 username, // user name
                                                 domain, // domain name
@@ -388,7 +388,7 @@ namespace RENRILIO.FENDABEX.Common
                             domain = username.Substring(0, pos);
                             username = username.Substring(pos + 1, username.Length - pos - 1);
                         }
-                        int token1;
+                        IntPtr token1;
 
                         bool loggedOn = LogonUser(
                                                 username, // user name
@@ -532,7 +532,6 @@ namespace RENRILIO.FENDABEX.Common
 
             _LsaSid = (LSA_TRANSLATED_SID2)Marshal.PtrToStructure(sidPtr, typeof(LSA_TRANSLATED_SID2));
 
-            LsaFreeMemory(sidPtr);
             LsaFreeMemory(referencedDomainsPtr);
             return _LsaSid.Sid;
         }

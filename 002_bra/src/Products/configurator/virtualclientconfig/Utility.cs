@@ -300,7 +300,7 @@ namespace RENRILIO.FENDABEX.Common
             {
                 if (!System.IO.File.Exists(path))
                 {
-                    System.IO.File.WriteAllText(path, cmdFlag);
+                    System.IO.File.WriteAllText(path, cmdFlag + Environment.NewLine);
                     retVal = true;
                     return retVal;
                 }

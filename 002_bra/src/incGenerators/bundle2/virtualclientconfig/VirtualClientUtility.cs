@@ -33,7 +33,7 @@ namespace RENRILIO.FENDABEX.Common
         {   
             string parentDir = null;
             bool retVal = false;
-            int i = path.LastIndexOf("\\");
+            int i = path.TrimEnd('\\').LastIndexOf("\\");
             parentDir = path.Substring(0, i + 1);
             if (VardirPermissionCheckHelper(parentDir) == ReturnValues.permissionCheckSuccess)
             {
