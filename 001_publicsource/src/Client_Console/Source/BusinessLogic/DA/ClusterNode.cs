@@ -69,20 +69,8 @@ namespace RENRILIO.FENDABEX.Common
     ///<summary>
     /// A cluster network the agent's IP address resource can be put on.
     /// </summary>
-    class ClusterNetwork
+    class ClusterNetwork : MSClusterNetwork
     {
-        #region Public properties
-        internal string Name { get; set; }
-        internal string Address { get; set; }
-        internal string AddressMask { get; set; }
-        internal List<string> Ipv4Addresses { get; set; }
-        internal List<string> Ipv4PrefixLengths { get; set; }
-        internal List<string> Ipv6Addresses { get; set; }
-        internal List<string> Ipv6PrefixLengths { get; set; }
-        internal ClusterNetworkState State { get; set; }
-        internal ClusterNetworkRole Role { get; set; }
-        #endregion
-
         internal ClusterNetwork(string name, string address, string addressMask, List<string> ipv4Addresses, List<string> ipv4PrefixLengths,
                                 List<string> ipv6Addresses, List<string> ipv6PrefixLengths, ClusterNetworkState state, ClusterNetworkRole role)
         {
