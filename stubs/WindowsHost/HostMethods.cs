@@ -1,5 +1,5 @@
 // Stand-in Windows host: not part of the product. The WMI methods the product invokes, carried out on the
-// host state: Win32_Service Create, Change, Delete, StartService and StopService.
+// host state: Win32_Service Create, Change and Delete.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +15,6 @@ namespace WindowsHost
             { "Win32_Service.Create", new[] { "Name:string", "DisplayName:string", "PathName:string", "ServiceType:uint8", "ErrorControl:uint8", "StartMode:string", "DesktopInteract:boolean", "StartName:string", "StartPassword:string", "LoadOrderGroup:string", "LoadOrderGroupDependencies:string[]", "ServiceDependencies:string[]" } },
             { "Win32_Service.Change", new[] { "DisplayName:string", "PathName:string", "ServiceType:uint8", "ErrorControl:uint8", "StartMode:string", "DesktopInteract:boolean", "StartName:string", "StartPassword:string", "LoadOrderGroup:string", "LoadOrderGroupDependencies:string[]", "ServiceDependencies:string[]" } },
             { "Win32_Service.Delete", new string[0] },
-            { "Win32_Service.StartService", new string[0] },
-            { "Win32_Service.StopService", new string[0] },
         };
 
         private static string Key(string className, string methodName)
@@ -83,16 +81,8 @@ namespace WindowsHost
                         }
                     }
                     return 0;
-                case "win32_service.delete":
-                    instance.Remove();
-                    return 0;
-                case "win32_service.startservice":
-                    if (HostState.Text(instance, "State") == "Running") return 10; // Service Already Running
-                    HostState.SetText(instance, "State", "string", "Running");
-                    return 0;
                 default:
-                    if (HostState.Text(instance, "State") != "Running") return 5; // Service Cannot Accept Control
-                    HostState.SetText(instance, "State", "string", "Stopped");
+                    instance.Remove();
                     return 0;
             }
         }

@@ -56,8 +56,6 @@ namespace System.Management
         public ImpersonationLevel Impersonation { get; set; }
         public string Username { get; set; }
         public string Password { get; set; }
-        public bool EnablePrivileges { get; set; }
-        public TimeSpan Timeout { get; set; }
     }
 
     public class ManagementPath
@@ -67,8 +65,6 @@ namespace System.Management
 
         public string Path { get; set; }
         public string ClassName { get { return Cim.ParsePath(Path).ClassName; } }
-        public string Server { get { return Cim.ParsePath(Path).Server; } }
-        public string NamespacePath { get { return Cim.ParsePath(Path).Namespace; } }
         public string RelativePath { get { string p = Path; int c = p.IndexOf(':'); return c >= 0 && p.StartsWith(@"\\") ? p.Substring(c + 1) : p; } }
         public bool IsClass { get { return Cim.ParsePath(Path).Keys.Count == 0; } }
         public override string ToString() { return Path; }
@@ -505,11 +501,6 @@ namespace System.Management
             return Related(relatedClass, null);
         }
 
-        public ManagementObjectCollection GetRelated()
-        {
-            return Related(null, null);
-        }
-
         private ManagementObjectCollection Related(string relatedClass, string relationshipClass)
         {
             XDocument doc = HostState.Load();
@@ -558,14 +549,6 @@ namespace System.Management
             return outParameters;
         }
 
-        public void Delete()
-        {
-            HostState.Update(doc =>
-            {
-                XElement ns, machine;
-                FindInstance(doc, out ns, out machine).Remove();
-            });
-        }
     }
 
     public class ManagementClass : ManagementObject
