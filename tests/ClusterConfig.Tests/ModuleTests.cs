@@ -40,6 +40,17 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void Get_ShowsTheVirtualClientBesideTheConsolesSqlAgent()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                FailoverTests.ConfigureSql();
+                Assert.Matches(@"Group Name : " + Group + @"\s+Resource Name : RENRILIO Garladex Backup Agent resource for CLUSTER1",
+                    PwshRunner.Run(sample, NewClient + "; Get-AvVirtualClient"));
+            }
+        }
+
+        [Fact]
         public void Set_MovesTheClientToItsNewAddressAndVarDir()
         {
             using (HostSample sample = new HostSample())

@@ -182,7 +182,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             foreach (PSObject resource in resources)
             {
                 string name = resource.Properties["Name"].Value.ToString();
-                if (name.StartsWith(ClusterConstants.clusterServiceResourcePrefix) && resource.Properties["ResourceType"].Value.ToString() == "Generic Service")
+                if (name == ClusterConstants.clusterServiceResourcePrefix + clustername && resource.Properties["ResourceType"].Value.ToString() == "Generic Service")
                 {
                     resourceName = name;
                     groupName = resource.Properties["OwnerGroup"].Value.ToString();
