@@ -1,31 +1,27 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace RENRILIO.FENDABEX.Common
 {
     /// <summary>
-    /// Path checks of the Windows shell path API (shlwapi PathIsUNC and PathIsNetworkPath), written as plain managed code.
+    /// Path checks of the Windows shell path API (shlwapi.dll).
     /// </summary>
     internal static class NativeMethods
     {
+        #region Dll Imports
         /// <summary>
         /// True when the path is in UNC form: \\server\share\... or \\?\UNC\server\share\...
         /// </summary>
-        internal static bool PathIsUNC(string path)
-        {
-            if (string.IsNullOrEmpty(path) || !path.StartsWith(@"\\"))
-            {
-                return false;
-            }
-            string rest = path.StartsWith(@"\\?\UNC\", StringComparison.OrdinalIgnoreCase) ? path.Substring(8) : path.Substring(2);
-            return rest.Length > 0 && !rest.StartsWith(@"\") && !rest.StartsWith(@"?\") && !rest.StartsWith(@".\");
-        }
+        [DllImport("shlwapi.dll", EntryPoint = "PathIsUNCW", CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal extern static bool PathIsUNC([MarshalAs(UnmanagedType.LPWStr)] string path);
 
         /// <summary>
-        /// True when the path names a network location.
+        /// True when the path names a network location: a UNC path or a path on a mapped network drive.
         /// </summary>
-        internal static bool PathIsNetworkPath(string path)
-        {
-            return PathIsUNC(path);
-        }
+        [DllImport("shlwapi.dll", EntryPoint = "PathIsNetworkPathW", CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal extern static bool PathIsNetworkPath([MarshalAs(UnmanagedType.LPWStr)] string path);
+        #endregion
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Stand-in Windows host: not part of the product. The Windows DLL functions that the product's
- * UserAuthentication class calls (credui, advapi32, kernel32, ole32), built by gcc into libraries of
- * those names. The credential prompt reads the user name and the password from the terminal (standard
+ * UserAuthentication class (credui, advapi32, kernel32, ole32) and NativeMethods class (shlwapi) call,
+ * built by gcc into libraries of those names. The credential prompt reads the user name and the password from the terminal (standard
  * input); logon, account lookup and account rights are handed to the stand-in host
  * ("dotnet WindowsHost.dll <command> <args>" from this library's directory), which answers from the
  * accounts and machines of the host state. Strings of the Ansi functions arrive as UTF-8 (CharSet.Auto on
@@ -233,14 +233,31 @@ uint32_t LsaAddAccountRights(void *policy, const char *sid, LSA_UNICODE_STRING *
     return STATUS_SUCCESS;
 }
 
-int LsaClose(void *policy)
-{
-    free(policy);
-    return 0;
-}
-
 int LsaFreeMemory(void *buffer)
 {
     free(buffer);
     return 0;
+}
+
+/* shlwapi.dll: \\server\share... and \\?\UNC\server\share... are UNC paths; other \\?\ and \\.\ paths are not. */
+int PathIsUNCW(const wchar16 *path)
+{
+    static const char long_unc[] = "\\\\?\\UNC\\";
+    size_t i = 0;
+    if (path == NULL || path[0] != '\\' || path[1] != '\\')
+    {
+        return 0;
+    }
+    while (long_unc[i] != 0 && path[i] == (wchar16)long_unc[i])
+    {
+        i++;
+    }
+    const wchar16 *rest = long_unc[i] == 0 ? path + i : path + 2;
+    return rest[0] != 0 && rest[0] != '\\' && !((rest[0] == '?' || rest[0] == '.') && rest[1] == '\\');
+}
+
+/* This host has no mapped network drives, so its network paths are the UNC paths. */
+int PathIsNetworkPathW(const wchar16 *path)
+{
+    return PathIsUNCW(path);
 }
