@@ -19,11 +19,9 @@ namespace System.DirectoryServices.AccountManagement
     {
         public PrincipalContext(ContextType contextType, string name)
         {
-            ContextType = contextType;
             Name = name;
         }
 
-        public ContextType ContextType { get; private set; }
         public string Name { get; private set; }
 
         internal XElement Domain(XDocument doc)

@@ -77,33 +77,6 @@ namespace WindowsHost
         }
 
         /// <summary>
-        /// The CIM type name for a CLR value given to a property that has no declared type.
-        /// </summary>
-        public static string TypeOf(object value)
-        {
-            if (value == null) return "string";
-            Type t = value.GetType();
-            if (t.IsArray) return TypeName(t.GetElementType()) + "[]";
-            return TypeName(t);
-        }
-
-        private static string TypeName(Type t)
-        {
-            if (t == typeof(bool)) return "boolean";
-            if (t == typeof(byte)) return "uint8";
-            if (t == typeof(ushort)) return "uint16";
-            if (t == typeof(uint)) return "uint32";
-            if (t == typeof(ulong)) return "uint64";
-            if (t == typeof(sbyte)) return "sint8";
-            if (t == typeof(short)) return "sint16";
-            if (t == typeof(int) || t.IsEnum) return "sint32";
-            if (t == typeof(long)) return "sint64";
-            if (t == typeof(double) || t == typeof(float)) return "real64";
-            if (t == typeof(XElement)) return "object";
-            return "string";
-        }
-
-        /// <summary>
         /// Converts a value to a property's CIM type, as WMI does when a property is set.
         /// </summary>
         public static object Convert(string type, object value)
@@ -182,12 +155,6 @@ namespace WindowsHost
                 className = cls == null ? null : (string)cls.Attribute("Base");
             }
             return false;
-        }
-
-        public static bool ClassExists(XElement ns, string className)
-        {
-            return ns.Elements("Class").Any(c => string.Equals((string)c.Attribute("Name"), className, StringComparison.OrdinalIgnoreCase)) ||
-                   ns.Elements("Instance").Any(i => string.Equals((string)i.Attribute("Class"), className, StringComparison.OrdinalIgnoreCase));
         }
         #endregion
 
@@ -357,7 +324,7 @@ namespace WindowsHost
         /// <summary>
         /// The objects associated with the instance (ASSOCIATORS OF), filtered as WQL's WHERE clause does.
         /// </summary>
-        public static List<XElement> Associators(XElement ns, XElement instance, string resultClass, string role, string assocClass, string resultRole)
+        public static List<XElement> Associators(XElement ns, XElement instance, string resultClass, string role, string assocClass)
         {
             List<XElement> result = new List<XElement>();
             foreach (KeyValuePair<XElement, string> reference in References(ns, instance))
@@ -368,7 +335,6 @@ namespace WindowsHost
                 foreach (XElement p in association.Elements("P").Where(p => (string)p.Attribute("Type") == "ref"))
                 {
                     if (string.Equals((string)p.Attribute("Name"), reference.Value, StringComparison.OrdinalIgnoreCase)) continue;
-                    if (resultRole != null && !string.Equals((string)p.Attribute("Name"), resultRole, StringComparison.OrdinalIgnoreCase)) continue;
                     XElement other = Find(ns, ParsePath(p.Value));
                     if (other == null || result.Contains(other)) continue;
                     if (resultClass != null && !IsA(ns, (string)other.Attribute("Class"), resultClass)) continue;

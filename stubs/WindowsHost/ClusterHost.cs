@@ -86,18 +86,18 @@ namespace WindowsHost
         /// </summary>
         public static string OwnerNode(XElement ns, XElement group)
         {
-            XElement node = Cim.Associators(ns, group, "MSCluster_Node", "PartComponent", "MSCluster_NodeToActiveGroup", null).FirstOrDefault();
+            XElement node = Cim.Associators(ns, group, "MSCluster_Node", "PartComponent", "MSCluster_NodeToActiveGroup").FirstOrDefault();
             return node == null ? HostState.Text(group, "OwnerNode") : HostState.Text(node, "Name");
         }
 
         public static XElement GroupOf(XElement ns, XElement resource)
         {
-            return Cim.Associators(ns, resource, "MSCluster_ResourceGroup", "PartComponent", "MSCluster_ResourceGroupToResource", null).FirstOrDefault();
+            return Cim.Associators(ns, resource, "MSCluster_ResourceGroup", "PartComponent", "MSCluster_ResourceGroupToResource").FirstOrDefault();
         }
 
         public static List<XElement> ResourcesOf(XElement ns, XElement group)
         {
-            return Cim.Associators(ns, group, "MSCluster_Resource", "GroupComponent", "MSCluster_ResourceGroupToResource", null);
+            return Cim.Associators(ns, group, "MSCluster_Resource", "GroupComponent", "MSCluster_ResourceGroupToResource");
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace WindowsHost
         public static void DeleteResource(XDocument doc, XElement ns, string name)
         {
             XElement resource = Resource(ns, name);
-            if (Cim.Associators(ns, resource, "MSCluster_Resource", "Antecedent", "MSCluster_ResourceToDependentResource", null).Count > 0)
+            if (Cim.Associators(ns, resource, "MSCluster_Resource", "Antecedent", "MSCluster_ResourceToDependentResource").Count > 0)
             {
                 throw new HostException("Other resources depend on the cluster resource '" + name + "'.");
             }
@@ -234,7 +234,7 @@ namespace WindowsHost
         /// </summary>
         public static void BringOnline(XDocument doc, XElement ns, XElement resource)
         {
-            foreach (XElement antecedent in Cim.Associators(ns, resource, "MSCluster_Resource", "Dependent", "MSCluster_ResourceToDependentResource", null))
+            foreach (XElement antecedent in Cim.Associators(ns, resource, "MSCluster_Resource", "Dependent", "MSCluster_ResourceToDependentResource"))
             {
                 if (HostState.Text(antecedent, "State") != Online.ToString())
                 {

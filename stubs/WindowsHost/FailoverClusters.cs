@@ -67,15 +67,6 @@ namespace WindowsHost.FailoverClusters
         public override string ToString() { return Name; }
     }
 
-    public class ClusterNetworkInterface
-    {
-        public string Name { get; set; }
-        public string Node { get; set; }
-        public string Network { get; set; }
-        public string Address { get; set; }
-        public override string ToString() { return Name; }
-    }
-
     /// <summary>
     /// The output objects made from the instances of the cluster's namespace.
     /// </summary>
@@ -113,11 +104,6 @@ namespace WindowsHost.FailoverClusters
         public static ClusterNetwork Network(XElement network)
         {
             return new ClusterNetwork { Name = HostState.Text(network, "Name"), Address = HostState.Text(network, "Address"), AddressMask = HostState.Text(network, "AddressMask"), Role = (ClusterNetworkRole)Number(network, "Role"), State = (ClusterNetworkState)Number(network, "State") };
-        }
-
-        public static ClusterNetworkInterface NetworkInterface(XElement netInterface)
-        {
-            return new ClusterNetworkInterface { Name = HostState.Text(netInterface, "Name"), Node = HostState.Text(netInterface, "Node"), Network = HostState.Text(netInterface, "Network"), Address = HostState.Text(netInterface, "Address") };
         }
     }
     #endregion
@@ -304,17 +290,6 @@ namespace WindowsHost.FailoverClusters
             Run(false, Cluster, (doc, ns) => HostState.Instances(ns, "MSCluster_Network").Select(Objects.Network));
         }
     }
-
-    /// <summary>Get-ClusterNetworkInterface: the network interfaces of the nodes of the cluster.</summary>
-    [Cmdlet(VerbsCommon.Get, "ClusterNetworkInterface")]
-    [OutputType(typeof(ClusterNetworkInterface))]
-    public class GetClusterNetworkInterfaceCommand : ClusterCmdlet
-    {
-        protected override void ProcessRecord()
-        {
-            Run(false, Cluster, (doc, ns) => HostState.Instances(ns, "MSCluster_NetworkInterface").Select(Objects.NetworkInterface));
-        }
-    }
     #endregion
 
     #region Groups and resources
@@ -414,7 +389,7 @@ namespace WindowsHost.FailoverClusters
         }
     }
 
-    /// <summary>Remove-ClusterGroup: deletes a group; one that still holds resources only with -RemoveResources.</summary>
+    /// <summary>Remove-ClusterGroup: deletes a group that holds no resources.</summary>
     [Cmdlet(VerbsCommon.Remove, "ClusterGroup")]
     public class RemoveClusterGroupCommand : ClusterCmdlet
     {
@@ -424,16 +399,13 @@ namespace WindowsHost.FailoverClusters
         [Parameter]
         public SwitchParameter Force { get; set; }
 
-        [Parameter]
-        public SwitchParameter RemoveResources { get; set; }
-
         protected override void ProcessRecord()
         {
             Run(true, Name, (doc, ns) =>
             {
-                if (!RemoveResources && ClusterHost.ResourcesOf(ns, ClusterHost.Group(ns, Name)).Count > 0)
+                if (ClusterHost.ResourcesOf(ns, ClusterHost.Group(ns, Name)).Count > 0)
                 {
-                    throw new HostException("The cluster group '" + Name + "' still contains resources: remove them first, or use -RemoveResources.");
+                    throw new HostException("The cluster group '" + Name + "' still contains resources: remove them first.");
                 }
                 ClusterHost.DeleteGroup(doc, ns, Name);
                 return new object[0];
@@ -476,76 +448,6 @@ namespace WindowsHost.FailoverClusters
                 HostState.SetText(group, "State", "uint32", ((int)state).ToString());
                 return new object[] { Objects.Group(ns, group) };
             });
-        }
-    }
-
-    /// <summary>Stop-ClusterGroup: takes every resource of a group offline.</summary>
-    [Cmdlet(VerbsLifecycle.Stop, "ClusterGroup")]
-    [OutputType(typeof(ClusterGroup))]
-    public class StopClusterGroupCommand : ClusterCmdlet
-    {
-        [Parameter(Mandatory = true, Position = 0)]
-        public string Name { get; set; }
-
-        protected override void ProcessRecord()
-        {
-            Run(true, Name, (doc, ns) =>
-            {
-                XElement group = ClusterHost.Group(ns, Name);
-                ClusterHost.ResourcesOf(ns, group).ForEach(r => ClusterHost.TakeOffline(doc, ns, r));
-                HostState.SetText(group, "State", "uint32", ((int)ClusterGroupState.Offline).ToString());
-                return new object[] { Objects.Group(ns, group) };
-            });
-        }
-    }
-
-    /// <summary>Start-ClusterResource: brings a resource online, and first the resources it depends on.</summary>
-    [Cmdlet(VerbsLifecycle.Start, "ClusterResource")]
-    [OutputType(typeof(ClusterResource))]
-    public class StartClusterResourceCommand : ClusterCmdlet
-    {
-        [Parameter(Mandatory = true, Position = 0)]
-        public string Name { get; set; }
-
-        protected override void ProcessRecord()
-        {
-            Run(true, Name, (doc, ns) =>
-            {
-                XElement resource = ClusterHost.Resource(ns, Name);
-                if (HostState.Text(resource, "State") != ClusterHost.Online.ToString())
-                {
-                    ClusterHost.BringOnline(doc, ns, resource);
-                }
-                return new object[] { Objects.Resource(ns, resource) };
-            });
-        }
-    }
-
-    /// <summary>Stop-ClusterResource: takes a resource offline, and first the resources that depend on it.</summary>
-    [Cmdlet(VerbsLifecycle.Stop, "ClusterResource")]
-    [OutputType(typeof(ClusterResource))]
-    public class StopClusterResourceCommand : ClusterCmdlet
-    {
-        [Parameter(Mandatory = true, Position = 0)]
-        public string Name { get; set; }
-
-        protected override void ProcessRecord()
-        {
-            Run(true, Name, (doc, ns) =>
-            {
-                XElement resource = ClusterHost.Resource(ns, Name);
-                TakeOffline(doc, ns, resource);
-                return new object[] { Objects.Resource(ns, resource) };
-            });
-        }
-
-        private static void TakeOffline(XDocument doc, XElement ns, XElement resource)
-        {
-            foreach (XElement dependent in Cim.Associators(ns, resource, "MSCluster_Resource", "Antecedent", "MSCluster_ResourceToDependentResource", null))
-            {
-                TakeOffline(doc, ns, dependent);
-            }
-            ClusterHost.TakeOffline(doc, ns, resource);
         }
     }
     #endregion

@@ -8,13 +8,6 @@ namespace System.Security.Principal
 
     public class WindowsIdentity : IDisposable
     {
-        private WindowsIdentity(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-
         internal bool IsAdministrator
         {
             get { return Environment.UserName == "root"; }
@@ -22,7 +15,7 @@ namespace System.Security.Principal
 
         public static WindowsIdentity GetCurrent()
         {
-            return new WindowsIdentity(WindowsHost.HostState.LocalName + "\\" + Environment.UserName);
+            return new WindowsIdentity();
         }
 
         public void Dispose() { }

@@ -24,10 +24,6 @@ namespace System.Management
 
     public enum AuthenticationLevel { Default = 0, None = 1, Connect = 2, Call = 3, Packet = 4, PacketIntegrity = 5, PacketPrivacy = 6, Unchanged = -1 }
 
-    public enum ImpersonationLevel { Default = 0, Anonymous = 1, Identify = 2, Impersonate = 3, Delegate = 4 }
-
-    public enum CimType { None = 0, SInt16 = 2, SInt32 = 3, Real32 = 4, Real64 = 5, String = 8, Boolean = 11, Object = 13, SInt8 = 16, UInt8 = 17, UInt16 = 18, UInt32 = 19, SInt64 = 20, UInt64 = 21, DateTime = 101, Reference = 102 }
-
     public class ManagementException : SystemException
     {
         public ManagementException(ManagementStatus errorCode, string message) : base(message)
@@ -42,18 +38,14 @@ namespace System.Management
 
     public class ObjectGetOptions
     {
-        public ObjectGetOptions() { }
         public ObjectGetOptions(ManagementNamedValueCollection context) { }
     }
 
     public class InvokeMethodOptions { }
 
-    public class EnumerationOptions { }
-
     public class ConnectionOptions
     {
         public AuthenticationLevel Authentication { get; set; }
-        public ImpersonationLevel Impersonation { get; set; }
         public string Username { get; set; }
         public string Password { get; set; }
     }
@@ -148,7 +140,6 @@ namespace System.Management
 
     public class ObjectQuery
     {
-        public ObjectQuery() { }
         public ObjectQuery(string query) { QueryString = query; }
         public string QueryString { get; set; }
         public override string ToString() { return QueryString; }
@@ -163,7 +154,6 @@ namespace System.Management
             Scope = scope;
             Query = query;
         }
-        public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query, EnumerationOptions options) : this(scope, query) { }
 
         public ManagementScope Scope { get; set; }
         public ObjectQuery Query { get; set; }
@@ -206,41 +196,18 @@ namespace System.Management
     {
         private readonly ManagementBaseObject owner;
 
-        internal PropertyData(ManagementBaseObject owner, string name, string cimType)
+        internal PropertyData(ManagementBaseObject owner, string name)
         {
             this.owner = owner;
             Name = name;
-            CimTypeName = cimType;
         }
 
         public string Name { get; private set; }
-        internal string CimTypeName { get; private set; }
-        public bool IsArray { get { return CimTypeName.EndsWith("[]"); } }
 
         public object Value
         {
             get { return owner.GetPropertyValue(Name); }
             set { owner.SetPropertyValue(Name, value); }
-        }
-
-        public CimType Type
-        {
-            get
-            {
-                switch (CimTypeName.TrimEnd('[', ']'))
-                {
-                    case "boolean": return CimType.Boolean;
-                    case "uint8": return CimType.UInt8;
-                    case "uint16": return CimType.UInt16;
-                    case "uint32": return CimType.UInt32;
-                    case "uint64": return CimType.UInt64;
-                    case "sint32": return CimType.SInt32;
-                    case "sint64": return CimType.SInt64;
-                    case "object": return CimType.Object;
-                    case "ref": return CimType.Reference;
-                    default: return CimType.String;
-                }
-            }
         }
     }
 
@@ -257,12 +224,11 @@ namespace System.Management
         {
             get
             {
-                string type;
-                if (!owner.Types.TryGetValue(propertyName, out type))
+                if (!owner.Types.ContainsKey(propertyName))
                 {
                     throw new ManagementException(ManagementStatus.NotFound, "Not found");
                 }
-                return new PropertyData(owner, owner.Types.Keys.First(k => string.Equals(k, propertyName, StringComparison.OrdinalIgnoreCase)), type);
+                return new PropertyData(owner, owner.Types.Keys.First(k => string.Equals(k, propertyName, StringComparison.OrdinalIgnoreCase)));
             }
         }
 
@@ -273,7 +239,7 @@ namespace System.Management
 
         public IEnumerator GetEnumerator()
         {
-            return owner.Order.Select(name => new PropertyData(owner, name, owner.Types[name])).ToList().GetEnumerator();
+            return owner.Order.Select(name => new PropertyData(owner, name)).ToList().GetEnumerator();
         }
     }
 
@@ -409,8 +375,6 @@ namespace System.Management
     public class ManagementObject : ManagementBaseObject
     {
         public ManagementObject() { Scope = new ManagementScope(); Path = new ManagementPath(); }
-        public ManagementObject(string path) : this(new ManagementScope(), new ManagementPath(path), null) { }
-        public ManagementObject(ManagementPath path) : this(new ManagementScope(), path, null) { }
         public ManagementObject(ManagementScope scope, ManagementPath path, ObjectGetOptions options)
         {
             Scope = scope ?? new ManagementScope();
@@ -426,7 +390,6 @@ namespace System.Management
                 Get();
             }
         }
-        public ManagementObject(string scopeString, string pathString, ObjectGetOptions options) : this(new ManagementScope(scopeString), new ManagementPath(pathString), options) { }
 
         public ManagementScope Scope { get; set; }
         public ManagementPath Path { get; set; }
@@ -506,7 +469,7 @@ namespace System.Management
             XDocument doc = HostState.Load();
             XElement ns, machine;
             XElement instance = FindInstance(doc, out ns, out machine);
-            List<ManagementBaseObject> objects = Cim.Associators(ns, instance, relatedClass, null, relationshipClass, null)
+            List<ManagementBaseObject> objects = Cim.Associators(ns, instance, relatedClass, null, relationshipClass)
                 .Select(i => (ManagementBaseObject)FromInstance(Scope, HostState.MachineName(machine), ns, i, null)).ToList();
             return new ManagementObjectCollection(objects);
         }
@@ -553,8 +516,6 @@ namespace System.Management
 
     public class ManagementClass : ManagementObject
     {
-        public ManagementClass(string path) : this(new ManagementScope(), new ManagementPath(path), null) { }
-        public ManagementClass(ManagementPath path) : this(new ManagementScope(), path, null) { }
         public ManagementClass(ManagementScope scope, ManagementPath path, ObjectGetOptions options) : base(scope, new ManagementPath(path.ClassName), options) { }
 
         public ManagementObjectCollection GetInstances()

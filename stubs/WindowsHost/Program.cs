@@ -50,14 +50,6 @@ namespace WindowsHost
                             HostState.Update(doc => ClusterHost.BringOnline(doc, ClusterHost.Namespace(doc), ClusterHost.Resource(ClusterHost.Namespace(doc), resource)));
                             break;
                         }
-                    case "add_agents":
-                        {
-                            List<string> nodes = Nodes(arguments);
-                            string pinInclude = arguments.Dequeue();
-                            HostState.Update(doc => AgentsOf(doc, pinInclude).ForEach(agent => nodes.Where(node => Services.Find(doc, node, ServiceOf(agent)) == null).ToList()
-                                .ForEach(node => Services.InstallAgent(doc, node, ServiceOf(agent), ServiceOf(agent), string.Empty, null))));
-                            break;
-                        }
                     case "uninstall_agents":
                         {
                             List<string> nodes = Nodes(arguments);
@@ -71,14 +63,6 @@ namespace WindowsHost
                                 }
                                 agents.ForEach(agent => UninstallAgent(doc, agent, nodes));
                             });
-                            break;
-                        }
-                    case "uninstall_agent_run":
-                        {
-                            List<string> nodes = Nodes(arguments);
-                            arguments.Dequeue();
-                            string resource = arguments.Dequeue();
-                            HostState.Update(doc => UninstallAgent(doc, ClusterHost.Resource(ClusterHost.Namespace(doc), resource), nodes));
                             break;
                         }
                     case "install_agents":
@@ -143,30 +127,6 @@ namespace WindowsHost
                         {
                             string resource = arguments.Dequeue();
                             HostState.Update(doc => ClusterHost.DeleteResource(doc, ClusterHost.Namespace(doc), resource));
-                            break;
-                        }
-                    case "delete_cluster_group":
-                        {
-                            string group = arguments.Dequeue();
-                            HostState.Update(doc => ClusterHost.DeleteGroup(doc, ClusterHost.Namespace(doc), group));
-                            break;
-                        }
-                    case "get_network_resources_from_plugins_group":
-                        {
-                            XDocument doc = HostState.Load();
-                            XElement ns = ClusterHost.Namespace(doc);
-                            XElement networkName = ClusterHost.ResourcesOf(ns, ClusterHost.Group(ns, arguments.Dequeue())).FirstOrDefault(r => HostState.Text(r, "Type") == "Network Name");
-                            if (networkName == null)
-                            {
-                                return 1;
-                            }
-                            Console.WriteLine(HostState.Text(networkName, "Name"));
-                            break;
-                        }
-                    case "set_prefix":
-                        {
-                            string prefix = arguments.Dequeue();
-                            HostState.Update(doc => doc.Root.SetAttributeValue("Prefix", prefix));
                             break;
                         }
                     default:

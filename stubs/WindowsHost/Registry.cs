@@ -13,8 +13,6 @@ namespace Microsoft.Win32
 {
     public enum RegistryHive { ClassesRoot = -2147483648, CurrentUser = -2147483647, LocalMachine = -2147483646, Users = -2147483645, CurrentConfig = -2147483643 }
 
-    public enum RegistryValueKind { Unknown = 0, String = 1, ExpandString = 2, Binary = 3, DWord = 4, MultiString = 7, QWord = 11, None = -1 }
-
     public static class Registry
     {
         public static readonly RegistryKey LocalMachine = new RegistryKey(".", "HKEY_LOCAL_MACHINE");
@@ -71,11 +69,6 @@ namespace Microsoft.Win32
             return exists ? new RegistryKey(machine, path) : null;
         }
 
-        public RegistryKey OpenSubKey(string name, bool writable)
-        {
-            return OpenSubKey(name);
-        }
-
         public string[] GetSubKeyNames()
         {
             string prefix = Normalize(Name) + "\\";
@@ -90,12 +83,6 @@ namespace Microsoft.Win32
         {
             XElement key = Keys(HostState.Load()).FirstOrDefault(k => Normalize((string)k.Attribute("Path")).Equals(Normalize(Name), StringComparison.OrdinalIgnoreCase));
             return key == null ? null : key.Elements("Value").FirstOrDefault(v => string.Equals((string)v.Attribute("Name") ?? string.Empty, name ?? string.Empty, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public string[] GetValueNames()
-        {
-            XElement key = Keys(HostState.Load()).FirstOrDefault(k => Normalize((string)k.Attribute("Path")).Equals(Normalize(Name), StringComparison.OrdinalIgnoreCase));
-            return key == null ? new string[0] : key.Elements("Value").Select(v => (string)v.Attribute("Name") ?? string.Empty).ToArray();
         }
 
         public object GetValue(string name)
@@ -118,8 +105,6 @@ namespace Microsoft.Win32
                 default: return value.Value;
             }
         }
-
-        public void Close() { }
 
         public void Dispose() { }
 

@@ -42,11 +42,6 @@ namespace System.ServiceProcess
             return service;
         }
 
-        public string DisplayName
-        {
-            get { return HostState.Text(Instance(HostState.Load()), "DisplayName"); }
-        }
-
         /// <summary>
         /// A handle to the service; throws when the service is not installed.
         /// </summary>
@@ -86,8 +81,6 @@ namespace System.ServiceProcess
                 throw new System.TimeoutException("Time out has expired and the operation has not been completed.");
             }
         }
-
-        public void Refresh() { }
 
         public void Close() { }
 

@@ -1,6 +1,6 @@
 // Stand-in Windows host: not part of the product. The WQL queries the product runs, answered from the
-// host state: SELECT (projections, WHERE with = <> < > LIKE, IS NULL, AND/OR/NOT, parentheses) over a class
-// and its subclasses, and ASSOCIATORS OF {path} with ResultClass, Role, AssocClass and ResultRole.
+// host state: SELECT (projections, WHERE with = and LIKE, AND/OR, parentheses) over a class and its
+// subclasses, and ASSOCIATORS OF {path} with ResultClass and Role.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -68,12 +68,10 @@ namespace WindowsHost
                 {
                     throw new System.Management.ManagementException(System.Management.ManagementStatus.NotFound, "Not found: " + path);
                 }
-                string resultClass, role, assocClass, resultRole;
+                string resultClass, role;
                 filters.TryGetValue("ResultClass", out resultClass);
                 filters.TryGetValue("Role", out role);
-                filters.TryGetValue("AssocClass", out assocClass);
-                filters.TryGetValue("ResultRole", out resultRole);
-                result.Instances = Cim.Associators(ns, instance, resultClass, role, assocClass, resultRole);
+                result.Instances = Cim.Associators(ns, instance, resultClass, role, null);
                 return result;
             }
             throw new System.Management.ManagementException(System.Management.ManagementStatus.InvalidQuery, "Invalid query: " + query);
@@ -176,22 +174,17 @@ namespace WindowsHost
 
             private Func<XElement, bool> AndExpression()
             {
-                Func<XElement, bool> left = NotExpression();
+                Func<XElement, bool> left = Term();
                 while (TryKeyword("AND"))
                 {
-                    Func<XElement, bool> a = left, b = NotExpression();
+                    Func<XElement, bool> a = left, b = Term();
                     left = i => a(i) && b(i);
                 }
                 return left;
             }
 
-            private Func<XElement, bool> NotExpression()
+            private Func<XElement, bool> Term()
             {
-                if (TryKeyword("NOT"))
-                {
-                    Func<XElement, bool> inner = NotExpression();
-                    return i => !inner(i);
-                }
                 if (TrySymbol("("))
                 {
                     Func<XElement, bool> inner = Expression();
@@ -204,26 +197,15 @@ namespace WindowsHost
             private Func<XElement, bool> Comparison()
             {
                 string name = Identifier();
-                if (TryKeyword("IS"))
-                {
-                    bool not = TryKeyword("NOT");
-                    Keyword("NULL");
-                    return i => (Value(i, name) == null) != not;
-                }
                 if (TryKeyword("LIKE"))
                 {
                     string pattern = Convert.ToString(Literal(), CultureInfo.InvariantCulture);
                     Regex regex = LikeRegex(pattern);
                     return i => { object v = Value(i, name); return v != null && regex.IsMatch(Convert.ToString(v, CultureInfo.InvariantCulture)); };
                 }
-                string op = null;
-                foreach (string candidate in new[] { "<>", "!=", "<=", ">=", "=", "<", ">" })
-                {
-                    if (TrySymbol(candidate)) { op = candidate; break; }
-                }
-                if (op == null) throw Error();
+                if (!TrySymbol("=")) throw Error();
                 object literal = Literal();
-                return i => Compare(Value(i, name), op, literal);
+                return i => Equal(Value(i, name), literal);
             }
 
             private object Literal()
@@ -244,9 +226,6 @@ namespace WindowsHost
                     pos++;
                     return sb.ToString();
                 }
-                if (TryKeyword("TRUE")) return true;
-                if (TryKeyword("FALSE")) return false;
-                if (TryKeyword("NULL")) return null;
                 int start = pos;
                 while (pos < text.Length && (char.IsDigit(text[pos]) || text[pos] == '-' || text[pos] == '.')) pos++;
                 decimal number;
@@ -260,37 +239,18 @@ namespace WindowsHost
                 return p == null ? null : Cim.Read(p);
             }
 
-            private static bool Compare(object value, string op, object literal)
+            private static bool Equal(object value, object literal)
             {
-                if (value == null || literal == null)
+                if (value == null)
                 {
-                    return (op == "=" && value == literal) || ((op == "<>" || op == "!=") && value != literal);
+                    return false;
                 }
-                int cmp;
-                if (literal is decimal || (value is IConvertible && !(value is string) && !(value is bool)))
+                if (literal is decimal)
                 {
-                    decimal a, b;
-                    if (!decimal.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out a) ||
-                        !decimal.TryParse(Convert.ToString(literal, CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out b))
-                    {
-                        return op == "<>" || op == "!=";
-                    }
-                    cmp = a.CompareTo(b);
+                    decimal number;
+                    return decimal.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out number) && number == (decimal)literal;
                 }
-                else
-                {
-                    cmp = string.Compare(Convert.ToString(value, CultureInfo.InvariantCulture), Convert.ToString(literal, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
-                }
-                switch (op)
-                {
-                    case "=": return cmp == 0;
-                    case "<>":
-                    case "!=": return cmp != 0;
-                    case "<": return cmp < 0;
-                    case ">": return cmp > 0;
-                    case "<=": return cmp <= 0;
-                    default: return cmp >= 0;
-                }
+                return string.Equals(Convert.ToString(value, CultureInfo.InvariantCulture), (string)literal, StringComparison.OrdinalIgnoreCase);
             }
 
             private static Regex LikeRegex(string pattern)
@@ -301,14 +261,6 @@ namespace WindowsHost
                     char c = pattern[i];
                     if (c == '%') sb.Append(".*");
                     else if (c == '_') sb.Append('.');
-                    else if (c == '[')
-                    {
-                        int end = pattern.IndexOf(']', i + 1);
-                        if (end < 0) { sb.Append(Regex.Escape("[")); continue; }
-                        string set = pattern.Substring(i + 1, end - i - 1);
-                        sb.Append('[').Append(set.StartsWith("^") ? "^" + Regex.Escape(set.Substring(1)) : Regex.Escape(set)).Append(']');
-                        i = end;
-                    }
                     else sb.Append(Regex.Escape(c.ToString()));
                 }
                 return new Regex(sb.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline);

@@ -31,7 +31,7 @@ namespace ClusterConfig.Tests
                 XElement ns = ClusterHost.Namespace(sample.State);
                 XElement agent = AgentResource(sample.State);
                 Assert.Equal("AG1", HostState.Text(ClusterHost.GroupOf(ns, agent), "Name"));
-                Assert.Equal("AG1_AGLISTENER", HostState.Text(Cim.Associators(ns, agent, "MSCluster_Resource", "Dependent", null, null).Single(), "Name"));
+                Assert.Equal("AG1_AGLISTENER", HostState.Text(Cim.Associators(ns, agent, "MSCluster_Resource", "Dependent", null).Single(), "Name"));
                 Assert.True(File.Exists(ShareVarDir + @"\cid.bin"));
                 Assert.True(Directory.Exists(ShareVarDir + @"\NODE2"));
                 Assert.Matches(@"Availability group name:\s+AG1\s+Backup agent:\s+RENRILIO Garladex Backup Agent for AG1\s+Garladex server:\s+mcs.corp.example",

@@ -10,8 +10,7 @@
     Description       = 'Stand-in for the Windows FailoverClusters module, acting on the host state named by WINDOWS_HOST_STATE.'
     PowerShellVersion = '7.0'
     CmdletsToExport   = @('Get-Cluster', 'Get-ClusterNode', 'Get-ClusterGroup', 'Get-ClusterResource', 'Get-ClusterNetwork',
-                          'Get-ClusterNetworkInterface', 'Add-ClusterGroup', 'Add-ClusterResource', 'Set-ClusterResourceDependency',
-                          'Start-ClusterGroup', 'Stop-ClusterGroup', 'Start-ClusterResource', 'Stop-ClusterResource',
+                          'Add-ClusterGroup', 'Add-ClusterResource', 'Set-ClusterResourceDependency', 'Start-ClusterGroup',
                           'Remove-ClusterResource', 'Remove-ClusterGroup')
     FunctionsToExport = @()
     VariablesToExport = @()

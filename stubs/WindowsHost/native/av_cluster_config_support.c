@@ -111,44 +111,16 @@ static void add_nodes(command *cmd, int number_nodes, const wchar16 **nodes)
     }
 }
 
-/* Runs the host; its standard output goes to output (when given), else to this process's own. */
-static unsigned char run(command *cmd, char *output, size_t output_size)
+/* Runs the host and tells whether it succeeded. */
+static unsigned char run(command *cmd)
 {
-    int pipe_fds[2];
     cmd->argv[cmd->argc] = NULL;
-    if (output != NULL && pipe(pipe_fds) != 0)
-    {
-        return 0;
-    }
     fflush(stdout);
     pid_t pid = fork();
     if (pid == 0)
     {
-        if (output != NULL)
-        {
-            dup2(pipe_fds[1], STDOUT_FILENO);
-            close(pipe_fds[0]);
-            close(pipe_fds[1]);
-        }
         execvp(cmd->argv[0], cmd->argv);
         _exit(127);
-    }
-    size_t used = 0;
-    if (output != NULL)
-    {
-        close(pipe_fds[1]);
-        ssize_t n;
-        char discard[256];
-        while ((n = read(pipe_fds[0], used + 1 < output_size ? output + used : discard,
-                         used + 1 < output_size ? output_size - used - 1 : sizeof(discard))) > 0)
-        {
-            if (used + 1 < output_size)
-            {
-                used += (size_t)n;
-            }
-        }
-        close(pipe_fds[0]);
-        output[used] = 0;
     }
     int status = 0;
     unsigned char ok = pid > 0 && waitpid(pid, &status, 0) == pid && WIFEXITED(status) && WEXITSTATUS(status) == 0;
@@ -180,16 +152,7 @@ unsigned char install_agents(int number_nodes, const wchar16 **nodes, const wcha
     }
     add_int(&cmd, activate != 0);
     add_int(&cmd, registration_timeout);
-    return run(&cmd, NULL, 0);
-}
-
-unsigned char add_agents(int number_nodes, const wchar16 **nodes, const wchar16 *pin_include)
-{
-    command cmd;
-    start(&cmd, "add_agents");
-    add_nodes(&cmd, number_nodes, nodes);
-    add(&cmd, pin_include);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char uninstall_agents(int number_nodes, const wchar16 **nodes, const wchar16 *pin_include)
@@ -198,20 +161,7 @@ unsigned char uninstall_agents(int number_nodes, const wchar16 **nodes, const wc
     start(&cmd, "uninstall_agents");
     add_nodes(&cmd, number_nodes, nodes);
     add(&cmd, pin_include);
-    return run(&cmd, NULL, 0);
-}
-
-unsigned char uninstall_agent_run(int number_nodes, const wchar16 **nodes, const wchar16 *group_name,
-                                  const wchar16 *agent_resource_name, const wchar16 *service_name, const wchar16 *agent_parameters)
-{
-    command cmd;
-    start(&cmd, "uninstall_agent_run");
-    add_nodes(&cmd, number_nodes, nodes);
-    add(&cmd, group_name);
-    add(&cmd, agent_resource_name);
-    add(&cmd, service_name);
-    add(&cmd, agent_parameters);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char install_agent_service_on_nodes(int number_nodes, const wchar16 **nodes, const wchar16 *service_name,
@@ -226,7 +176,7 @@ unsigned char install_agent_service_on_nodes(int number_nodes, const wchar16 **n
     add(&cmd, service_description);
     add(&cmd, service_start_name);
     add(&cmd, service_password);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char create_cluster_group_network_resource(const wchar16 *group_name, const wchar16 *agent_resource_name,
@@ -242,7 +192,7 @@ unsigned char create_cluster_group_network_resource(const wchar16 *group_name, c
     {
         add(&cmd, texts[i]);
     }
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char create_agent_resource_in_group(const wchar16 *group_name, const wchar16 *agent_resource_name, const wchar16 *service_name,
@@ -255,7 +205,7 @@ unsigned char create_agent_resource_in_group(const wchar16 *group_name, const wc
     add(&cmd, service_name);
     add(&cmd, network_resource_name);
     add(&cmd, agent_parameters);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char start_backup_agent(const wchar16 *agent_resource_name)
@@ -263,7 +213,7 @@ unsigned char start_backup_agent(const wchar16 *agent_resource_name)
     command cmd;
     start(&cmd, "start_backup_agent");
     add(&cmd, agent_resource_name);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char check_registration(const wchar16 *var_dir, int registration_timeout)
@@ -272,7 +222,7 @@ unsigned char check_registration(const wchar16 *var_dir, int registration_timeou
     start(&cmd, "check_registration");
     add(&cmd, var_dir);
     add_int(&cmd, registration_timeout);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char delete_agent_service_on_nodes(int number_nodes, const wchar16 **nodes, const wchar16 *service_name)
@@ -281,7 +231,7 @@ unsigned char delete_agent_service_on_nodes(int number_nodes, const wchar16 **no
     start(&cmd, "delete_agent_service_on_nodes");
     add_nodes(&cmd, number_nodes, nodes);
     add(&cmd, service_name);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char delete_cluster_resource(const wchar16 *resource_name)
@@ -289,15 +239,7 @@ unsigned char delete_cluster_resource(const wchar16 *resource_name)
     command cmd;
     start(&cmd, "delete_cluster_resource");
     add(&cmd, resource_name);
-    return run(&cmd, NULL, 0);
-}
-
-unsigned char delete_cluster_group(const wchar16 *group_name)
-{
-    command cmd;
-    start(&cmd, "delete_cluster_group");
-    add(&cmd, group_name);
-    return run(&cmd, NULL, 0);
+    return run(&cmd);
 }
 
 unsigned char uninitialize_agent(const wchar16 *agent_resource_name, const wchar16 *agent_parameters)
@@ -306,53 +248,5 @@ unsigned char uninitialize_agent(const wchar16 *agent_resource_name, const wchar
     start(&cmd, "uninitialize_agent");
     add(&cmd, agent_resource_name);
     add(&cmd, agent_parameters);
-    return run(&cmd, NULL, 0);
-}
-
-/* Fills the caller's buffer (bufferSize UTF-16 characters) with the group's network name resource. */
-unsigned char get_network_resources_from_plugins_group(const wchar16 *group_name, wchar16 *network_resource_name, int buffer_size)
-{
-    char output[4096];
-    command cmd;
-    start(&cmd, "get_network_resources_from_plugins_group");
-    add(&cmd, group_name);
-    unsigned char ok = run(&cmd, output, sizeof(output));
-    output[strcspn(output, "\r\n")] = 0;
-    int o = 0;
-    for (const unsigned char *p = (const unsigned char *)output; *p != 0 && o + 1 < buffer_size; )
-    {
-        uint32_t c = *p++;
-        if (c >= 0xC0)
-        {
-            int extra = c >= 0xF0 ? 3 : (c >= 0xE0 ? 2 : 1);
-            c &= (0x3F >> extra);
-            while (extra-- > 0 && (*p & 0xC0) == 0x80)
-            {
-                c = (c << 6) | (*p++ & 0x3F);
-            }
-        }
-        if (c >= 0x10000 && o + 2 < buffer_size)
-        {
-            c -= 0x10000;
-            network_resource_name[o++] = (wchar16)(0xD800 + (c >> 10));
-            network_resource_name[o++] = (wchar16)(0xDC00 + (c & 0x3FF));
-        }
-        else if (c < 0x10000)
-        {
-            network_resource_name[o++] = (wchar16)c;
-        }
-    }
-    if (buffer_size > 0)
-    {
-        network_resource_name[o] = 0;
-    }
-    return ok && o > 0;
-}
-
-void set_prefix(const wchar16 *prefix)
-{
-    command cmd;
-    start(&cmd, "set_prefix");
-    add(&cmd, prefix);
-    run(&cmd, NULL, 0);
+    return run(&cmd);
 }
