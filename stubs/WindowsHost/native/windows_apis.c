@@ -1,11 +1,11 @@
 /*
  * Stand-in Windows host: not part of the product. The Windows DLL functions that the product's
  * UserAuthentication class (credui, advapi32, kernel32, ole32) and NativeMethods class (shlwapi) call,
- * built by gcc into libraries of those names. The credential prompt reads the user name and the password from the terminal (standard
- * input); logon, account lookup and account rights are handed to the stand-in host
- * ("dotnet WindowsHost.dll <command> <args>" from this library's directory), which answers from the
- * accounts and machines of the host state. Strings of the Ansi functions arrive as UTF-8 (CharSet.Auto on
- * Linux), those of the LSA functions as UTF-16 LSA_UNICODE_STRINGs.
+ * built by gcc into libraries of those names. The credential prompt reads the user name and the
+ * password from the terminal (standard input); logon, account lookup and account rights are handed to
+ * the stand-in host ("dotnet WindowsHost.dll <command> <args>" from this library's directory), which
+ * answers from the accounts and machines of the host state. Strings of the Ansi functions arrive as
+ * UTF-8 (CharSet.Auto on Linux), those of the LSA functions as UTF-16 LSA_UNICODE_STRINGs.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
