@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using RENRILIO.FENDABEX.Common;
@@ -7,7 +8,7 @@ using Xunit;
 namespace ClusterConfig.Tests
 {
     /// <summary>
-    /// The cmd-file flag helpers that the workflows use to edit an agent's or a plug-in's cmd file.
+    /// The file helpers of the workflows: the cmd-file flags of an agent or a plug-in, and the search of the agent's log.
     /// The product builds its paths Windows style (var dir + "\" + file); the tests use the same strings.
     /// </summary>
     public class CmdFileFlagTests : IDisposable
@@ -18,6 +19,7 @@ namespace ClusterConfig.Tests
         public void Dispose()
         {
             File.Delete(CmdPath);
+            File.Delete(varDir + "\\" + ClusterConstants.avagentLogFile);
         }
 
         [Fact]
@@ -42,6 +44,36 @@ namespace ClusterConfig.Tests
             Assert.True(Helpers.RemoveFlagFromCmdFile("--PROXY-FOR-DAG", ClusterConstants.avagentCmdFile, varDir + "\\"));
 
             Assert.Equal(new[] { "--federated", "--debug" }, File.ReadAllLines(CmdPath));
+        }
+
+        [Fact]
+        public void FlagsThatBeginAlike_AreAddedAndRemovedByTheirWholeName()
+        {
+            string[] lines = { "# --proxy-for-dag is set by configureproxy", "--proxy-for-dag", "--federated" };
+            File.WriteAllLines(CmdPath, lines);
+
+            Assert.True(Helpers.AddFlagToCmdFile("--proxy", ClusterConstants.avagentCmdFile, varDir, new StringBuilder()));
+            Assert.Equal(new[] { lines[0], lines[1], lines[2], "--proxy" }, File.ReadAllLines(CmdPath));
+            Assert.True(Helpers.RemoveFlagFromCmdFile("--proxy", ClusterConstants.avagentCmdFile, varDir));
+            Assert.Equal(lines, File.ReadAllLines(CmdPath));
+        }
+
+        [Fact]
+        public void LogSearch_ResumesAtTheLineWhereTheOperationStarted()
+        {
+            DateTime start = new DateTime(2026, 12, 11, 10, 0, 0);
+            string logPath = varDir + "\\" + ClusterConstants.avagentLogFile;
+            List<string> lines = new List<string> { "2026/12/11 09:59:59 avagent INFO <0000>: stopped", "2026/12/11 10:00:00 avagent INFO <0000>: starting",
+                "2026/12/11 10:00:01 avagent ERROR <0000>: MCS#112 the domain does not exist" };
+            for (int i = 0; i < 200; i++)
+            {
+                lines.Add("2026/12/11 10:00:02 avagent INFO <0000>: waiting for the server, attempt " + i);
+            }
+            File.WriteAllLines(logPath, lines);
+
+            long position = 0;
+            Assert.False(Helpers.ParseLogfileForText(logPath, start, start.AddMinutes(1), "not in the log", ref position));
+            Assert.True(Helpers.ParseLogfileForText(logPath, start, start.AddMinutes(1), "MCS#112", ref position));
         }
 
         [Fact]

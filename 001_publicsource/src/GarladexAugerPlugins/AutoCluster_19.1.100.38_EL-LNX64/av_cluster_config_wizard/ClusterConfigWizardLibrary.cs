@@ -116,9 +116,14 @@ namespace RENRILIO.FENDABEX.Common
                     using (StreamReader read = new StreamReader(fs))
                     {
                         fs.Position = (startTimePosition >= 0 && startTimePosition < fs.Length) ? startTimePosition : fs.Position;
+                        long linePosition = fs.Position;
                         while (!read.EndOfStream)
                         {
-                            dealingFileLine = read.ReadLine().Trim();
+                            // The reader buffers ahead of the stream, so the start of each line is counted from the bytes read
+                            long lineStartPosition = linePosition;
+                            dealingFileLine = read.ReadLine();
+                            linePosition += read.CurrentEncoding.GetByteCount(dealingFileLine + Environment.NewLine);
+                            dealingFileLine = dealingFileLine.Trim();
                             dealingDateTimeTicks = 0;
                             if (obtainDateOnly)
                             {
@@ -132,7 +137,7 @@ namespace RENRILIO.FENDABEX.Common
                                     result = DateTime.Parse(dateTime);
                                     dealingDateTimeTicks = result.Ticks;
                                     if (dateTimeStartTicks == dealingDateTimeTicks && startTimePosition == 0)
-                                        startTimePosition = fs.Position;
+                                        startTimePosition = lineStartPosition;
                                 }
                                 catch (Exception)
                                 {
@@ -255,7 +260,8 @@ namespace RENRILIO.FENDABEX.Common
 
                     using (StreamWriter sw = new StreamWriter(cmdFilePath, true))
                     {
-                        if (fileLines == null || !DoesFlagExistInTextline(fileLines, cmdFlag))
+                        string flagLine = string.Empty;
+                        if (fileLines == null || !DoesFlagExistInTextline(fileLines, cmdFlag, ref flagLine, true))
                         {
                             if (addOnNewLine)
                             {
@@ -298,12 +304,13 @@ namespace RENRILIO.FENDABEX.Common
                 }
                 else
                 {
-                    // Read all the lines in the cmd file and copy only those that do not contain the specified cmd flag
+                    // Read all the lines in the cmd file and copy only those that do not set the specified cmd flag
                     string[] fileLines = File.ReadAllLines(cmdFilePath);
                     List<string> newFileContents = new List<string>();
+                    string flagLine = string.Empty;
                     foreach (string line in fileLines)
                     {
-                        if (!line.ToLower().Contains(cmdFlag.ToLower()) && !string.IsNullOrWhiteSpace(line))
+                        if (!DoesFlagExistInTextline(new string[] { line.ToLower() }, cmdFlag.ToLower(), ref flagLine, true) && !string.IsNullOrWhiteSpace(line))
                         {
                             newFileContents.Add(line);
                         }
@@ -401,18 +408,22 @@ namespace RENRILIO.FENDABEX.Common
             installPath = string.Empty;
             bool success = false;
 
-            RegistryKey remoteKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, nodeName).OpenSubKey(ClusterConstants.servicesKey + ClusterConstants.avbackupKey);
+            RegistryKey baseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, nodeName);
+            RegistryKey remoteKey = baseKey.OpenSubKey(ClusterConstants.servicesKey + ClusterConstants.avbackupKey);
             if (remoteKey == null)
             {
-                remoteKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, nodeName).OpenSubKey(ClusterConstants.servicesKey + ClusterConstants.avClientAgentKey);
+                remoteKey = baseKey.OpenSubKey(ClusterConstants.servicesKey + ClusterConstants.avClientAgentKey);
 
                 if (remoteKey == null)
                 {
+                    baseKey.Dispose();
                     return success;
                 }
             }
 
             installPath = remoteKey.GetValue(ClusterConstants.avImagePath).ToString();
+            remoteKey.Dispose();
+            baseKey.Dispose();
 
             if (installPath != string.Empty)
             {
@@ -431,7 +442,7 @@ namespace RENRILIO.FENDABEX.Common
                 }
 
                 // Check to see if the install directory string obtained before the fs is correct
-                if (!Path.IsPathFullyQualified(installPath) || !(Directory.Exists(installPath)))
+                if (!Path.IsPathFullyQualified(installPath) || !(Directory.Exists("\\\\" + nodeName + "\\" + installPath.Replace(':', '$'))))
                 {
                     success = false;
                 }
