@@ -60,6 +60,40 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void GroupQueries_ReadOwnerAndTypeOnWindowsServer2016()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                HostState.Update(doc => HostState.SetText(HostState.FindMachine(doc, HostState.LocalName).Descendants("Instance").Single(i => (string)i.Attribute("Class") == "Win32_OperatingSystem"), "Version", "string", "10.0.14393"));
+                ClusterDataProvider provider = new ClusterDataProvider();
+                provider.QueryClusterGroupServices();
+
+                MSClusterGroupService ag = provider.WmiClusterGroupServices.Single(g => g.Name == "AG2");
+                Assert.Equal(9999UL, ag.GroupType);
+                Assert.Equal("NODE2", ag.OwnerNode);
+                Assert.Equal(new[] { SqlGroup, "SQL Server (SHAREPOINT)" }, provider.GetFileServers(HostState.LocalName).Select(f => f.Name));
+            }
+        }
+
+        [Fact]
+        public void NetworkWithoutIPv6Addresses_IsRead()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                HostState.Update(doc =>
+                {
+                    XElement ns = sample.ClusterNamespace(doc);
+                    ns.Elements("Class").Single(c => (string)c.Attribute("Name") == "MSCluster_Network").Add(new XElement("P", new XAttribute("Name", "IPv6Addresses"), new XAttribute("Type", "string[]")));
+                    HostState.Property(HostState.Instances(ns, "MSCluster_Network").Single(), "IPv6Addresses").Remove();
+                });
+                ClusterDataProvider provider = new ClusterDataProvider();
+                provider.QueryClusterNetwork();
+                Assert.Equal(new[] { "198.51.100.0" }, provider.WmiClusterNetworkList.Single().Ipv4Addresses);
+                Assert.Empty(provider.WmiClusterNetworkList.Single().Ipv6Addresses);
+            }
+        }
+
+        [Fact]
         public void PlugInMissingOnANode_StopsTheJob()
         {
             using (new HostSample())

@@ -530,6 +530,10 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                 }
                                 vm.VmGuidName = ((string)privateProperties["VmID"]);
                             }
+                            else
+                            {
+                                continue;
+                            }
 
                             // Get various info
                             vm.CsvGroupName = vmMgmtObj["OwnerGroup"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerGroup"].ToString().ToString();
@@ -598,10 +602,10 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 {
                     fileServer.Name = fs["Name"] == null ? ClusterConstants.NotAvailableStringConst : fs["Name"].ToString();
                     #region handling missing functions
-                    if (OS.Version.Major >= 6 && OS.Version.Minor >= 1)
+                    if (OS.Version >= new Version(6, 1))
                     {
                         fileServer.Type = fs["GroupType"] == null ? ClusterConstants.NotAvailableStringConst : fs["GroupType"].ToString();
-                        if (OS.Version.Major >= 6 && OS.Version.Minor >= 2)
+                        if (OS.Version >= new Version(6, 2))
                         {
                             fileServer.OwnerNode = fs["OwnerNode"] == null ? ClusterConstants.NotAvailableStringConst : fs["OwnerNode"].ToString();
                         }
@@ -768,6 +772,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         MSClusterNode node = new MSClusterNode();
                         node.MajorVersion = listItem["MajorVersion"] == null ? 6 : Convert.ToUInt32(listItem["MajorVersion"]);
                         node.MinorVersion = listItem["MinorVersion"] == null ? 0 : Convert.ToUInt32(listItem["MinorVersion"]);
+                        node.BuildNumber = listItem["BuildNumber"] == null ? 0 : Convert.ToUInt32(listItem["BuildNumber"]);
                         node.Name = listItem["Name"] == null ? ClusterConstants.NotAvailableStringConst : (string)listItem["Name"];
                         node.State = (ClusterNodeState)(listItem["State"] == null ? uint.MaxValue : Convert.ToUInt32(listItem["State"]));
                         clusterNodeList.Add(node);
@@ -969,14 +974,14 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                 cn.Ipv4PrefixLengths.AddRange(ipv4PrefLengths);
                             }
                             
-                            cn.Ipv4Addresses = new List<string>(listItem["IPv4Addresses"] == null ? null : (string[])listItem["IPv4Addresses"]);
+                            cn.Ipv4Addresses = new List<string>(listItem["IPv4Addresses"] == null ? new string[0] : (string[])listItem["IPv4Addresses"]);
                             string[] ipv6PrefLengths = listItem["Ipv6PrefixLengths"] == null ? null : (string[])listItem["Ipv6PrefixLengths"];
                             if (ipv6PrefLengths != null)
                             {
                                 cn.Ipv6PrefixLengths.AddRange(ipv6PrefLengths);
                             }
 
-                            cn.Ipv6Addresses = new List<string>(listItem["IPv6Addresses"] == null ? null : (string[])listItem["IPv6Addresses"]);
+                            cn.Ipv6Addresses = new List<string>(listItem["IPv6Addresses"] == null ? new string[0] : (string[])listItem["IPv6Addresses"]);
                         }
                         else
                         {
@@ -1959,8 +1964,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                                 break;
                                             }
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
+                                            Logging.LogCreate().Error(String.Format("Unable to read the IP address resource of the cluster group '{0}': {1}", clusterGroupAgent.ClusterGroup, ex.Message));
                                         }
                                     }
                                 }
@@ -2056,7 +2062,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         Logging.LogCreate().Debug(String.Format("{0} service state is: '{1}'", service.Name, service.State.ToString()));
                         // next, handle attributes that are not common to 2003, like WIN7 and 2008
                         // Sample query: select * from mscluster_resourcegroup where grouptype=100 Or grouptype=114
-                        if (OS.Version.Major >= 6 && OS.Version.Minor >= 1)
+                        if (OS.Version >= new Version(6, 1))
                         {
                             service.DefaultOwner = listItem["DefaultOwner"] == null ? 0 : Convert.ToUInt64(listItem["DefaultOwner"]);
                             service.GroupType = listItem["GroupType"] == null ? 0 : Convert.ToUInt64(listItem["GroupType"]);
@@ -2068,7 +2074,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
 							
 							Logging.LogCreate().Debug(String.Format("Is installed in {0}, was set to {1}", MethodBase.GetCurrentMethod().Name, service.IsInstalled.ToString()));
 
-                            if (OS.Version.Major >= 6 && OS.Version.Minor >= 2)
+                            if (OS.Version >= new Version(6, 2))
                             {
                                 service.Id = listItem["Id"] == null ? ClusterConstants.NotAvailableStringConst : (string)listItem["Id"];
                                 service.IsCore = listItem["IsCore"] == null ? false : Convert.ToBoolean(listItem["IsCore"]);
@@ -2650,10 +2656,10 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 #region handling missing functions
                     newFileServer.Name = fs["Name"] == null ? ClusterConstants.NotAvailableStringConst : fs["Name"].ToString();
 
-                    if (OS.Version.Major >= 6 && OS.Version.Minor >= 1)
+                    if (OS.Version >= new Version(6, 1))
                     {
                         newFileServer.Type = fs["GroupType"] == null ? ClusterConstants.NotAvailableStringConst : fs["GroupType"].ToString();
-                        if (OS.Version.Major >= 6 && OS.Version.Minor >= 2)
+                        if (OS.Version >= new Version(6, 2))
                         {
                             newFileServer.OwnerNode = fs["OwnerNode"] == null ? ClusterConstants.NotAvailableStringConst : fs["OwnerNode"].ToString();
                         }

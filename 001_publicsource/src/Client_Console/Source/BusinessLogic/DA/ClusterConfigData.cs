@@ -289,8 +289,8 @@ namespace RENRILIO.FENDABEX.Common
 
            try
            {
-               ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-               ManagementObjectCollection collection = searcher.Get();
+               using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+               using (ManagementObjectCollection collection = searcher.Get())
                foreach (ManagementObject obj in collection)
                {
 
@@ -329,7 +329,7 @@ namespace RENRILIO.FENDABEX.Common
             {
                 if (String.IsNullOrEmpty(baseOSName))
                {
-                   baseOSName = GetBaseOSNameFromVersion(currentOS.Version.Major, currentOS.Version.Minor, isServer);
+                   baseOSName = GetBaseOSNameFromVersion(currentOS.Version.Major, currentOS.Version.Minor, isServer, currentOS.Version.Build);
                }
 
                if (currentOS.Version.Major == 5 && currentOS.Version.Minor == 2)
@@ -393,9 +393,10 @@ namespace RENRILIO.FENDABEX.Common
         ///<param> majorVer - OS Version Major value </param>
         ///<param> minorVer - OS Version Minor value </param>
         ///<param> isServer - Boolean that represents if the the OS is server type or not </param>
+        ///<param> buildNumber - OS build number </param>
         ///<returns>string</returns>
         ///<exceptions>None</exceptions>
-        internal string GetBaseOSNameFromVersion(int majorVer, int minorVer, bool isServer = true)
+        internal string GetBaseOSNameFromVersion(int majorVer, int minorVer, bool isServer = true, int buildNumber = 0)
         {
             string baseOSName = string.Empty;
 
@@ -429,7 +430,7 @@ namespace RENRILIO.FENDABEX.Common
                 {
                     case 0: // 10.0
                         baseOSName = isServer ? "Windows Server 2016" : "Windows 10";
-                        if (isServer && Environment.OSVersion.Version.Build >= 17763)
+                        if (isServer && buildNumber >= 17763)
                         {
                             baseOSName = "Windows Server 2019";
                         }
@@ -1249,7 +1250,8 @@ namespace RENRILIO.FENDABEX.Common
                     agentShortNameToCheckFor = String.Format(ClusterConstants.baseClientName,ClusterConstants.AppFullName);
                 }
                 Logging.LogCreate().Debug(String.Format("Checking to see if '{0}' is installed on node '{1}'...", agentShortNameToCheckFor, nodeName));
-                RegistryKey rkUninstallKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, nodeName).OpenSubKey(UninstallKey);
+                using RegistryKey rkBaseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, nodeName);
+                using RegistryKey rkUninstallKey = rkBaseKey.OpenSubKey(UninstallKey);
                 String[] subkeynames = rkUninstallKey.GetSubKeyNames();
                 foreach (string keyname in subkeynames)
                 {
@@ -1320,7 +1322,7 @@ namespace RENRILIO.FENDABEX.Common
             bool agentServiceInstalled = false;
             try
             {
-                ServiceController svc = new ServiceController(agentServiceName, nodeName);
+                using (ServiceController svc = new ServiceController(agentServiceName, nodeName))
                 if (svc != null && svc.ServiceHandle != null)
                 {
                     Logging.LogCreate().Info( "The agent '" +
@@ -1360,6 +1362,7 @@ namespace RENRILIO.FENDABEX.Common
                 {
                     svc = new ServiceController(ClusterConstants.ClusterServiceName, nodeName);
                 }
+                using (svc)
                 if (svc != null && svc.ServiceHandle != null)
                 {
                     if (svc.Status == ServiceControllerStatus.Running)
@@ -1483,7 +1486,7 @@ namespace RENRILIO.FENDABEX.Common
                             cn.MajorVersion = (int)node.MajorVersion;
                             cn.MinorVersion = (int)node.MinorVersion;
                             //For Windows Server 2016, we need is Server to equal True.
-                            cn.OS = GetBaseOSNameFromVersion(cn.MajorVersion, cn.MinorVersion,true);
+                            cn.OS = GetBaseOSNameFromVersion(cn.MajorVersion, cn.MinorVersion,true, (int)node.BuildNumber);
                             if (node.MajorVersion < 6)
                             {
                                 Logging.LogCreate().Info("Unable to collect IP related properties for node '" + node.Name + "'. This is expected on Windows 2003.");
@@ -2321,7 +2324,7 @@ namespace RENRILIO.FENDABEX.Common
                 {
                     backupAgentIP = clusterAgent.BackupAgentIP;
                 }
-                if (Helpers.IsStringUninitialized(backupAgentIP))
+                if (Helpers.IsStringUninitialized(backupAgentIP) && SelectedClusterNetwork != null)
                 {
                     backupAgentIP = SelectedClusterNetwork.Address;
                 }
@@ -2349,7 +2352,7 @@ namespace RENRILIO.FENDABEX.Common
                 {
                     backupAgentMask = clusterAgent.BackupAgentMask;
                 }
-				if (Helpers.IsStringUninitialized(backupAgentMask))
+				if (Helpers.IsStringUninitialized(backupAgentMask) && SelectedClusterNetwork != null)
 				{
 					backupAgentMask = SelectedClusterNetwork.AddressMask;
 				}

@@ -304,6 +304,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         public ClusterNodeState State { get; set; }
         public UInt32 MajorVersion { get; set; }
         public UInt32 MinorVersion { get; set; }
+        public UInt32 BuildNumber { get; set; }
         public bool IsClusterOwner { get; set; }
 
         public MSClusterNode()
