@@ -77,7 +77,7 @@ namespace ClusterConfig.Tests
     public class DagErrorTests
     {
         [Theory]
-        [InlineData("'2001:db8::5' was not in a correct format", "--dagclientip=2001:db8::5", "--usesystemuser=true")]
+        [InlineData("Not a valid IPv4 address", "--dagclientip=2001:db8::5", "--usesystemuser=true")]
         [InlineData("already in use on the network", "--dagclientip=198.51.100.11", "--usesystemuser=true")]
         [InlineData("password of the backup user account is not valid", "--dagclientip=198.51.100.30", "--usesystemuser=false", @"--avbackupuser=CORP\avbackup", "--avusrpasswd=wrong")]
         public void BadClientOrAccount_IsRefused(string reason, params string[] more)
@@ -85,6 +85,23 @@ namespace ClusterConfig.Tests
             using (new HostSample())
             {
                 Assert.Contains(reason, FailoverTests.Run(0, DagTests.Configure(more)));
+            }
+        }
+
+        [Fact]
+        public void ProxyNodeWithoutAKnownVarDir_IsRefused()
+        {
+            using (new HostSample())
+            {
+                HostState.Update(doc =>
+                {
+                    XElement node = HostState.FindMachine(doc, "NODE2");
+                    node.Descendants("Key").Single(k => ((string)k.Attribute("Path")).EndsWith(@"Services\avbackup")).Remove();
+                    node.Descendants("Instance").Single(i => (string)i.Attribute("Class") == "Win32_Product").Remove();
+                });
+                Assert.Contains("Unable to determine the var directory of the node 'NODE2'",
+                    FailoverTests.Run(0, "--plugin=exchangedag", "--operation=configureproxy", "--proxynode=NODE2"));
+                Assert.False(File.Exists(@"\avexvss.cmd"));
             }
         }
 

@@ -123,7 +123,7 @@ namespace ClusterConfig.Tests
         {
             using (HostSample sample = new HostSample())
             {
-                string output = FailoverTests.Run(1, "--plugin=sql", "--operation=configure", "--mcsaddr=other.corp.example", @"--sysdir=E:\etc", "--clusterservice=" + FailoverTests.SqlGroup);
+                string output = FailoverTests.Run(0, "--plugin=sql", "--operation=configure", "--mcsaddr=other.corp.example", @"--sysdir=E:\etc", "--clusterservice=" + FailoverTests.SqlGroup);
                 Assert.Contains("Unable to register the client with the Garladex server 'other.corp.example'", output);
                 Assert.Contains("Configuration failed", output);
                 Assert.DoesNotContain(HostState.Instances(ClusterHost.Namespace(sample.State), "MSCluster_Resource"), r => HostState.Text(r, "Type") == "Generic Service");

@@ -549,7 +549,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 Program.Logger.Error(errMessage);
                 throw new Exception(errMessage);
             }
-            this.avInstallDirVar = avInstallDirBin.Replace(@"\bin\", @"\var\"); //Should work no matter the case of Garladex Agent install directory
+            this.avInstallDirVar = avInstallDirBin.Replace(@"\bin\", @"\var\", StringComparison.OrdinalIgnoreCase); //Should work no matter the case of Garladex Agent install directory
                           
             errMessage = string.Empty;
             if (!RetrieveGarladexServerInformation(ref errMessage))
@@ -1076,6 +1076,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             numExisting++;
                         }
                     }
+                    errStr = string.Format(Resource1.Invalid_Prerequisite_Env_Dirty, numExisting);
                     arePrereqMeet = false;
                 }
             }
@@ -1594,7 +1595,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         else
                         {
                             bool tempShareFoundFlag = false;
-                            tempFlagShare.FlagValue.Trim();
+                            tempFlagShare.FlagValue = tempFlagShare.FlagValue.Trim();
                             if (!tempFlagShare.FlagValue.EndsWith(@":"))
                             {
                                 tempFlagShare.FlagValue += @":";
@@ -1889,7 +1890,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         else
                         {
                             bool tempShareFoundFlag = false;
-                            tempFlagShare.FlagValue.Trim();
+                            tempFlagShare.FlagValue = tempFlagShare.FlagValue.Trim();
                             if (!tempFlagShare.FlagValue.EndsWith(@":"))
                             {
                                 tempFlagShare.FlagValue += @":";
@@ -2693,7 +2694,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         {
             Program.Logger.Debug(System.Reflection.MethodBase.GetCurrentMethod().ToString());
             bool retVal = ValidateVarDirForFileSystem(dirPath, ref errorProviderMsg);
-            errorProviderMsg = String.Empty;
+            errorProviderMsg = retVal ? String.Empty : errorProviderMsg;
 
             if (retVal == false || ClusterConfigData.USE_TEST_DATA == true)
             {
@@ -3012,7 +3013,12 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 {
                     tmpAddrField = strAgentIP;
                 }
-                addrField = int.Parse(tmpAddrField);
+                if (!int.TryParse(tmpAddrField, out addrField))
+                {
+                    errMsg = Resources.Resource1.Invalid_Server_IPV4;
+                    bRetVal = false;
+                    return bRetVal;
+                }
                 if (addrField < 0 || addrField > 255)
                 {
                     errMsg = Resources.Resource1.Error_IP_Value_Exceeds_255;
@@ -3031,7 +3037,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 count++;
             }
 
-            if (allZeros || count > 4)
+            if (allZeros || count != 4)
             {
                 bRetVal = false;
                 errMsg = Resources.Resource1.Invalid_Server_IPV4;
@@ -4120,7 +4126,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
         protected virtual bool DeleteFiles(List<string> files)
         {
-            bool bResult = false;
+            bool bResult = true;
             string strCurrentFile = string.Empty;
             if (files == null || files.Count == 0)
             {
@@ -4134,7 +4140,6 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 {   // Attempt to delete the file                    
                     strCurrentFile = file;
                     File.Delete(file);
-                    bResult = true;
                     Program.Logger.Debug(string.Format("File '{0}' successfuly deleted.", strCurrentFile));
                 }
                 catch (Exception ex)

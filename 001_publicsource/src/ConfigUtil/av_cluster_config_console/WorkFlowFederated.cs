@@ -109,7 +109,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     }
                     else
                     {
-                        LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR, Resource1.Install_Operation_Failed);
+                        throw new Exception(Resource1.Install_Operation_Failed);
                     }
                     break;
 
@@ -120,7 +120,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     }
                     else
                     {
-                        LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR, Resource1.Install_Operation_Failed);
+                        throw new Exception(Resource1.Install_Operation_Failed);
                     }
                     break;
 
@@ -133,7 +133,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         }
                         else
                         {
-                            LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR, Resource1.Uninstall_Operation_Failed);
+                            throw new Exception(Resource1.Uninstall_Operation_Failed);
                         }
                     }
                     else
@@ -145,7 +145,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         }
                         else
                         {
-                            LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR, Resource1.Uninstall_Operation_Failed);
+                            throw new Exception(Resource1.Uninstall_Operation_Failed);
                         }
                     }
                     break;
@@ -589,7 +589,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         message = e.Message;
                     status = string.Format(Resource1.Status_Created_Resource_Failed,
                          clustergroup_agent_resourcename, message);
-                    throw new System.Exception("CreateAgentResourceInClusterGroup returns failure.");
+                    throw new System.Exception(status);
                 }
 
             }
@@ -638,7 +638,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         message = e.Message;
                     status = string.Format(Resource1.Status_Failed_Create_Network_Resource, clustergroup_network_resourcename,
                         ClientSettings.ClusterGroup, message);
-                    throw new System.Exception("CreateClusterGroupNetworkResource returns failure.");
+                    throw new System.Exception(status);
                 }
 
             }
@@ -947,7 +947,12 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.WARN, status);
                     }
                 }
-                string pluginCmdFilePath = VarDirectoryPath(ProxyNodeSelected) + "\\" + CmdFile;
+                string proxyNodeVarDir = VarDirectoryPath(ProxyNodeSelected);
+                if (string.IsNullOrEmpty(proxyNodeVarDir))
+                {
+                    throw new Exception(string.Format(Resource1.Error_Proxy_Node_VarDir_Not_Found, ProxyNodeSelected));
+                }
+                string pluginCmdFilePath = proxyNodeVarDir + "\\" + CmdFile;
                 status = string.Format(Resource1.Status_Construct_Var, CmdFile,
                                 VarDir);
                 Program.Logger.Info(status);

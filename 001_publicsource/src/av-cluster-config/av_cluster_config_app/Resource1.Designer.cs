@@ -617,6 +617,12 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console.Resources {
             }
         }
         
+        internal static string Error_Proxy_Node_VarDir_Not_Found {
+            get {
+                return ResourceManager.GetString("Error_Proxy_Node_VarDir_Not_Found", resourceCulture);
+            }
+        }
+        
         internal static string Error_Registering_Server {
             get {
                 return ResourceManager.GetString("Error_Registering_Server", resourceCulture);
@@ -1670,6 +1676,12 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console.Resources {
         internal static string Install_Operation_Success {
             get {
                 return ResourceManager.GetString("Install_Operation_Success", resourceCulture);
+            }
+        }
+        
+        internal static string Invalid_Prerequisite_Env_Dirty {
+            get {
+                return ResourceManager.GetString("Invalid_Prerequisite_Env_Dirty", resourceCulture);
             }
         }
         

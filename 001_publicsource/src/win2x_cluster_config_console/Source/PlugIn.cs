@@ -241,7 +241,7 @@ namespace RENRILIO.FENDABEX.Common
                 // some values are not returned by the commands especially for Exchange DAG, we use default to fill in these values.
                 clientSettings.GarladexClusterVarDir = Helpers.IsStringUninitialized(clusterConfigData.GarladexClusterVarDir) ? defaultGarladexClusterVarDir : clusterConfigData.GarladexClusterVarDir;
 
-                clientSettings.GarladexClusterSysDir = Helpers.IsStringUninitialized(clusterConfigData.GarladexClusterSysDir) ? defaultGarladexClusterVarDir : clusterConfigData.GarladexClusterSysDir;
+                clientSettings.GarladexClusterSysDir = Helpers.IsStringUninitialized(clusterConfigData.GarladexClusterSysDir) ? string.Empty : clusterConfigData.GarladexClusterSysDir;
 
             }
             if (isClientSettingsRead)
@@ -270,6 +270,9 @@ namespace RENRILIO.FENDABEX.Common
                     break;
                 case PlugInTypes.ExchangeDAG:
                     clientSettings = this.VirtualClientSettings;
+                    break;
+                case PlugInTypes.FailoverFileServer:
+                    clientSettings = this.FailoverClientSettings;
                     break;
                 default:
                     var msg = "Plugin is invalid. Unable to get plugin settings";
@@ -314,7 +317,7 @@ namespace RENRILIO.FENDABEX.Common
 
             try
             {
-                topKey = Registry.LocalMachine.OpenSubKey(PlugIn.UninstallKey);
+                using (topKey = Registry.LocalMachine.OpenSubKey(PlugIn.UninstallKey))
                 foreach (string subKeyName in topKey.GetSubKeyNames())
                 {
                     try

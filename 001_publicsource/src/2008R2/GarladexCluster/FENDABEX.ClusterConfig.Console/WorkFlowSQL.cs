@@ -64,8 +64,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     }
                     else
                     {
-                        LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR,
-                            Resources.Resource1.Install_Operation_Failed);
+                        throw new Exception(Resources.Resource1.Install_Operation_Failed);
                     }
                     break;
                 case ConfigFlags.OpTypes.Remove:
@@ -76,8 +75,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     }
                     else
                     {
-                        LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR,
-                            Resources.Resource1.Uninstall_Operation_Failed);
+                        throw new Exception(Resources.Resource1.Uninstall_Operation_Failed);
                     }
                     break;
                 case ConfigFlags.OpTypes.View:
@@ -413,6 +411,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     {
                         msg = String.Format(Resources.Resource1.Warn_Var_Couldnot_BeCreated, var, dest, ex.Message);
                         Program.Logger.Warn(msg);
+                        success = false;
                         continue;
                     }
 
@@ -427,7 +426,6 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     try
                     {
                         File.Copy(source, dest);
-                        success = true;
                         Program.Logger.Debug (String.Format ("File {0} was succesfully copied to {1}", source, dest));
                     }
                     catch (Exception ex)

@@ -32,13 +32,13 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     if (Install())
                         LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.INFO, Resources.Resource1.Install_Operation_Success);
                     else
-                        LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR, Resources.Resource1.Install_Operation_Failed);
+                        throw new Exception(Resources.Resource1.Install_Operation_Failed);
                     break;
                 case ConfigFlags.OpTypes.Remove:
                     if (Uninstall())
                         LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.INFO, Resources.Resource1.Uninstall_Operation_Success);
                     else
-                        LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.ERR, Resources.Resource1.Uninstall_Operation_Failed);
+                        throw new Exception(Resources.Resource1.Uninstall_Operation_Failed);
                     break;
                 case ConfigFlags.OpTypes.View:
                     DisplaySummary();
@@ -144,6 +144,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             }
                             else
                             {
+                                retval = false;
                                 int windowsErrorcode = Marshal.GetLastWin32Error();
                                 Win32Exception win32Exp = new Win32Exception(windowsErrorcode);
                                 string win32ExpDescription = (windowsErrorcode == 0) ? Resources.Resource1.Unknown : win32Exp.Message;
@@ -162,6 +163,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             }
                             else
                             {
+                                retval = false;
                                 int windowsErrorcode = Marshal.GetLastWin32Error();
                                 Win32Exception win32Exp = new Win32Exception(windowsErrorcode);
                                 string win32ExpDescription = (windowsErrorcode == 0) ? Resources.Resource1.Unknown : win32Exp.Message;
@@ -183,6 +185,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             }
                             else
                             {
+                                retval = false;
                                 int windowsErrorcode = Marshal.GetLastWin32Error();
                                 Win32Exception win32Exp = new Win32Exception(windowsErrorcode);
                                 string win32ExpDescription = (windowsErrorcode == 0) ? Resources.Resource1.Unknown : win32Exp.Message;

@@ -88,7 +88,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
                 this.ConstructAgentServiceParameters();
                 this.ConstructPluginParameters();
-                Program.Logger.Debug(string.Format("Install Agent Service On Nodes with next parameters: nodes={0}, service name={1}, service display name={2}, service description={3}, service Start Name={4}", ClientSettings.Nodes.ToString(), avagentServiceName, avagentServiceDisplayName, avagentServiceDescription, avagentServiceStartName));
+                Program.Logger.Debug(string.Format("Install Agent Service On Nodes with next parameters: nodes={0}, service name={1}, service display name={2}, service description={3}, service Start Name={4}", string.Join(", ", ClientSettings.Nodes), avagentServiceName, avagentServiceDisplayName, avagentServiceDescription, avagentServiceStartName));
                 LoggingConsole.DisplayMsgOnConsole(LoggingConsole.MsgType.INFO, Resource1.Console_Info_Installing_Agent_Service);
                 bRet = InstallAgentServiceOnNodes(ClientSettings.Nodes, avagentServiceName, avagentServiceDisplayName, avagentServiceDescription, avagentServiceStartName, avagentServicePassword);
 
@@ -557,7 +557,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 if (!Helpers.IsStringUninitialized(this.clientSettings.GarladexClusterSysDir))
                 {
                     certFiles = ConstructFileList(this.clientSettings.GarladexClusterSysDir, ClusterConstants.certFiles);
-                    Program.Logger.Info(certFiles.ToArray().ToString());
+                    Program.Logger.Info(string.Join(", ", certFiles));
                     bRet = DeleteFiles(certFiles);
                     if (bRet)
                     {
