@@ -242,8 +242,10 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
         /// <param name="displayName">The display name</param>
         /// <param name="username">The user name to run the service</param>
         /// <param name="password">The password.</param>
-        public void AddWindowsServiceOnNode(string nodename, string svcname, string binpath, string displayName, string username, string password, string startMode="Manual")
+        /// <returns>true when the service was created</returns>
+        public bool AddWindowsServiceOnNode(string nodename, string svcname, string binpath, string displayName, string username, string password, string startMode="Manual")
         {
+            bool ret = true;
             try
             {
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
@@ -268,12 +270,20 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 // Invoke the create method.
                 ManagementBaseObject result =
                 managementClass.InvokeMethod("create", inParams, null);
+
+                uint rc = (uint)result.Properties["ReturnValue"].Value;
+                if (rc != 0)
+                {
+                    Common.Logging.LogCreate().Error(string.Format("Failed to add the windows service '{0}' on node '{1}' : error code '{2}'", svcname, nodename, rc));
+                    ret = false;
+                }
             }
             catch (Exception e)
             {
                 Common.Logging.LogCreate().Error(string.Format("Failed to Add windows service {0}  on node {1} Message from Windows was : {2}", svcname, nodename, e.Message));
+                ret = false;
             }
-            
+            return ret;
         }
 
         /// <summary>
@@ -283,9 +293,10 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
         /// <param name="svcname">The service name</param>
         /// <param name="username">The user name used to run the service.</param>
         /// <param name="password">The password.</param>
-
-        public void ChangeServiceCredentials(string nodename, string svcname, string username, string password)
+        /// <returns>true when the credentials were changed</returns>
+        public bool ChangeServiceCredentials(string nodename, string svcname, string username, string password)
         {
+            bool ret = true;
             try
             {
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
@@ -304,11 +315,20 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 // Invoke the create method.
                 ManagementBaseObject result =
                 managementClass.InvokeMethod("Change", inParams, null);
+
+                uint rc = (uint)result.Properties["ReturnValue"].Value;
+                if (rc != 0)
+                {
+                    Common.Logging.LogCreate().Error(string.Format("Failed to change credentials for the windows service '{0}' on node '{1}' : error code '{2}'", svcname, nodename, rc));
+                    ret = false;
+                }
             }
             catch (Exception e)
             {
                 Common.Logging.LogCreate().Error(string.Format("Failed to change credentials for  windows service {0}  on node {1} Message from Windows was : {2}", svcname, nodename, e.Message));
+                ret = false;
             }
+            return ret;
         }
 
         /// <summary>
@@ -316,8 +336,10 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
         /// </summary>
         /// <param name="nodename">The node name.</param>
         /// <param name="svcname">The service name.</param>
-        public void DeleteServiceOnNode(string nodename, string svcname)
+        /// <returns>true when the service was deleted</returns>
+        public bool DeleteServiceOnNode(string nodename, string svcname)
         {
+            bool ret = true;
             try
             {
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
@@ -327,11 +349,20 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementObject managementClass = new ManagementObject(scope, managementPath, options);
                 ManagementBaseObject result =
                 managementClass.InvokeMethod("delete", null, null);
+
+                uint rc = (uint)result.Properties["ReturnValue"].Value;
+                if (rc != 0)
+                {
+                    Common.Logging.LogCreate().Error(string.Format("Failed to delete the service '{0}' on node '{1}' : error code '{2}'", svcname, nodename, rc));
+                    ret = false;
+                }
             }
             catch (Exception e)
             {
                 Common.Logging.LogCreate().Error(string.Format("Failed to delete Service {0}  on node {1}. Message from Windows was : {2}", svcname, nodename, e.Message));
+                ret = false;
             }
+            return ret;
         }
 
         /// <summary>
@@ -381,9 +412,8 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
                 string queryString = "select " + propertyName + " from win32_computerSystem";
                 ObjectQuery query = new ObjectQuery(queryString);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection queryCollection = searcher.Get();
-
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject svc in queryCollection)
                 {
                     result = svc[propertyName].ToString();
@@ -412,9 +442,8 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
                 string queryString = "select Name from win32_product where Name='" + EscapeWqlString(productname) + "'";
                 ObjectQuery query = new ObjectQuery(queryString);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection queryCollection = searcher.Get();
-
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject svc in queryCollection)
                 {
                     Common.Logging.LogCreate().Info(string.Format("{0}: {1} ", nodename, svc["Name"].ToString()));
@@ -446,9 +475,8 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
                 string queryString = "select Name,installlocation  from win32_product where Name='" + EscapeWqlString(productname) + "'";
                 ObjectQuery query = new ObjectQuery(queryString);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection queryCollection = searcher.Get();
-
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject svc in queryCollection)
                 {
                     if (productname.Equals(svc["Name"].ToString()))
@@ -482,9 +510,8 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
                 string queryString = "select Name  from win32_operatingsystem";
                 ObjectQuery query = new ObjectQuery(queryString);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection queryCollection = searcher.Get();
-
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject svc in queryCollection)
                 {
                     Common.Logging.LogCreate().Info(string.Format("GetOSVersion {0}: {1} ", nodename, svc["Name"].ToString()));
@@ -513,9 +540,8 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
                 string queryString = "select Version  from win32_operatingsystem";
                 ObjectQuery query = new ObjectQuery(queryString);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection queryCollection = searcher.Get();
-
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject svc in queryCollection)
                 {
                     Common.Logging.LogCreate().Info(string.Format("GetOSVersion {0}: {1} ", nodename, svc["Version"].ToString()));
@@ -545,9 +571,8 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
                 string queryString = "select Name  from win32_serverFeature";
                 ObjectQuery query = new ObjectQuery(queryString);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection queryCollection = searcher.Get();
-
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection queryCollection = searcher.Get())
                 foreach (ManagementObject svc in queryCollection)
                 {
                     if (rolename.Equals(svc["Name"].ToString()))

@@ -18,9 +18,10 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
     {
         Runspace remoteRunSpace;
 
-        public void HypervPSInterface()
+        public bool HypervPSInterface()
         {
             Logging.LogCreate().Debug(string.Format("Enter HypervPSInterface."));
+            bool isSuccess = true;
 
             try
             {
@@ -42,9 +43,11 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
             catch (Exception ex)
             {
                 Logging.LogCreate().Error(string.Format("Exception in HypervPSInterface {0}.", ex.Message));
+                isSuccess = false;
             }
 
             Logging.LogCreate().Debug(string.Format("Exit HypervPSInterface."));
+            return isSuccess;
         }
 
         public Collection<PSObject> ExecutePowerShellCommand(Command command, out string errorMsg)
@@ -200,6 +203,7 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                     // Find out if any errors occurred
                     if (pipeLine.Error.Count > 0)
                     {
+                        isSuccess = false;
                         Collection<object> errors = pipeLine.Error.ReadToEnd();
                         for (int i = 0; i < errors.Count; i++)
                         {
@@ -1119,6 +1123,7 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                     // Find out if any errors occurred
                     if (pipeLine.Error.Count > 0)
                     {
+                        isSuccess = false;
                         Collection<object> errors = pipeLine.Error.ReadToEnd();
                         for (int i = 0; i < errors.Count; i++)
                         {

@@ -207,7 +207,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
         public bool NewVMGroup(String GroupName,string VMColletiontype,string groupowner, out string groupID)
         {
-            Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
+            using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
 
             remoteRunSpace.Open();
 
@@ -238,6 +238,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
                     if (pipeline.Error.Count > 0)
                     {
+                        retValue = false;
                         Collection<Object> errors = pipeline.Error.ReadToEnd();
                         for (int i = 0; i < errors.Count; i++)
                         {
@@ -259,8 +260,8 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
         public bool AddVMGroupMember(string vmGroupName, string vmObjectList, string groupOwner)
         {
-            Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
-            Pipeline pipeline = remoteRunSpace.CreatePipeline();
+            using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
+            using Pipeline pipeline = remoteRunSpace.CreatePipeline();
             remoteRunSpace.Open();
 
 
@@ -273,6 +274,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                 pipeline.Commands.AddScript(cmdString.ToString());
                 Console.WriteLine(cmdString.ToString());
                 pipeline.Invoke();
+                retValue = CheckForErrors(pipeline);
             }
             catch (Exception exp)
             {
@@ -287,9 +289,9 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
         public bool RemoveVMGroupMember(string vmObjectList,string vmGroupName, string groupOwner)
         {
-            Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
-            Pipeline pipeline = remoteRunSpace.CreatePipeline();
-            Pipeline pipeline2 = remoteRunSpace.CreatePipeline();
+            using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
+            using Pipeline pipeline = remoteRunSpace.CreatePipeline();
+            using Pipeline pipeline2 = remoteRunSpace.CreatePipeline();
 
             remoteRunSpace.Open();
             bool retValue = true;
@@ -309,6 +311,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                     pipeline2.Commands.AddScript(vmGroupMemberCmd.ToString());
                     Console.WriteLine(vmGroupMemberCmd.ToString());
                     pipeline2.Invoke();
+                    retValue = CheckForErrors(pipeline2);
                 }
             }
             catch (Exception exp)
@@ -340,6 +343,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                             temp_pipeline.Commands.AddScript(vmGroupMemberCmd.ToString());
                             Console.WriteLine(vmGroupMemberCmd.ToString());
                             temp_pipeline.Invoke();
+                            retValue = CheckForErrors(temp_pipeline) && retValue;
                         }
 
                     }
@@ -356,8 +360,8 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
         public bool RemoveVMGroup(string groupName, string groupOwner)
         {
-            Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
-            Pipeline temp_pipeline = remoteRunSpace.CreatePipeline();
+            using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
+            using Pipeline temp_pipeline = remoteRunSpace.CreatePipeline();
             remoteRunSpace.Open();
 
 
@@ -369,6 +373,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                 temp_pipeline.Commands.AddScript(cmd.ToString());
                 Console.WriteLine(cmd.ToString());
                 temp_pipeline.Invoke();
+                retValue = CheckForErrors(temp_pipeline);
             }
 
             catch (Exception exp)
@@ -384,7 +389,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
         public bool GetVHDInfo(string vmid, out string vhdpath, out UInt64 b_ByteLength)
         {
-            Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
+            using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
             remoteRunSpace.Open();
             vhdpath = null;
             b_ByteLength = 0;
@@ -402,6 +407,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
                     if (pipeline.Error.Count > 0)
                     {
+                        retValue = false;
                         Collection<Object> errors = pipeline.Error.ReadToEnd();
                         for (int i = 0; i < errors.Count; i++)
                         {
@@ -440,8 +446,8 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
         {
             groupNames = new List<string>();
             Collection<PSObject> results;
-            Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
-            Pipeline pipeline = remoteRunSpace.CreatePipeline();
+            using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
+            using Pipeline pipeline = remoteRunSpace.CreatePipeline();
             remoteRunSpace.Open();
             bool retValue = true;
 
@@ -560,7 +566,19 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
             cmdPropAddress.Parameters.Add(typeName);
             cmdPropAddress.Parameters.Add(arguList);
             paramipAdressipeLine.Commands.Add(cmdPropAddress);
+            paramipAdressipeLine.Commands.Add(new Command("Set-ClusterParameter"));
             paramipAdressipeLine.Invoke();
+            Pipeline paramSubnetPipeLine = remoteRunSpace.CreatePipeline();
+            Command cmdPropSubnet = new Command("New-Object");
+            Collection<object> subnetArgument = new Collection<object>();
+            subnetArgument.Add(clusterRes);
+            subnetArgument.Add("SubnetMask");
+            subnetArgument.Add(subnet);
+            cmdPropSubnet.Parameters.Add(typeName);
+            cmdPropSubnet.Parameters.Add(new CommandParameter("ArgumentList", subnetArgument));
+            paramSubnetPipeLine.Commands.Add(cmdPropSubnet);
+            paramSubnetPipeLine.Commands.Add(new Command("Set-ClusterParameter"));
+            paramSubnetPipeLine.Invoke();
         }
 
         public void RemoveClusterResource(string clustername, string name)
