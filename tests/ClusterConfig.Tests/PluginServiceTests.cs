@@ -52,6 +52,17 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void InstallPluginService_WithTheFullDotNetOnly()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                HostState.Update(doc => HostState.FindMachine(doc, null).Descendants("Key").Single(k => ((string)k.Attribute("Path")).EndsWith(@"\v4\Client")).Remove());
+                PwshRunner.Run(sample, "Install-AvWindowsPluginService");
+                Assert.NotNull(Services.Find(sample.State, HostState.LocalName, "WinClusterSvc"));
+            }
+        }
+
+        [Fact]
         public void SetProxyClient_AddsTheProxyFlag()
         {
             using (HostSample sample = new HostSample())

@@ -126,14 +126,14 @@ namespace RENRILIO.FENDABEX.Common
         internal static string DotNetInstallPath()
         {
             string path = "";
-            int i = (int)GetLocalMachineRegValue(DotNetClientKey, Install);
+            int i = (int)(GetLocalMachineRegValue(DotNetClientKey, Install) ?? 0);
             if (i == (int)util.INSTALLED)
             {
                 path = (string)GetLocalMachineRegValue(DotNetClientKey, InstallPath);
                 return path;
             }
 
-            i = (int)GetLocalMachineRegValue(DotNetFullKey, Install);
+            i = (int)(GetLocalMachineRegValue(DotNetFullKey, Install) ?? 0);
             if (i == (int)util.INSTALLED)
             {
                 path = (string)GetLocalMachineRegValue(DotNetFullKey, InstallPath);
