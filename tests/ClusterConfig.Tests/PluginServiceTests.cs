@@ -118,6 +118,16 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void NodeWithoutDotNet_IsAnError()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                HostState.Update(doc => HostState.FindMachine(doc, null).Descendants("Key").Where(k => ((string)k.Attribute("Path")).Contains(@"\NDP\v4\")).Remove());
+                Assert.Contains("Install-AvWindowsPluginService: Failed to Register", PwshRunner.Run(sample, "Install-AvWindowsPluginService"));
+            }
+        }
+
+        [Fact]
         public void WrongPassword_LeavesTheServiceAccount()
         {
             using (HostSample sample = new HostSample())

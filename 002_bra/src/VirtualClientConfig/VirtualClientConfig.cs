@@ -220,7 +220,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             {
                 Logging.LogCreate().Error(String.Format("New-AvProxyClient " +
                     "failed to configure the, Windows returned the following error {0}", ex.Message));
-
+                WriteError(new ErrorRecord(ex, "Install-AvWindowsPluginService", ErrorCategory.InvalidResult, NodeName));
             }
             Logging.CloseLog();
 
