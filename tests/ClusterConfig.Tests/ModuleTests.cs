@@ -101,6 +101,18 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void NewWhoseCmdFileCannotBeWritten_IsRefused()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                Directory.CreateDirectory(@"\\fileserver\vc\var\avexvss.cmd");
+                string before = File.ReadAllText(sample.FilePath);
+                Assert.Contains("New-AvVirtualClient: Create Command File", PwshRunner.Run(sample, ModuleTests.NewClient));
+                Assert.Equal(before, File.ReadAllText(sample.FilePath));
+            }
+        }
+
+        [Fact]
         public void RemoveOfAMissingGroup_IsAnError()
         {
             using (HostSample sample = new HostSample())

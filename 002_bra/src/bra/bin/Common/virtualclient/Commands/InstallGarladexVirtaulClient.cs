@@ -175,6 +175,8 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                                 
                                 ErrorRecord errorRecord = new ErrorRecord(new ArgumentException("Create Command File"), virtualclient.errorString.ToString(), ErrorCategory.InvalidData, ClusterNetworkName);
                                 WriteError(errorRecord );
+                                Logging.CloseLog();
+                                return;
                             }
 
 
