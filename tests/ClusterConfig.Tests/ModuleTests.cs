@@ -113,6 +113,19 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void SetWhoseCmdFileCannotBeWritten_KeepsTheClient()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                PwshRunner.Run(sample, ModuleTests.NewClient);
+                Directory.CreateDirectory(@"\\fileserver\vc\var2\avexvss.cmd");
+                string before = File.ReadAllText(sample.FilePath);
+                Assert.Contains("Set-AvVirtualClient: Failed to configure", PwshRunner.Run(sample, "Set-AvVirtualClient -ClusterServiceName '" + ModuleTests.Group + "' -Vardir '\\\\fileserver\\vc\\var2'"));
+                Assert.Equal(before, File.ReadAllText(sample.FilePath));
+            }
+        }
+
+        [Fact]
         public void RemoveOfAMissingGroup_IsAnError()
         {
             using (HostSample sample = new HostSample())

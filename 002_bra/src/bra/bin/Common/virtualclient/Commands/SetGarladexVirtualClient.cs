@@ -127,6 +127,11 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                     throw new ArgumentException("Invalid Plugin " + plugin);
                 }
 
+                if (!newclient.ValidateClusterNetwork(current.SelectedClusterNetwork, Clustername) || !newclient.createCmdFile())
+                {
+                    throw new Exception(string.Format("Failed to configure the virtual client '{0}'", clientName));
+                }
+
                 WriteProgress(new ProgressRecord(1, msgConfigure, "Removing the current virtual client"));
                 if (!virtualclient.DeregisterFromAvServer())
                 {
@@ -139,8 +144,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                 newclient.GetClusterName(Clustername);
                 newclient.GetClusterNode();
                 newclient.clusterServiceName = ClusterServiceName;
-                if (!newclient.ValidateClusterNetwork(current.SelectedClusterNetwork, Clustername) || !newclient.createCmdFile() ||
-                    !newclient.CreateAvagentServiceOnNode() ||
+                if (!newclient.CreateAvagentServiceOnNode() ||
                     !newclient.AddClusterResource(clientName, ipAddress, netMask, address.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddressType.IPv6 : IPAddressType.IPv4) ||
                     !newclient.configureAvagentService(port, domain))
                 {
