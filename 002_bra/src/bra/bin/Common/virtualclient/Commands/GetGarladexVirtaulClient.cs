@@ -91,6 +91,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             catch (Exception ex)
             {
                 Logging.LogCreate().Error(string.Format(" Failed with following error : {0} ", ex.Message));
+                WriteError(new ErrorRecord(ex, "Get-AvVirtualClient", ErrorCategory.InvalidOperation, ClusterServiceName));
             }
             Logging.CloseLog();
         }
