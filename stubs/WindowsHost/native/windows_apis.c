@@ -145,6 +145,20 @@ int CredUIPromptForWindowsCredentials(CREDUI_INFO *info, int authError, uint32_t
     return 0;
 }
 
+/* One field of the buffer, as Windows unpacks it: refused when longer than its buffer's size; the characters
+   it takes (with the null) are written back to that size. */
+static int unpack(char *field, int *max, const char *text)
+{
+    int needed = (int)strlen(text) + 1;
+    int fits = needed <= *max;
+    if (fits)
+    {
+        memcpy(field, text, (size_t)needed);
+    }
+    *max = needed;
+    return fits;
+}
+
 int CredUnPackAuthenticationBuffer(int flags, const char *buffer, uint32_t size, char *user, int *maxUser, char *domain, int *maxDomain,
                                    char *password, int *maxPassword)
 {
@@ -152,10 +166,7 @@ int CredUnPackAuthenticationBuffer(int flags, const char *buffer, uint32_t size,
     {
         return 0;
     }
-    snprintf(user, (size_t)*maxUser, "%s", buffer);
-    snprintf(domain, (size_t)*maxDomain, "%s", "");
-    snprintf(password, (size_t)*maxPassword, "%s", buffer + strlen(buffer) + 1);
-    return 1;
+    return unpack(user, maxUser, buffer) && unpack(domain, maxDomain, "") && unpack(password, maxPassword, buffer + strlen(buffer) + 1);
 }
 
 /* ole32.dll */

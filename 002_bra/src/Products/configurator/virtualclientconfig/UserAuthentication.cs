@@ -220,6 +220,8 @@ namespace RENRILIO.FENDABEX.Common
             bool retval = false;
 
             int inBufferSize = 100;
+            int inDomainBufferSize = inBufferSize;
+            int inPasswordBufferSize = inBufferSize;
 
             StringBuilder inUserNameBuffer = new StringBuilder(inBufferSize);
             StringBuilder inPasswordBuffer = new StringBuilder(inBufferSize);
@@ -256,9 +258,9 @@ namespace RENRILIO.FENDABEX.Common
                                                            inUserNameBuffer,
                                                            ref inBufferSize,
                                                            inDomainBuffer,
-                                                           ref inBufferSize,
+                                                           ref inDomainBufferSize,
                                                            inPasswordBuffer,
-                                                           ref inBufferSize))
+                                                           ref inPasswordBufferSize))
                     {
                         string username = inUserNameBuffer.ToString();
                         string domain = inDomainBuffer.ToString();
@@ -338,6 +340,8 @@ namespace RENRILIO.FENDABEX.Common
             bool retval = false;
 
             int inBufferSize = 100;
+            int inDomainBufferSize = inBufferSize;
+            int inPasswordBufferSize = inBufferSize;
 
             StringBuilder inUserNameBuffer = new StringBuilder(inBufferSize);
             StringBuilder inPasswordBuffer = new StringBuilder(inBufferSize);
@@ -375,9 +379,9 @@ namespace RENRILIO.FENDABEX.Common
                                                            inUserNameBuffer,
                                                            ref inBufferSize,
                                                            inDomainBuffer,
-                                                           ref inBufferSize,
+                                                           ref inDomainBufferSize,
                                                            inPasswordBuffer,
-                                                           ref inBufferSize))
+                                                           ref inPasswordBufferSize))
                     {
                         string username = inUserNameBuffer.ToString();
                         string domain = inDomainBuffer.ToString();
