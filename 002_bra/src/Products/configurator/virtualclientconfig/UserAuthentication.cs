@@ -405,6 +405,7 @@ namespace RENRILIO.FENDABEX.Common
                         {
                             // obtain user name in the form of domain\username
                             username = domain + "\\" + username;
+                            bool privilegesAdded = true;
                             foreach (string nodename in nodes)
                             {
                                 // change service credentials
@@ -413,11 +414,13 @@ namespace RENRILIO.FENDABEX.Common
                                                                           svcname,
                                                                           username,
                                                                           inPasswordBuffer.ToString());
-                                if ((retval = UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight")) != true)
+                                if (UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight") != true)
                                 {
+                                    privilegesAdded = false;
                                     Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} on node {1} ", username, nodename));
                                 }
                             }
+                            retval = privilegesAdded;
                             CloseHandle(token1);
                         }
                         else
