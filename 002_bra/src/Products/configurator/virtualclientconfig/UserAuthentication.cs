@@ -288,12 +288,17 @@ namespace RENRILIO.FENDABEX.Common
 
                             // change service credentials
                             RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
-                            objProvider.ChangeServiceCredentials(nodename,
-                                                                  svcname,
-                                                                  username,
-                                                                  inPasswordBuffer.ToString());
-
-                            CloseHandle(token1);
+                            try
+                            {
+                                objProvider.ChangeServiceCredentials(nodename,
+                                                                      svcname,
+                                                                      username,
+                                                                      inPasswordBuffer.ToString());
+                            }
+                            finally
+                            {
+                                CloseHandle(token1);
+                            }
 
                             if ((retval = AddPrivileges(nodename, username, "SeServiceLogonRight")) != true)
                             {
@@ -406,22 +411,28 @@ namespace RENRILIO.FENDABEX.Common
                             // obtain user name in the form of domain\username
                             username = domain + "\\" + username;
                             bool privilegesAdded = true;
-                            foreach (string nodename in nodes)
+                            try
                             {
-                                // change service credentials
-                                RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
-                                objProvider.ChangeServiceCredentials(nodename,
-                                                                          svcname,
-                                                                          username,
-                                                                          inPasswordBuffer.ToString());
-                                if (UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight") != true)
+                                foreach (string nodename in nodes)
                                 {
-                                    privilegesAdded = false;
-                                    Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} on node {1} ", username, nodename));
+                                    // change service credentials
+                                    RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
+                                    objProvider.ChangeServiceCredentials(nodename,
+                                                                              svcname,
+                                                                              username,
+                                                                              inPasswordBuffer.ToString());
+                                    if (UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight") != true)
+                                    {
+                                        privilegesAdded = false;
+                                        Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} on node {1} ", username, nodename));
+                                    }
                                 }
+                                retval = privilegesAdded;
                             }
-                            retval = privilegesAdded;
-                            CloseHandle(token1);
+                            finally
+                            {
+                                CloseHandle(token1);
+                            }
                         }
                         else
                         {
