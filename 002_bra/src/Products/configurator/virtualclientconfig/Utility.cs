@@ -27,11 +27,13 @@ namespace RENRILIO.FENDABEX.Common
         internal static object GetLocalMachineRegValue(string path, string param)
         {
             object value = null;
-            RegistryKey machine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
-            RegistryKey key = machine.OpenSubKey(path);
-            if (key != null)
+            using (RegistryKey machine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
+            using (RegistryKey key = machine.OpenSubKey(path))
             {
-                value = key.GetValue(param);
+                if (key != null)
+                {
+                    value = key.GetValue(param);
+                }
             }
             return value;
         }
@@ -47,24 +49,27 @@ namespace RENRILIO.FENDABEX.Common
                 startinfo.RedirectStandardOutput = true;
                 startinfo.UseShellExecute = false;
                 startinfo.CreateNoWindow = true;
-                Process p = new Process();
-                p.StartInfo = startinfo;
-                p.Start();
-
-                string output = p.StandardOutput.ReadToEnd();
-
-                if (!output.Contains("Ping request could not find host"))
+                using (Process p = new Process())
                 {
-                    //Read the contents between the [ ], strip them and return the string.
-                    int startIndex = output.IndexOf('[') + 1;
-                    int endIndex = output.IndexOf(']');
+                    p.StartInfo = startinfo;
+                    p.Start();
 
-                    ipaddress = output.Substring(startIndex, endIndex - startIndex);
-                }
-                else
-                {
-                    ipaddress = "";
-                    retVal = false;
+                    string output = p.StandardOutput.ReadToEnd();
+                    p.WaitForExit();
+
+                    if (!output.Contains("Ping request could not find host"))
+                    {
+                        //Read the contents between the [ ], strip them and return the string.
+                        int startIndex = output.IndexOf('[') + 1;
+                        int endIndex = output.IndexOf(']');
+
+                        ipaddress = output.Substring(startIndex, endIndex - startIndex);
+                    }
+                    else
+                    {
+                        ipaddress = "";
+                        retVal = false;
+                    }
                 }
             }
             catch (Exception e)
@@ -82,33 +87,34 @@ namespace RENRILIO.FENDABEX.Common
             string message = string.Empty;
             try
             {
-                Process p = new Process();
-
-                p.StartInfo.UseShellExecute = false;
-                p.StartInfo.RedirectStandardOutput = true;
-                p.StartInfo.CreateNoWindow = true;
-                p.StartInfo.Arguments = arguments;
-                p.StartInfo.FileName = exepath;
-                p.Start();
-                message = p.StandardOutput.ReadToEnd();
-
-                p.WaitForExit();
-
-                // Defensive; this shouldn't be possible.
-                if (!p.HasExited)
+                using (Process p = new Process())
                 {
-                    message = "Utility.RunProcess() failed to wait for process to exit before continuing";
-                    Logging.LogCreate().Warn(message);
-                }
+                    p.StartInfo.UseShellExecute = false;
+                    p.StartInfo.RedirectStandardOutput = true;
+                    p.StartInfo.CreateNoWindow = true;
+                    p.StartInfo.Arguments = arguments;
+                    p.StartInfo.FileName = exepath;
+                    p.Start();
+                    message = p.StandardOutput.ReadToEnd();
 
-                if (0 == p.ExitCode)
-                {
-                    retVal = true;
-                }
-                else
-                {
-                    retVal = false;
-                    Logging.LogCreate().Error("Execution of the command '" + exepath + "' with the argument of '" + arguments + "' failed with the following output: " + message);
+                    p.WaitForExit();
+
+                    // Defensive; this shouldn't be possible.
+                    if (!p.HasExited)
+                    {
+                        message = "Utility.RunProcess() failed to wait for process to exit before continuing";
+                        Logging.LogCreate().Warn(message);
+                    }
+
+                    if (0 == p.ExitCode)
+                    {
+                        retVal = true;
+                    }
+                    else
+                    {
+                        retVal = false;
+                        Logging.LogCreate().Error("Execution of the command '" + exepath + "' with the argument of '" + arguments + "' failed with the following output: " + message);
+                    }
                 }
             }
             catch (Exception e)
@@ -244,39 +250,41 @@ namespace RENRILIO.FENDABEX.Common
             bool retVal = true;
             try
             {
-                ServiceController mhSvc = new ServiceController(svcName);
-                TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutInMilliseconds);
-
-                int milliSec = 0;
-                int stopStartMilliSec = 0;
-
-                // Stop service
-                if (mhSvc.Status != ServiceControllerStatus.Stopped)
+                using (ServiceController mhSvc = new ServiceController(svcName))
                 {
-                    milliSec = Environment.TickCount;
+                    TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutInMilliseconds);
+
+                    int milliSec = 0;
+                    int stopStartMilliSec = 0;
+
                     // Stop service
-                    mhSvc.Stop();
-                    mhSvc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                    if (mhSvc.Status != ServiceControllerStatus.Stopped)
+                    {
+                        milliSec = Environment.TickCount;
+                        // Stop service
+                        mhSvc.Stop();
+                        mhSvc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
-                    // record the time after the service stopped.
-                    stopStartMilliSec = Environment.TickCount;
-                }
+                        // record the time after the service stopped.
+                        stopStartMilliSec = Environment.TickCount;
+                    }
 
-                // Calculate the time difference what was spent for stopping service 
-                int total_timeoutInMilliseconds = timeoutInMilliseconds - (stopStartMilliSec - milliSec);
-                if (total_timeoutInMilliseconds > 0)
-                {
-                    // Calculate for waiting for restart service end
-                    timeout = TimeSpan.FromMilliseconds(total_timeoutInMilliseconds);
+                    // Calculate the time difference what was spent for stopping service 
+                    int total_timeoutInMilliseconds = timeoutInMilliseconds - (stopStartMilliSec - milliSec);
+                    if (total_timeoutInMilliseconds > 0)
+                    {
+                        // Calculate for waiting for restart service end
+                        timeout = TimeSpan.FromMilliseconds(total_timeoutInMilliseconds);
 
-                    // Start service using same time deduct.
-                    mhSvc.Start();
-                    mhSvc.WaitForStatus(ServiceControllerStatus.Running, timeout);
-                }
-                else
-                {
-                    Logging.LogCreate().Error(String.Format("The attempt to restart the service '{0}' timed out.", svcName));
-                    retVal = false;
+                        // Start service using same time deduct.
+                        mhSvc.Start();
+                        mhSvc.WaitForStatus(ServiceControllerStatus.Running, timeout);
+                    }
+                    else
+                    {
+                        Logging.LogCreate().Error(String.Format("The attempt to restart the service '{0}' timed out.", svcName));
+                        retVal = false;
+                    }
                 }
             }
             catch (Exception e)
