@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -59,11 +60,13 @@ namespace RENRILIO.FENDABEX.Common
 
                     if (!output.Contains("Ping request could not find host"))
                     {
-                        //Read the contents between the [ ], strip them and return the string.
+                        //Read the contents between the [ ], strip them and return the string; a numeric host has none.
                         int startIndex = output.IndexOf('[') + 1;
                         int endIndex = output.IndexOf(']');
 
-                        ipaddress = output.Substring(startIndex, endIndex - startIndex);
+                        IPAddress address;
+                        ipaddress = startIndex > 0 && endIndex > startIndex ? output.Substring(startIndex, endIndex - startIndex) : IPAddress.TryParse(hostName, out address) ? hostName : "";
+                        retVal = ipaddress.Length > 0;
                     }
                     else
                     {
