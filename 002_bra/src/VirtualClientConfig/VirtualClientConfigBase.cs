@@ -128,9 +128,11 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             bool isRunning = false;
             try
             {
-                ServiceController service = new ServiceController(serviceName, string.IsNullOrEmpty(machineName) ? Dns.GetHostName() : machineName);
-                clusterServiceStatus = service.Status.ToString();
-                isRunning = service.Status == ServiceControllerStatus.Running;
+                using (ServiceController service = new ServiceController(serviceName, string.IsNullOrEmpty(machineName) ? Dns.GetHostName() : machineName))
+                {
+                    clusterServiceStatus = service.Status.ToString();
+                    isRunning = service.Status == ServiceControllerStatus.Running;
+                }
             }
             catch (Exception ex)
             {
@@ -255,7 +257,8 @@ namespace RENRILIO.Garladex.VirtualClientConfig
         /// </summary>
         private static string AgentImagePath(string node)
         {
-            using (RegistryKey key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, node).OpenSubKey(ClusterConstants.servicesKey + ClusterConstants.avbackupKey))
+            using (RegistryKey machine = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, node))
+            using (RegistryKey key = machine.OpenSubKey(ClusterConstants.servicesKey + ClusterConstants.avbackupKey))
             {
                 return key == null ? null : (string)key.GetValue(ClusterConstants.avImagePath);
             }
