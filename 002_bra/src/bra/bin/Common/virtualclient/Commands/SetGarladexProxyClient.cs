@@ -47,6 +47,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                         if (!proxyclient.RestartHelperService(ClusterConstants.winClusterSvcRestartTimeout))
                         {
                             Logging.LogCreate().Error("Failed to restart the RENRILIO Garladex Plug-in Service for Windows. Please try to restart manually.");
+                            WriteError(new ErrorRecord(new ArgumentException("Restart failed"), "Failed to restart the RENRILIO Garladex Plug-in Service for Windows. Please try to restart manually.", ErrorCategory.InvalidResult, NodeName));
                             return;
                         }
                     }
