@@ -128,6 +128,17 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void ProxyFlagThatCannotBeWritten_IsAnError()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                PwshRunner.Run(sample, "Install-AvWindowsPluginService");
+                Directory.CreateDirectory(PluginServiceTests.VarDir + @"\avhypervvss.cmd");
+                Assert.Contains("Set-AvProxyClient: Create Command File", PwshRunner.Run(sample, "Set-AvProxyClient -NodeName (hostname) -InstallProxy $true"));
+            }
+        }
+
+        [Fact]
         public void WrongPassword_LeavesTheServiceAccount()
         {
             using (HostSample sample = new HostSample())

@@ -35,7 +35,10 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                 {
                     WriteProgress(new ProgressRecord(1, msgConfigure, "Creating command files"));
                     Logging.LogCreate().Info("Creating Hypervvss command file");
-                    proxyclient.createCmdFile(ClusterConstants.proxyFlag,ClusterConstants.hypervCmdFileName);
+                    if (!proxyclient.createCmdFile(ClusterConstants.proxyFlag,ClusterConstants.hypervCmdFileName))
+                    {
+                        WriteError(new ErrorRecord(new ArgumentException("Create Command File"), proxyclient.errorString.ToString(), ErrorCategory.InvalidData, NodeName));
+                    }
                 }
 
                 if (ChangeServiceCredentials == true)
