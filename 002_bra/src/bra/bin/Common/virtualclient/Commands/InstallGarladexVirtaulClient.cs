@@ -353,7 +353,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
             if (ipAddrType == IPAddressType.IPv4)
             {
-                result = validateIpAddress(NetMask);
+                result = validateIpAddress(NetMask) && ipAddrType == IPAddressType.IPv4;
             }
             else if (ipAddrType == IPAddressType.IPv6)
             {
