@@ -412,8 +412,11 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                     {
                         try
                         {
-                            Ping pingSender = new Ping();
-                            PingReply reply = pingSender.Send(agentName, 1000);
+                            PingReply reply;
+                            using (Ping pingSender = new Ping())
+                            {
+                                reply = pingSender.Send(agentName, 1000);
+                            }
                             if (reply.Status != IPStatus.Success)
                             {
                                 //no host with that name
