@@ -129,21 +129,22 @@ namespace RENRILIO.FENDABEX.Common
             {
                 using (PrincipalContext oPrincipalContext = new PrincipalContext(ContextType.Domain, domain))
                 {
-                    GroupPrincipal groupName3 = GroupPrincipal.FindByIdentity(oPrincipalContext, groupName);
-                    if (groupName3 != null)
+                    using (GroupPrincipal groupName3 = GroupPrincipal.FindByIdentity(oPrincipalContext, groupName))
                     {
-                        foreach (Principal p in groupName3.GetMembers(true))
+                        if (groupName3 != null)
                         {
-                            for (int i = 0; i < nodes.Count; i++)
+                            foreach (Principal p in groupName3.GetMembers(true))
                             {
-                                if (string.Compare(nodes[i].Name, p.Name.ToString(), true) == 0)
+                                for (int i = 0; i < nodes.Count; i++)
                                 {
-                                    if (!nodesWithAccess.Contains(nodes[i].Name.ToUpper()))
-                                        nodesWithAccess.Add(nodes[i].Name.ToUpper());
+                                    if (string.Compare(nodes[i].Name, p.Name.ToString(), true) == 0)
+                                    {
+                                        if (!nodesWithAccess.Contains(nodes[i].Name.ToUpper()))
+                                            nodesWithAccess.Add(nodes[i].Name.ToUpper());
+                                    }
                                 }
                             }
                         }
-                        groupName3.Dispose();
                     }
                 }
             }
