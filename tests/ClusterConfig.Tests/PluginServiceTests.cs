@@ -52,6 +52,17 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void InstallPluginService_WithTheFullDotNetOnly()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                HostState.Update(doc => HostState.FindMachine(doc, null).Descendants("Key").Single(k => ((string)k.Attribute("Path")).EndsWith(@"\v4\Client")).Remove());
+                PwshRunner.Run(sample, "Install-AvWindowsPluginService");
+                Assert.NotNull(Services.Find(sample.State, HostState.LocalName, "WinClusterSvc"));
+            }
+        }
+
+        [Fact]
         public void SetProxyClient_AddsTheProxyFlag()
         {
             using (HostSample sample = new HostSample())
@@ -103,6 +114,27 @@ namespace ClusterConfig.Tests
                 HostState.Update(doc => HostState.Instances(HostState.FindNamespace(doc, HostState.FindMachine(doc, "NODE2"), @"root\cimv2"), "Win32_Product").Single().Remove());
                 Assert.Contains("Install-AvWindowsPluginService: Invalid configuration", PwshRunner.Run(sample, "Install-AvWindowsPluginService -NodeName NODE2"));
                 Assert.Null(Services.Find(sample.State, HostState.LocalName, "WinClusterSvc"));
+            }
+        }
+
+        [Fact]
+        public void NodeWithoutDotNet_IsAnError()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                HostState.Update(doc => HostState.FindMachine(doc, null).Descendants("Key").Where(k => ((string)k.Attribute("Path")).Contains(@"\NDP\v4\")).Remove());
+                Assert.Contains("Install-AvWindowsPluginService: Failed to Register", PwshRunner.Run(sample, "Install-AvWindowsPluginService"));
+            }
+        }
+
+        [Fact]
+        public void ProxyFlagThatCannotBeWritten_IsAnError()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                PwshRunner.Run(sample, "Install-AvWindowsPluginService");
+                Directory.CreateDirectory(PluginServiceTests.VarDir + @"\avhypervvss.cmd");
+                Assert.Contains("Set-AvProxyClient: Create Command File", PwshRunner.Run(sample, "Set-AvProxyClient -NodeName (hostname) -InstallProxy $true"));
             }
         }
 

@@ -220,6 +220,8 @@ namespace RENRILIO.FENDABEX.Common
             bool retval = false;
 
             int inBufferSize = 100;
+            int inDomainBufferSize = inBufferSize;
+            int inPasswordBufferSize = inBufferSize;
 
             StringBuilder inUserNameBuffer = new StringBuilder(inBufferSize);
             StringBuilder inPasswordBuffer = new StringBuilder(inBufferSize);
@@ -256,9 +258,9 @@ namespace RENRILIO.FENDABEX.Common
                                                            inUserNameBuffer,
                                                            ref inBufferSize,
                                                            inDomainBuffer,
-                                                           ref inBufferSize,
+                                                           ref inDomainBufferSize,
                                                            inPasswordBuffer,
-                                                           ref inBufferSize))
+                                                           ref inPasswordBufferSize))
                     {
                         string username = inUserNameBuffer.ToString();
                         string domain = inDomainBuffer.ToString();
@@ -286,12 +288,17 @@ namespace RENRILIO.FENDABEX.Common
 
                             // change service credentials
                             RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
-                            objProvider.ChangeServiceCredentials(nodename,
-                                                                  svcname,
-                                                                  username,
-                                                                  inPasswordBuffer.ToString());
-
-                            CloseHandle(token1);
+                            try
+                            {
+                                objProvider.ChangeServiceCredentials(nodename,
+                                                                      svcname,
+                                                                      username,
+                                                                      inPasswordBuffer.ToString());
+                            }
+                            finally
+                            {
+                                CloseHandle(token1);
+                            }
 
                             if ((retval = AddPrivileges(nodename, username, "SeServiceLogonRight")) != true)
                             {
@@ -338,6 +345,8 @@ namespace RENRILIO.FENDABEX.Common
             bool retval = false;
 
             int inBufferSize = 100;
+            int inDomainBufferSize = inBufferSize;
+            int inPasswordBufferSize = inBufferSize;
 
             StringBuilder inUserNameBuffer = new StringBuilder(inBufferSize);
             StringBuilder inPasswordBuffer = new StringBuilder(inBufferSize);
@@ -375,9 +384,9 @@ namespace RENRILIO.FENDABEX.Common
                                                            inUserNameBuffer,
                                                            ref inBufferSize,
                                                            inDomainBuffer,
-                                                           ref inBufferSize,
+                                                           ref inDomainBufferSize,
                                                            inPasswordBuffer,
-                                                           ref inBufferSize))
+                                                           ref inPasswordBufferSize))
                     {
                         string username = inUserNameBuffer.ToString();
                         string domain = inDomainBuffer.ToString();
@@ -401,20 +410,29 @@ namespace RENRILIO.FENDABEX.Common
                         {
                             // obtain user name in the form of domain\username
                             username = domain + "\\" + username;
-                            foreach (string nodename in nodes)
+                            bool privilegesAdded = true;
+                            try
                             {
-                                // change service credentials
-                                RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
-                                objProvider.ChangeServiceCredentials(nodename,
-                                                                          svcname,
-                                                                          username,
-                                                                          inPasswordBuffer.ToString());
-                                if ((retval = UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight")) != true)
+                                foreach (string nodename in nodes)
                                 {
-                                    Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} on node {1} ", username, nodename));
+                                    // change service credentials
+                                    RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
+                                    objProvider.ChangeServiceCredentials(nodename,
+                                                                              svcname,
+                                                                              username,
+                                                                              inPasswordBuffer.ToString());
+                                    if (UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight") != true)
+                                    {
+                                        privilegesAdded = false;
+                                        Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} on node {1} ", username, nodename));
+                                    }
                                 }
+                                retval = privilegesAdded;
                             }
-                            CloseHandle(token1);
+                            finally
+                            {
+                                CloseHandle(token1);
+                            }
                         }
                         else
                         {

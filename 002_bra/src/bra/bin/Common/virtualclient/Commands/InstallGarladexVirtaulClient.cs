@@ -175,6 +175,8 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                                 
                                 ErrorRecord errorRecord = new ErrorRecord(new ArgumentException("Create Command File"), virtualclient.errorString.ToString(), ErrorCategory.InvalidData, ClusterNetworkName);
                                 WriteError(errorRecord );
+                                Logging.CloseLog();
+                                return;
                             }
 
 
@@ -351,7 +353,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
             if (ipAddrType == IPAddressType.IPv4)
             {
-                result = validateIpAddress(NetMask);
+                result = validateIpAddress(NetMask) && ipAddrType == IPAddressType.IPv4;
             }
             else if (ipAddrType == IPAddressType.IPv6)
             {
@@ -410,8 +412,11 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                     {
                         try
                         {
-                            Ping pingSender = new Ping();
-                            PingReply reply = pingSender.Send(agentName, 1000);
+                            PingReply reply;
+                            using (Ping pingSender = new Ping())
+                            {
+                                reply = pingSender.Send(agentName, 1000);
+                            }
                             if (reply.Status != IPStatus.Success)
                             {
                                 //no host with that name

@@ -35,7 +35,10 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                 {
                     WriteProgress(new ProgressRecord(1, msgConfigure, "Creating command files"));
                     Logging.LogCreate().Info("Creating Hypervvss command file");
-                    proxyclient.createCmdFile(ClusterConstants.proxyFlag,ClusterConstants.hypervCmdFileName);
+                    if (!proxyclient.createCmdFile(ClusterConstants.proxyFlag,ClusterConstants.hypervCmdFileName))
+                    {
+                        WriteError(new ErrorRecord(new ArgumentException("Create Command File"), proxyclient.errorString.ToString(), ErrorCategory.InvalidData, NodeName));
+                    }
                 }
 
                 if (ChangeServiceCredentials == true)
@@ -47,6 +50,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                         if (!proxyclient.RestartHelperService(ClusterConstants.winClusterSvcRestartTimeout))
                         {
                             Logging.LogCreate().Error("Failed to restart the RENRILIO Garladex Plug-in Service for Windows. Please try to restart manually.");
+                            WriteError(new ErrorRecord(new ArgumentException("Restart failed"), "Failed to restart the RENRILIO Garladex Plug-in Service for Windows. Please try to restart manually.", ErrorCategory.InvalidResult, NodeName));
                             return;
                         }
                     }
