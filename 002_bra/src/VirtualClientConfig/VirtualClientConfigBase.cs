@@ -128,11 +128,9 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             bool isRunning = false;
             try
             {
-                using (ServiceController service = new ServiceController(serviceName, string.IsNullOrEmpty(machineName) ? Dns.GetHostName() : machineName))
-                {
-                    clusterServiceStatus = service.Status.ToString();
-                    isRunning = service.Status == ServiceControllerStatus.Running;
-                }
+                using ServiceController service = new ServiceController(serviceName, string.IsNullOrEmpty(machineName) ? Dns.GetHostName() : machineName);
+                clusterServiceStatus = service.Status.ToString();
+                isRunning = service.Status == ServiceControllerStatus.Running;
             }
             catch (Exception ex)
             {

@@ -290,7 +290,7 @@ namespace RENRILIO.FENDABEX.Common
                             RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
                             try
                             {
-                                objProvider.ChangeServiceCredentials(nodename,
+                                retval = objProvider.ChangeServiceCredentials(nodename,
                                                                       svcname,
                                                                       username,
                                                                       inPasswordBuffer.ToString());
@@ -300,7 +300,7 @@ namespace RENRILIO.FENDABEX.Common
                                 CloseHandle(token1);
                             }
 
-                            if ((retval = AddPrivileges(nodename, username, "SeServiceLogonRight")) != true)
+                            if ((retval = AddPrivileges(nodename, username, "SeServiceLogonRight") && retval) != true)
                             {
                                 Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} ", username));
                             }
@@ -410,24 +410,24 @@ namespace RENRILIO.FENDABEX.Common
                         {
                             // obtain user name in the form of domain\username
                             username = domain + "\\" + username;
-                            bool privilegesAdded = true;
+                            bool allNodesChanged = true;
                             try
                             {
                                 foreach (string nodename in nodes)
                                 {
                                     // change service credentials
                                     RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider objProvider = new RENRILIO.FENDABEX.WMI.CIMv2.Cimv2DataProvider();
-                                    objProvider.ChangeServiceCredentials(nodename,
+                                    allNodesChanged = objProvider.ChangeServiceCredentials(nodename,
                                                                               svcname,
                                                                               username,
-                                                                              inPasswordBuffer.ToString());
+                                                                              inPasswordBuffer.ToString()) && allNodesChanged;
                                     if (UserAuthentication.AddPrivileges(nodename, username, "SeServiceLogonRight") != true)
                                     {
-                                        privilegesAdded = false;
+                                        allNodesChanged = false;
                                         Logging.LogCreate().Error(String.Format("Failed to assign privilege to user {0} on node {1} ", username, nodename));
                                     }
                                 }
-                                retval = privilegesAdded;
+                                retval = allNodesChanged;
                             }
                             finally
                             {

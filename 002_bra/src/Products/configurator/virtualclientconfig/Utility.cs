@@ -28,13 +28,11 @@ namespace RENRILIO.FENDABEX.Common
         internal static object GetLocalMachineRegValue(string path, string param)
         {
             object value = null;
-            using (RegistryKey machine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
-            using (RegistryKey key = machine.OpenSubKey(path))
+            using RegistryKey machine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+            using RegistryKey key = machine.OpenSubKey(path);
+            if (key != null)
             {
-                if (key != null)
-                {
-                    value = key.GetValue(param);
-                }
+                value = key.GetValue(param);
             }
             return value;
         }
@@ -50,29 +48,27 @@ namespace RENRILIO.FENDABEX.Common
                 startinfo.RedirectStandardOutput = true;
                 startinfo.UseShellExecute = false;
                 startinfo.CreateNoWindow = true;
-                using (Process p = new Process())
+                using Process p = new Process();
+                p.StartInfo = startinfo;
+                p.Start();
+
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+
+                if (!output.Contains("Ping request could not find host"))
                 {
-                    p.StartInfo = startinfo;
-                    p.Start();
+                    //Read the contents between the [ ], strip them and return the string; a numeric host has none.
+                    int startIndex = output.IndexOf('[') + 1;
+                    int endIndex = output.IndexOf(']');
 
-                    string output = p.StandardOutput.ReadToEnd();
-                    p.WaitForExit();
-
-                    if (!output.Contains("Ping request could not find host"))
-                    {
-                        //Read the contents between the [ ], strip them and return the string; a numeric host has none.
-                        int startIndex = output.IndexOf('[') + 1;
-                        int endIndex = output.IndexOf(']');
-
-                        IPAddress address;
-                        ipaddress = startIndex > 0 && endIndex > startIndex ? output.Substring(startIndex, endIndex - startIndex) : IPAddress.TryParse(hostName, out address) ? hostName : "";
-                        retVal = ipaddress.Length > 0;
-                    }
-                    else
-                    {
-                        ipaddress = "";
-                        retVal = false;
-                    }
+                    IPAddress address;
+                    ipaddress = startIndex > 0 && endIndex > startIndex ? output.Substring(startIndex, endIndex - startIndex) : IPAddress.TryParse(hostName, out address) ? hostName : "";
+                    retVal = ipaddress.Length > 0;
+                }
+                else
+                {
+                    ipaddress = "";
+                    retVal = false;
                 }
             }
             catch (Exception e)
@@ -90,34 +86,33 @@ namespace RENRILIO.FENDABEX.Common
             string message = string.Empty;
             try
             {
-                using (Process p = new Process())
+                using Process p = new Process();
+
+                p.StartInfo.UseShellExecute = false;
+                p.StartInfo.RedirectStandardOutput = true;
+                p.StartInfo.CreateNoWindow = true;
+                p.StartInfo.Arguments = arguments;
+                p.StartInfo.FileName = exepath;
+                p.Start();
+                message = p.StandardOutput.ReadToEnd();
+
+                p.WaitForExit();
+
+                // Defensive; this shouldn't be possible.
+                if (!p.HasExited)
                 {
-                    p.StartInfo.UseShellExecute = false;
-                    p.StartInfo.RedirectStandardOutput = true;
-                    p.StartInfo.CreateNoWindow = true;
-                    p.StartInfo.Arguments = arguments;
-                    p.StartInfo.FileName = exepath;
-                    p.Start();
-                    message = p.StandardOutput.ReadToEnd();
+                    message = "Utility.RunProcess() failed to wait for process to exit before continuing";
+                    Logging.LogCreate().Warn(message);
+                }
 
-                    p.WaitForExit();
-
-                    // Defensive; this shouldn't be possible.
-                    if (!p.HasExited)
-                    {
-                        message = "Utility.RunProcess() failed to wait for process to exit before continuing";
-                        Logging.LogCreate().Warn(message);
-                    }
-
-                    if (0 == p.ExitCode)
-                    {
-                        retVal = true;
-                    }
-                    else
-                    {
-                        retVal = false;
-                        Logging.LogCreate().Error("Execution of the command '" + exepath + "' with the argument of '" + arguments + "' failed with the following output: " + message);
-                    }
+                if (0 == p.ExitCode)
+                {
+                    retVal = true;
+                }
+                else
+                {
+                    retVal = false;
+                    Logging.LogCreate().Error("Execution of the command '" + exepath + "' with the argument of '" + arguments + "' failed with the following output: " + message);
                 }
             }
             catch (Exception e)
@@ -253,41 +248,39 @@ namespace RENRILIO.FENDABEX.Common
             bool retVal = true;
             try
             {
-                using (ServiceController mhSvc = new ServiceController(svcName))
+                using ServiceController mhSvc = new ServiceController(svcName);
+                TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutInMilliseconds);
+
+                int milliSec = 0;
+                int stopStartMilliSec = 0;
+
+                // Stop service
+                if (mhSvc.Status != ServiceControllerStatus.Stopped)
                 {
-                    TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutInMilliseconds);
-
-                    int milliSec = 0;
-                    int stopStartMilliSec = 0;
-
+                    milliSec = Environment.TickCount;
                     // Stop service
-                    if (mhSvc.Status != ServiceControllerStatus.Stopped)
-                    {
-                        milliSec = Environment.TickCount;
-                        // Stop service
-                        mhSvc.Stop();
-                        mhSvc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                    mhSvc.Stop();
+                    mhSvc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
-                        // record the time after the service stopped.
-                        stopStartMilliSec = Environment.TickCount;
-                    }
+                    // record the time after the service stopped.
+                    stopStartMilliSec = Environment.TickCount;
+                }
 
-                    // Calculate the time difference what was spent for stopping service 
-                    int total_timeoutInMilliseconds = timeoutInMilliseconds - (stopStartMilliSec - milliSec);
-                    if (total_timeoutInMilliseconds > 0)
-                    {
-                        // Calculate for waiting for restart service end
-                        timeout = TimeSpan.FromMilliseconds(total_timeoutInMilliseconds);
+                // Calculate the time difference what was spent for stopping service 
+                int total_timeoutInMilliseconds = timeoutInMilliseconds - (stopStartMilliSec - milliSec);
+                if (total_timeoutInMilliseconds > 0)
+                {
+                    // Calculate for waiting for restart service end
+                    timeout = TimeSpan.FromMilliseconds(total_timeoutInMilliseconds);
 
-                        // Start service using same time deduct.
-                        mhSvc.Start();
-                        mhSvc.WaitForStatus(ServiceControllerStatus.Running, timeout);
-                    }
-                    else
-                    {
-                        Logging.LogCreate().Error(String.Format("The attempt to restart the service '{0}' timed out.", svcName));
-                        retVal = false;
-                    }
+                    // Start service using same time deduct.
+                    mhSvc.Start();
+                    mhSvc.WaitForStatus(ServiceControllerStatus.Running, timeout);
+                }
+                else
+                {
+                    Logging.LogCreate().Error(String.Format("The attempt to restart the service '{0}' timed out.", svcName));
+                    retVal = false;
                 }
             }
             catch (Exception e)

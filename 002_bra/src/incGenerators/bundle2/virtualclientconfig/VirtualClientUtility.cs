@@ -129,22 +129,21 @@ namespace RENRILIO.FENDABEX.Common
             {
                 using (PrincipalContext oPrincipalContext = new PrincipalContext(ContextType.Domain, domain))
                 {
-                    using (GroupPrincipal groupName3 = GroupPrincipal.FindByIdentity(oPrincipalContext, groupName))
+                    using GroupPrincipal groupName3 = GroupPrincipal.FindByIdentity(oPrincipalContext, groupName);
+                    if (groupName3 != null)
                     {
-                        if (groupName3 != null)
+                        foreach (Principal p in groupName3.GetMembers(true))
                         {
-                            foreach (Principal p in groupName3.GetMembers(true))
+                            for (int i = 0; i < nodes.Count; i++)
                             {
-                                for (int i = 0; i < nodes.Count; i++)
+                                if (string.Compare(nodes[i].Name, p.Name.ToString(), true) == 0)
                                 {
-                                    if (string.Compare(nodes[i].Name, p.Name.ToString(), true) == 0)
-                                    {
-                                        if (!nodesWithAccess.Contains(nodes[i].Name.ToUpper()))
-                                            nodesWithAccess.Add(nodes[i].Name.ToUpper());
-                                    }
+                                    if (!nodesWithAccess.Contains(nodes[i].Name.ToUpper()))
+                                        nodesWithAccess.Add(nodes[i].Name.ToUpper());
                                 }
                             }
                         }
+                        groupName3.Dispose();
                     }
                 }
             }
