@@ -62,7 +62,7 @@ namespace ClusterConfig.Tests
         [Fact]
         public void GroupQueries_ReadOwnerAndTypeOnWindowsServer2016()
         {
-            using (HostSample sample = new HostSample())
+            using (new HostSample())
             {
                 HostState.Update(doc => HostState.SetText(HostState.FindMachine(doc, HostState.LocalName).Descendants("Instance").Single(i => (string)i.Attribute("Class") == "Win32_OperatingSystem"), "Version", "string", "10.0.14393"));
                 ClusterDataProvider provider = new ClusterDataProvider();

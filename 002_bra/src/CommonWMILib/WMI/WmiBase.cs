@@ -23,13 +23,11 @@ namespace RENRILIO.FENDABEX.WMI
         #region Constructors
         internal WmiBase()
         {
-            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Version FROM Win32_OperatingSystem"))
-            using (ManagementObjectCollection results = searcher.Get())
-            {
-                foreach (ManagementObject os in results)
-                    using (os)
-                        OS = new System.OperatingSystem(PlatformID.Win32NT, new Version((string)os["Version"]));
-            }
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Version FROM Win32_OperatingSystem");
+            using ManagementObjectCollection results = searcher.Get();
+            foreach (ManagementObject os in results)
+                using (os)
+                    OS = new System.OperatingSystem(PlatformID.Win32NT, new Version((string)os["Version"]));
         }
         #endregion
 

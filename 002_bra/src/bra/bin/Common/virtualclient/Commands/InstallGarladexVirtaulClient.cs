@@ -353,6 +353,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
             if (ipAddrType == IPAddressType.IPv4)
             {
+                // validateIpAddress sets ipAddrType to the mask's own family
                 result = validateIpAddress(NetMask) && ipAddrType == IPAddressType.IPv4;
             }
             else if (ipAddrType == IPAddressType.IPv6)
@@ -412,11 +413,8 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                     {
                         try
                         {
-                            PingReply reply;
-                            using (Ping pingSender = new Ping())
-                            {
-                                reply = pingSender.Send(agentName, 1000);
-                            }
+                            using Ping pingSender = new Ping();
+                            PingReply reply = pingSender.Send(agentName, 1000);
                             if (reply.Status != IPStatus.Success)
                             {
                                 //no host with that name
