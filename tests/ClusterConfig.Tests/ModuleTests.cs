@@ -65,6 +65,19 @@ namespace ClusterConfig.Tests
         }
 
         [Fact]
+        public void Set_MovesAnIPv6ClientToItsNewVarDir()
+        {
+            using (HostSample sample = new HostSample())
+            {
+                PwshRunner.Run(sample, NewClient.Replace("-IpAddress 198.51.100.40 -NetMask 255.255.255.0", "-IpAddress fd00::40 -NetMask 64"));
+                PwshRunner.Run(sample, "Set-AvVirtualClient -ClusterServiceName '" + Group + "' -Vardir '\\\\fileserver\\vc\\var2'");
+
+                Assert.Equal("fd00::40", Address(sample.State));
+                Assert.True(File.Exists(@"\\fileserver\vc\var2\cid.bin"));
+            }
+        }
+
+        [Fact]
         public void Remove_DeletesTheClientAndDeregisters()
         {
             using (HostSample sample = new HostSample())

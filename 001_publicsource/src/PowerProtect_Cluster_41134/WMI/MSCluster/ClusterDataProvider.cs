@@ -1954,13 +1954,14 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                         try
                                         {
                                             string type = (item3["Type"] == null) ? "" : (string)item3["Type"];
-                                            if (type.Equals("IP Address"))
+                                            if (type.Equals("IP Address") || type.Equals("IPv6 Address"))
                                             {
                                                 ManagementBaseObject ipAddrProperty = (ManagementBaseObject)item3["PrivateProperties"];
+                                                string maskProperty = type.Equals("IP Address") ? "SubnetMask" : "PrefixLength";
 
                                                 clusterGroupAgent.BackupAgentIP = (ipAddrProperty["Address"] == null) ? ClusterConstants.NotAvailableStringConst : (string)ipAddrProperty["Address"];
                                                 clusterGroupAgent.SelectedClusterNetwork = (ipAddrProperty["Network"] == null) ? ClusterConstants.NotAvailableStringConst : (string)ipAddrProperty["Network"];
-                                                clusterGroupAgent.BackupAgentMask = (ipAddrProperty["SubnetMask"] == null) ? ClusterConstants.NotAvailableStringConst : (string)ipAddrProperty["SubnetMask"];
+                                                clusterGroupAgent.BackupAgentMask = (ipAddrProperty[maskProperty] == null) ? ClusterConstants.NotAvailableStringConst : ipAddrProperty[maskProperty].ToString();
                                                 break;
                                             }
                                         }
