@@ -42,15 +42,15 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
             ManagementObjectSearcher searcher = null;
             ManagementObjectCollection queryCollection = null;
             List<FENDABEX.FileServer.FileShare> shares = new List<RENRILIO.FENDABEX.FileServer.FileShare>();
-            string machine = string.Empty;
+            string namespacePath = string.Empty;
             if (hostName != string.Empty)
-                machine = @"\\" + hostName + @"\root\cimv2";
+                namespacePath = @"\\" + hostName + @"\root\cimv2";
             else
-                machine = @"root\cimv2";
+                namespacePath = @"root\cimv2";
             try
             {
                 Common.Logging.LogCreate().Info(string.Format("Get the file shares under the host {0}", hostName));
-                ManagementScope scope = new ManagementScope(machine, null);
+                ManagementScope scope = new ManagementScope(namespacePath, null);
                 scope.Connect();
                 Common.Logging.LogCreate().Info(string.Format("Connected with management scope. Start query execution."));
                 string queryString = null;
@@ -85,22 +85,22 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                         {
                             //Get the file share info
                             Common.Logging.LogCreate().Info(string.Format("Start parsing the file share {0}", name));
-                            RENRILIO.FENDABEX.FileServer.FileShare svr = new RENRILIO.FENDABEX.FileServer.FileShare();
+                            RENRILIO.FENDABEX.FileServer.FileShare fileShare = new RENRILIO.FENDABEX.FileServer.FileShare();
                             int ipos = name.LastIndexOf('\\');
-                            svr.Name = name.Substring(ipos + 1);
-                            svr.Path = share["Path"].ToString();
-                            svr.Description = share["Description"].ToString();
+                            fileShare.Name = name.Substring(ipos + 1);
+                            fileShare.Path = share["Path"].ToString();
+                            fileShare.Description = share["Description"].ToString();
                             //this hostName may be a virtual hostname of a file server
                             string fileServer = name.Substring(2, ipos - 2);
                             if (sharesDic.ContainsKey(fileServer))
-                                sharesDic[fileServer].Add(svr);
+                                sharesDic[fileServer].Add(fileShare);
                             else
                             {
                                 List<FENDABEX.FileServer.FileShare> sharesList = new List<RENRILIO.FENDABEX.FileServer.FileShare>();
-                                sharesList.Add(svr);
+                                sharesList.Add(fileShare);
                                 sharesDic.Add(fileServer, sharesList);
                             }
-                            Common.Logging.LogCreate().Info(string.Format("Got the file share: Name {0} path {1} description {2}", svr.Name, svr.Path, svr.Description));
+                            Common.Logging.LogCreate().Info(string.Format("Got the file share: Name {0} path {1} description {2}", fileShare.Name, fileShare.Path, fileShare.Description));
                         }
                         else
                             continue;//this is not a file server, ignor it
@@ -144,7 +144,7 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 {
                     string hostName = null;
                     //This is cluster, the node for the file server is a virtual node
-                    if (int.Parse(fileServer.Type) == 114)
+                    if (int.Parse(fileServer.Type) == (int)MSCluster.MSClusterGroupService.ClusterGroupTypes.ScaleoutFileServer)
                         hostName = string.Empty;
                     //This is a client without the cluster
                     else
@@ -300,13 +300,13 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
             try
             {
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
-                string inParam = string.Format("Win32_Service.Name='{0}'", svcname);
-                Common.Logging.LogCreate().Info(inParam);
+                string servicePath = string.Format("Win32_Service.Name='{0}'", svcname);
+                Common.Logging.LogCreate().Info(servicePath);
                 ObjectGetOptions options = new ObjectGetOptions(null);
-                ManagementPath managementPath = new ManagementPath(inParam);
-                ManagementObject managementClass = new ManagementObject(scope, managementPath, options);
+                ManagementPath managementPath = new ManagementPath(servicePath);
+                ManagementObject service = new ManagementObject(scope, managementPath, options);
                 ManagementBaseObject inParams =
-                    managementClass.GetMethodParameters("Change");
+                    service.GetMethodParameters("Change");
 
                 // Apply the parameters to create.
                 inParams["StartName"] = username;
@@ -314,7 +314,7 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
 
                 // Invoke the create method.
                 ManagementBaseObject result =
-                managementClass.InvokeMethod("Change", inParams, null);
+                service.InvokeMethod("Change", inParams, null);
 
                 uint rc = (uint)result.Properties["ReturnValue"].Value;
                 if (rc != 0)
@@ -343,12 +343,12 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
             try
             {
                 ManagementScope scope = GetWmiConnection(nodename, wmi_cimv2_name_space);
-                string inParam = string.Format("Win32_Service.Name='{0}'", svcname);
+                string servicePath = string.Format("Win32_Service.Name='{0}'", svcname);
                 ObjectGetOptions options = new ObjectGetOptions(null);
-                ManagementPath managementPath = new ManagementPath(inParam);
-                ManagementObject managementClass = new ManagementObject(scope, managementPath, options);
+                ManagementPath managementPath = new ManagementPath(servicePath);
+                ManagementObject service = new ManagementObject(scope, managementPath, options);
                 ManagementBaseObject result =
-                managementClass.InvokeMethod("delete", null, null);
+                service.InvokeMethod("delete", null, null);
 
                 uint rc = (uint)result.Properties["ReturnValue"].Value;
                 if (rc != 0)
@@ -414,9 +414,9 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ObjectQuery query = new ObjectQuery(queryString);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 using (ManagementObjectCollection queryCollection = searcher.Get())
-                foreach (ManagementObject svc in queryCollection)
+                foreach (ManagementObject computerSystem in queryCollection)
                 {
-                    result = svc[propertyName].ToString();
+                    result = computerSystem[propertyName].ToString();
                     Common.Logging.LogCreate().Info(string.Format("{0}: {1} ", propertyName, result));
                     break;
                 }
@@ -444,10 +444,10 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ObjectQuery query = new ObjectQuery(queryString);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 using (ManagementObjectCollection queryCollection = searcher.Get())
-                foreach (ManagementObject svc in queryCollection)
+                foreach (ManagementObject product in queryCollection)
                 {
-                    Common.Logging.LogCreate().Info(string.Format("{0}: {1} ", nodename, svc["Name"].ToString()));
-                    if (productname.Equals(svc["Name"].ToString()))
+                    Common.Logging.LogCreate().Info(string.Format("{0}: {1} ", nodename, product["Name"].ToString()));
+                    if (productname.Equals(product["Name"].ToString()))
                     {
                         result = true;
                         break;
@@ -477,11 +477,11 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ObjectQuery query = new ObjectQuery(queryString);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 using (ManagementObjectCollection queryCollection = searcher.Get())
-                foreach (ManagementObject svc in queryCollection)
+                foreach (ManagementObject product in queryCollection)
                 {
-                    if (productname.Equals(svc["Name"].ToString()))
+                    if (productname.Equals(product["Name"].ToString()))
                     {
-                        installPath =  svc["installlocation"].ToString();
+                        installPath =  product["installlocation"].ToString();
                         Common.Logging.LogCreate().Info(string.Format("{0} Productname: {1}  Location :  {2}",nodename,productname,installPath));
                         break;
                     }
@@ -512,10 +512,10 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ObjectQuery query = new ObjectQuery(queryString);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 using (ManagementObjectCollection queryCollection = searcher.Get())
-                foreach (ManagementObject svc in queryCollection)
+                foreach (ManagementObject operatingSystem in queryCollection)
                 {
-                    Common.Logging.LogCreate().Info(string.Format("GetOSVersion {0}: {1} ", nodename, svc["Name"].ToString()));
-                    osName = svc["Name"].ToString();
+                    Common.Logging.LogCreate().Info(string.Format("GetOSVersion {0}: {1} ", nodename, operatingSystem["Name"].ToString()));
+                    osName = operatingSystem["Name"].ToString();
                     break; //On Windows 64-bit there could be to matches. clus and win32 .. just get 1
                 }
             }
@@ -542,10 +542,10 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ObjectQuery query = new ObjectQuery(queryString);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 using (ManagementObjectCollection queryCollection = searcher.Get())
-                foreach (ManagementObject svc in queryCollection)
+                foreach (ManagementObject operatingSystem in queryCollection)
                 {
-                    Common.Logging.LogCreate().Info(string.Format("GetOSVersion {0}: {1} ", nodename, svc["Version"].ToString()));
-                    osVersion = svc["Version"].ToString();
+                    Common.Logging.LogCreate().Info(string.Format("GetOSVersion {0}: {1} ", nodename, operatingSystem["Version"].ToString()));
+                    osVersion = operatingSystem["Version"].ToString();
                     break; //On Windows 64-bit there could be to matches. clus and win32 .. just get 1
                 }
             }
@@ -573,9 +573,9 @@ namespace RENRILIO.FENDABEX.WMI.CIMv2
                 ObjectQuery query = new ObjectQuery(queryString);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 using (ManagementObjectCollection queryCollection = searcher.Get())
-                foreach (ManagementObject svc in queryCollection)
+                foreach (ManagementObject feature in queryCollection)
                 {
-                    if (rolename.Equals(svc["Name"].ToString()))
+                    if (rolename.Equals(feature["Name"].ToString()))
                     {
                         result = true;
                         break;

@@ -275,7 +275,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         vm = new HypervVm();
                         type = vmMgmtObj["Type"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["Type"].ToString();
                         // Get various info
-                        vm.CsvGroupName = vmMgmtObj["OwnerGroup"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerGroup"].ToString().ToString();
+                        vm.CsvGroupName = vmMgmtObj["OwnerGroup"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerGroup"].ToString();
                         vm.CsvResourceName = vmMgmtObj["Name"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["Name"].ToString();
                         vm.OwnerNodeName = vmMgmtObj["OwnerNode"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerNode"].ToString();
 
@@ -536,7 +536,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                             }
 
                             // Get various info
-                            vm.CsvGroupName = vmMgmtObj["OwnerGroup"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerGroup"].ToString().ToString();
+                            vm.CsvGroupName = vmMgmtObj["OwnerGroup"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerGroup"].ToString();
                             vm.CsvResourceName = vmMgmtObj["Name"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["Name"].ToString();
                             vm.OwnerNodeName = vmMgmtObj["OwnerNode"] == null ? ClusterConstants.NotAvailableStringConst : vmMgmtObj["OwnerNode"].ToString();
 
@@ -578,7 +578,6 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
             ManagementObjectSearcher mgmtObjSearcher = null;
             ManagementObjectCollection mgmtObjCollection = null;
             ClusterFileServer fileServer = new ClusterFileServer();
-            String namespacename = wmiClusterNameSpaceLocalNode;
 
             try
             {
@@ -586,7 +585,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
 
                 ConnectionOptions localConnectionOptions = new ConnectionOptions();
                 localConnectionOptions.Authentication = AuthenticationLevel.PacketPrivacy;
-                scope = new ManagementScope(namespacename, localConnectionOptions);
+                scope = new ManagementScope(wmiClusterNameSpaceLocalNode, localConnectionOptions);
                 scope.Connect();
 
                 String queryString = String.Format("Select Name, OwnerNode, GroupType from mscluster_resourcegroup where (grouptype=100 Or grouptype=114) and name like '%{0}%'", EscapeWqlString(fileServerName));
@@ -810,9 +809,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         if (name.CompareTo(resourceName) == 0)
                         {
                             ManagementBaseObject property = (ManagementBaseObject)listItem.Properties["PrivateProperties"].Value;
-                            string result = (property[propertyname]).ToString();
-
-                            return result;
+                            return property[propertyname].ToString();
                         }
                     }
                 }
@@ -1115,13 +1112,13 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
 
                     isOnlineSql = false;
                     collectionKeys = new List<string>();
-                    foreach (ManagementObject groupOwnerCollection in ownerCollection)
+                    foreach (ManagementObject ownerGroupObject in ownerCollection)
                     {
-                        groupOwner = groupOwnerCollection;
-                        if (PropertyContains(groupOwnerCollection.Properties, "State", ref collectionKeys) && Convert.ToUInt32(groupOwnerCollection["State"]) != 0)
+                        groupOwner = ownerGroupObject;
+                        if (PropertyContains(ownerGroupObject.Properties, "State", ref collectionKeys) && Convert.ToUInt32(ownerGroupObject["State"]) != 0)
                         {
-                            Logging.LogCreate().Debug(String.Format("Skipping Cluster resouce '{0}', because it state is '{1}'", (string)groupOwnerCollection["Name"], 
-                                ((MSClusterGroupService.ResourceGroupCurrentState)Convert.ToUInt32(groupOwnerCollection["State"])).ToString()));
+                            Logging.LogCreate().Debug(String.Format("Skipping Cluster resouce '{0}', because it state is '{1}'", (string)ownerGroupObject["Name"], 
+                                ((MSClusterGroupService.ResourceGroupCurrentState)Convert.ToUInt32(ownerGroupObject["State"])).ToString()));
                             break;
                         }
 
@@ -1385,8 +1382,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 {
                     Logging.LogCreate().Debug(string.Format("Current owner '{0}' before parsing.", nodeWithResource.ToString()));
                     targetNode = nodeWithResource["GroupComponent"].ToString();
-                    string junk = targetNode.Split('=')[1];
-                    targetNode = junk.Trim('\"');
+                    targetNode = targetNode.Split('=')[1].Trim('\"');
                     Logging.LogCreate().Debug(string.Format("Current owner '{0}' was added", targetNode));
                     break;
                 }
@@ -1437,14 +1433,14 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// <summary>
         /// Search for Win32_Volume class to locate mount point of drive letter
         /// </summary>
-        /// <param name="deviceId">Serial number of mount point</param>
+        /// <param name="serialNumber">Serial number of mount point</param>
         /// <returns>Mount point as a one letter string </returns>
-        private string SearchForMount(UInt32 deviceId)
+        private string SearchForMount(UInt32 serialNumber)
         {
             Logging.LogCreate().Debug(string.Format("Detected volume, search for mount point..."));
-            string query = string.Format("SELECT * FROM Win32_Volume where SerialNumber = {0}", deviceId);
-            ObjectQuery ownerQuery = new ObjectQuery(query);
-            string targetPoint = string.Empty;
+            string query = string.Format("SELECT * FROM Win32_Volume where SerialNumber = {0}", serialNumber);
+            ObjectQuery volumeQuery = new ObjectQuery(query);
+            string mountPoint = string.Empty;
 
             try
             {
@@ -1456,13 +1452,13 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 }
                 Logging.LogCreate().Debug("Successfully connected with the namespace root\\CIMV2.");
                 Logging.LogCreate().Debug((String.Format("Start executing the query {0}", query)));
-                ManagementObjectSearcher owners = new ManagementObjectSearcher(cimScope, ownerQuery);
-                ManagementObjectCollection ownersList = owners.Get();
-                foreach (ManagementObject owner in ownersList)
+                ManagementObjectSearcher volumeSearcher = new ManagementObjectSearcher(cimScope, volumeQuery);
+                ManagementObjectCollection volumes = volumeSearcher.Get();
+                foreach (ManagementObject volume in volumes)
                 {
                     
-                    targetPoint = owner.GetPropertyValue("Name").ToString();
-                    Logging.LogCreate().Debug(string.Format("Get mount '{0}' point of disk '{1}'", targetPoint, deviceId));
+                    mountPoint = volume.GetPropertyValue("Name").ToString();
+                    Logging.LogCreate().Debug(string.Format("Get mount '{0}' point of disk '{1}'", mountPoint, serialNumber));
                     break;
                 }
                 Logging.LogCreate().Debug((String.Format("Finished executing the query.")));
@@ -1473,7 +1469,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 Logging.LogCreate().Debug(errMsg);
             }
 
-            return targetPoint;
+            return mountPoint;
         }
 
         /// <summary>
@@ -1501,7 +1497,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 bool isOnline;
                 List<string> containedProperties;
                 string resourceName, resourceType;
-                ManagementObjectCollection comports;
+                ManagementObjectCollection groupResources;
 
                 foreach (ManagementObject rawGroup in resourceCollection)
                 {
@@ -1552,13 +1548,13 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                 Logging.LogCreate().Info(String.Format("Found availability group: {0} with listener: {1}", availabilityGroup.Name, availabilityGroup.ResourceNetworkName));
                                 query = "ASSOCIATORS OF {" + ownerGroupName + "} where ResultClass=MSCluster_Resource";
                                 Logging.LogCreate().Debug(String.Format("WMI query: {0}", query));
-                                comports = QueryPropertyCollection(query);
-                                if (comports == null || comports.Count == 0)
+                                groupResources = QueryPropertyCollection(query);
+                                if (groupResources == null || groupResources.Count == 0)
                                 {
                                     Logging.LogCreate().Debug(String.Format("MSCluster_Resource {0} without associators was skipped.", availabilityGroup.ResourceNetworkName));
                                     continue;
                                 }
-                                foreach (ManagementBaseObject item in comports)
+                                foreach (ManagementBaseObject item in groupResources)
                                 {
                                     resourceName = item["Name"] == null ? string.Empty : item["Name"].ToString();
                                     Logging.LogCreate().Debug(String.Format("Found resource: {0}", resourceName));
@@ -1933,30 +1929,30 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                             GetSeparator(clusterGroupAgent.ClusterAgentServiceResource);
 
                             string query = "ASSOCIATORS OF {" + item.ToString() + "} WHERE ResultClass=MSCluster_ResourceGroup";
-                            ManagementObjectCollection resGroup = QueryPropertyCollection(query);
-                            if (resGroup != null && resGroup.Count != 0)
+                            ManagementObjectCollection resourceGroups = QueryPropertyCollection(query);
+                            if (resourceGroups != null && resourceGroups.Count != 0)
                             {
-                                foreach (ManagementObject item2 in resGroup)
+                                foreach (ManagementObject resourceGroup in resourceGroups)
                                 {
-                                    clusterGroupAgent.ClusterGroup = (item2["Name"] == null) ? ClusterConstants.NotAvailableStringConst : (string)item2["Name"];
+                                    clusterGroupAgent.ClusterGroup = (resourceGroup["Name"] == null) ? ClusterConstants.NotAvailableStringConst : (string)resourceGroup["Name"];
                                     GetSeparator(clusterGroupAgent.ClusterGroup);
 
-                                    string query2 = "ASSOCIATORS OF {" + item2.ToString() + "} WHERE Role = GroupComponent";
-                                    ManagementObjectCollection collection = QueryPropertyCollection(query2);
+                                    string groupResourcesQuery = "ASSOCIATORS OF {" + resourceGroup.ToString() + "} WHERE Role = GroupComponent";
+                                    ManagementObjectCollection collection = QueryPropertyCollection(groupResourcesQuery);
                                     if (collection == null)
                                     {
                                         Logging.LogCreate().Info(String.Format("Skipping qurey for {0} cluster group.",clusterGroupAgent.ClusterGroup));
                                         continue;
                                     }
 
-                                    foreach (ManagementObject item3 in collection)
+                                    foreach (ManagementObject groupResource in collection)
                                     {
                                         try
                                         {
-                                            string type = (item3["Type"] == null) ? "" : (string)item3["Type"];
+                                            string type = (groupResource["Type"] == null) ? "" : (string)groupResource["Type"];
                                             if (type.Equals("IP Address") || type.Equals("IPv6 Address"))
                                             {
-                                                ManagementBaseObject ipAddrProperty = (ManagementBaseObject)item3["PrivateProperties"];
+                                                ManagementBaseObject ipAddrProperty = (ManagementBaseObject)groupResource["PrivateProperties"];
                                                 string maskProperty = type.Equals("IP Address") ? "SubnetMask" : "PrefixLength";
 
                                                 clusterGroupAgent.BackupAgentIP = (ipAddrProperty["Address"] == null) ? ClusterConstants.NotAvailableStringConst : (string)ipAddrProperty["Address"];
@@ -2085,8 +2081,8 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                         }
                         else
                         {
-                            // The group type property is not available on this OS, so the group is treated as a file server group (100)
-                            service.GroupType = 100;
+                            // The group type property is not available on this OS, so the group is treated as a file server group
+                            service.GroupType = (ulong)MSClusterGroupService.ClusterGroupTypes.FileServer;
                         }
 
                         FillFSParameters(ref service, listItem);
@@ -2168,7 +2164,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                                     Logging.LogCreate().Debug(String.Format("{0} File service state is: '{1}'", service.Name, service.State.ToString()));
                                                 }
                 
-                                                service.GroupType = 0x64;
+                                                service.GroupType = (ulong)MSClusterGroupService.ClusterGroupTypes.FileServer;
                                                 string partOfGroupName = "True";
                                                 ManagementObject clusterResourceGroup = null;
                                                 service.DnsName = GetFromClusterResource(listItem, ref partOfGroupName, ref clusterResourceGroup, ref service);
@@ -2398,9 +2394,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// <returns>Result true or false</returns>
         private bool PropertyContains(PropertyDataCollection propertiesCol, string property, ref List<string> propertyColList)
         {
-            foreach(PropertyData bPropretiesList in propertiesCol)
+            foreach(PropertyData propertyData in propertiesCol)
             {
-                propertyColList.Add(bPropretiesList.Name);
+                propertyColList.Add(propertyData.Name);
             }
 
             return propertyColList.Contains(property);
@@ -2418,11 +2414,11 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                     return output;
                 }
 
-                List<string> parametars = new List<string>(rawProperty.Split(new string[] { @" --" }, StringSplitOptions.None));
+                List<string> startupParameters = new List<string>(rawProperty.Split(new string[] { @" --" }, StringSplitOptions.None));
                 Logging.LogCreate().Debug(String.Format("Startup parametrs: {0}", rawProperty.Trim()));
-                string junk = parametars.Find(x => x.Contains(parameter)).TrimStart('-').Trim();
-                junk = junk.Split('=')[1];
-                output = junk.Trim('\"');
+                string parameterValue = startupParameters.Find(x => x.Contains(parameter)).TrimStart('-').Trim();
+                parameterValue = parameterValue.Split('=')[1];
+                output = parameterValue.Trim('\"');
                 Logging.LogCreate().Debug(String.Format("{0} parameters: {1}", parameter, output));
             }
             catch (Exception e)
@@ -2436,9 +2432,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// <summary>
         /// Returns a collection of managed objects of one of associators of the current instance. Microsoft docs at: https://msdn.microsoft.com/en-us/library/windows/desktop/ff384987%28v=vs.85%29.aspx
         /// </summary>
-        /// <param name="manageobject">Object to search</param>
+        /// <param name="managementObject">Object to search</param>
         /// <returns>List of targeted associators in raw format</returns>
-        private List<ManagementObject> GetAssociatorsOf(ManagementObject manageobject)
+        private List<ManagementObject> GetAssociatorsOf(ManagementObject managementObject)
         {
             List<ManagementObject> output = new List<ManagementObject>();
 
@@ -2448,9 +2444,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 connection.Authentication = AuthenticationLevel.PacketPrivacy;
                 scope = new ManagementScope(wmiClusterNameSpaceLocalNode, connection);
                 scope.Connect();
-                ObjectQuery owners = new ObjectQuery(string.Format("ASSOCIATORS OF {{{0}}}", manageobject.ToString()));
-                Logging.LogCreate().Debug(String.Format("Query: {0}", owners.QueryString));
-                ManagementObjectSearcher responseObjSearcher = new ManagementObjectSearcher(scope, owners);
+                ObjectQuery associatorsQuery = new ObjectQuery(string.Format("ASSOCIATORS OF {{{0}}}", managementObject.ToString()));
+                Logging.LogCreate().Debug(String.Format("Query: {0}", associatorsQuery.QueryString));
+                ManagementObjectSearcher responseObjSearcher = new ManagementObjectSearcher(scope, associatorsQuery);
                 ManagementObjectCollection response = responseObjSearcher.Get();
                 if (response != null)
                 {
@@ -2473,18 +2469,18 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// </summary>
         private string GetDNSNameFromClusterResource(ManagementObject mgmtObj)
         {
-            string dnsName = string.Empty;
+            string groupOwner = string.Empty;
             ManagementObject clusterResourceGroup = null;
-            MSClusterGroupService clusterServiceHandler = new MSClusterGroupService();
-            return GetFromClusterResource(mgmtObj, ref dnsName, ref clusterResourceGroup, ref clusterServiceHandler);
+            MSClusterGroupService groupService = new MSClusterGroupService();
+            return GetFromClusterResource(mgmtObj, ref groupOwner, ref clusterResourceGroup, ref groupService);
         }
 
         /// <summary>
         /// Returns a collection of managed objects of one of associators of the given object path.
         /// </summary>
-        /// <param name="manageobject">Object path to get its associators</param>
+        /// <param name="objectPath">Object path to get its associators</param>
         /// <returns>List of target string item names</returns>
-        private List<string> GetAssociatorsOf(string manageobject)
+        private List<string> GetAssociatorsOf(string objectPath)
         {
             List<string> output = new List<string>();
 
@@ -2494,9 +2490,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                 connection.Authentication = AuthenticationLevel.PacketPrivacy;
                 scope = new ManagementScope(wmiClusterNameSpaceLocalNode, connection);
                 scope.Connect();
-                ObjectQuery owners = new ObjectQuery(string.Format("ASSOCIATORS OF {{{0}}}", manageobject));
-                Logging.LogCreate().Debug(String.Format("Query: {0}", owners.QueryString));
-                ManagementObjectSearcher responseObjSearcher = new ManagementObjectSearcher(scope, owners);
+                ObjectQuery associatorsQuery = new ObjectQuery(string.Format("ASSOCIATORS OF {{{0}}}", objectPath));
+                Logging.LogCreate().Debug(String.Format("Query: {0}", associatorsQuery.QueryString));
+                ManagementObjectSearcher responseObjSearcher = new ManagementObjectSearcher(scope, associatorsQuery);
                 ManagementObjectCollection response = responseObjSearcher.Get();
                 if (response != null)
                 {
@@ -2520,9 +2516,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// <param name="mgmtObj">Object to query in order to find the DNS name and network name and unify clusterServiceResourcePrefix</param>
         /// <param name="groupOwner">Indentify onwer group of element or service</param>
         /// <param name="groupOwnerObj">ManagementObject of group owner</param>
-        /// <param name="clusterservicehandler">Current service</param>
+        /// <param name="groupService">Current service</param>
         /// <returns>DNS name if existst or empty string</returns>
-        private string GetFromClusterResource(ManagementObject mgmtObj, ref string groupOwner, ref ManagementObject groupOwnerObj, ref MSClusterGroupService clusterservicehandler)
+        private string GetFromClusterResource(ManagementObject mgmtObj, ref string groupOwner, ref ManagementObject groupOwnerObj, ref MSClusterGroupService groupService)
         {
             string dnsName = ClusterConstants.NotInstalledStringConst;
             if (mgmtObj == null)
@@ -2574,7 +2570,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                         if (privateProperties != null)
                                         {
                                             dnsName = (string)privateProperties["DnsName"];
-                                            clusterservicehandler.DnsNames.Add(dnsName);
+                                            groupService.DnsNames.Add(dnsName);
                                             Logging.LogCreate().Debug(String.Format("{0} is Network Name and private props was detected {1}", item.ToString(), dnsName));
                                         }
                                     }
@@ -2585,7 +2581,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
                                         if (privateProperties != null)
                                         {
                                             string ipAddress = (string)privateProperties["Address"];
-                                            clusterservicehandler.IpAddresses.Add(ipAddress);
+                                            groupService.IpAddresses.Add(ipAddress);
                                             Logging.LogCreate().Debug(String.Format("{0} is IP Address and private props was detected {1}", item.ToString(), ipAddress));
                                         }
                                     }
@@ -2712,7 +2708,6 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         {
             ManagementObjectSearcher mgmtObjSearcher = null;
             ManagementObjectCollection mgmtObjCollection = null;
-            String namespacename = wmiClusterNameSpaceLocalNode;
             try
             {
                 if (clusterName.Length == 0)
@@ -2726,7 +2721,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
 
                 ConnectionOptions localConnectionOptions = new ConnectionOptions();
                 localConnectionOptions.Authentication = AuthenticationLevel.PacketPrivacy;
-                scope = new ManagementScope(namespacename, localConnectionOptions);
+                scope = new ManagementScope(wmiClusterNameSpaceLocalNode, localConnectionOptions);
                 scope.Connect();
 
                 // WMI query for the owner of a cluster
@@ -2735,9 +2730,9 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
 
                 mgmtObjSearcher = new ManagementObjectSearcher(scope, query);
                 mgmtObjCollection = mgmtObjSearcher.Get();
-                foreach (ManagementObject fs in mgmtObjCollection)
+                foreach (ManagementObject cluster in mgmtObjCollection)
                 {
-                    return fs["__SERVER"].ToString();
+                    return cluster["__SERVER"].ToString();
                 }
             }
             catch (Exception e)

@@ -244,12 +244,12 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// <summary>
         /// Add a node to the list of nodes in the availability group.
         /// </summary>
-        /// <param name="tempName">Node to add to available nodes list.</param>
+        /// <param name="nodeName">Node to add to available nodes list.</param>
         /// <returns>Result of node addition.</returns>
-        internal bool AddNode(string tempName)
+        internal bool AddNode(string nodeName)
         {
-            if ( !Nodes.Contains (tempName) ) {
-                Nodes.Add (tempName);
+            if ( !Nodes.Contains (nodeName) ) {
+                Nodes.Add (nodeName);
                 return true;
             }
             return false;
@@ -265,10 +265,10 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
             ShareDisks = new List<ShareDisk>();
         }
 
-        internal void AddShareDisk(ShareDisk tempName)
+        internal void AddShareDisk(ShareDisk shareDisk)
         {
-            if ( !ShareDisks.Contains(tempName) )
-                ShareDisks.Add (tempName);
+            if ( !ShareDisks.Contains(shareDisk) )
+                ShareDisks.Add (shareDisk);
         }
     }
 
@@ -281,20 +281,20 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
             ShareDisks = new List<ShareDisk>();
         }
 
-        internal void AddShareDisk(ShareDisk tempName)
+        internal void AddShareDisk(ShareDisk shareDisk)
         {
-            if ( !ShareDisks.Contains(tempName) )
-                ShareDisks.Add (tempName);
+            if ( !ShareDisks.Contains(shareDisk) )
+                ShareDisks.Add (shareDisk);
         }
 
         /// <summary>
         /// Add a listener to the list of listeners for this availabilty group.
         /// </summary>
-        /// <param name="tempName">Listener to add.</param>
-        internal void AddListener(string tempName)
+        /// <param name="listener">Listener to add.</param>
+        internal void AddListener(string listener)
         {
-            if ( !Listeners.Contains(tempName) )
-                Listeners.Add (tempName);
+            if ( !Listeners.Contains(listener) )
+                Listeners.Add (listener);
         }
     }
 
