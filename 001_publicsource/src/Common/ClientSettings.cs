@@ -221,7 +221,7 @@ namespace RENRILIO.FENDABEX.Common
         internal string GarladexBackupDomain { get; set; }
         internal string GarladexSysDir { get; set; }
         internal string DefaultGarladexClusterVarDir { get; set; }
-        internal string NetBinIP { get; set; }
+        internal string NetBindIP { get; set; }
 
         /// <summary>
         /// True when the agent is given the server's name (--mcsaddr) rather than its IP address.
@@ -243,7 +243,7 @@ namespace RENRILIO.FENDABEX.Common
             GarladexBackupDomain = ClusterConstants.DefaultGarladexClientDomain;
             GarladexSysDir = string.Empty;
             DefaultGarladexClusterVarDir = string.Empty;
-            NetBinIP = ClusterConstants.NotAvailableStringConst;
+            NetBindIP = ClusterConstants.NotAvailableStringConst;
             UseServerNameNotIP = true;
             CreatedDirectories = new List<DirectoryInfo>();
         }
@@ -412,7 +412,7 @@ namespace RENRILIO.FENDABEX.Common
         private bool availabilityForInstall;
         private string selectedGroupListener = ClusterConstants.NotAvailableStringConst;
         private string currentOwner = ClusterConstants.NotAvailableStringConst;
-        private string availatilityGroupName = ClusterConstants.NotAvailableStringConst;
+        private string availabilityGroupName = ClusterConstants.NotAvailableStringConst;
         #region Public properties
 
         internal bool AvailabilityForInstall {
@@ -442,12 +442,12 @@ namespace RENRILIO.FENDABEX.Common
             }
         }
 
-        internal string AvailatilityGroupName {
-            get { return availatilityGroupName; }
+        internal string AvailabilityGroupName {
+            get { return availabilityGroupName; }
             set
             {
-                Logging.LogCreate().Debug("Changing " + "AlwaysonClientSettings" + ".AvailatilityGroupName" + " from '" + availatilityGroupName.ToString() + "' to '" + value.ToString() + "'.");
-                availatilityGroupName = value;
+                Logging.LogCreate().Debug("Changing " + "AlwaysonClientSettings" + ".AvailabilityGroupName" + " from '" + availabilityGroupName.ToString() + "' to '" + value.ToString() + "'.");
+                availabilityGroupName = value;
             }
         }
 
@@ -622,7 +622,7 @@ namespace RENRILIO.FENDABEX.Common
 
     class ClusterGroupService
     {
-        private ulong groupType = 9999;
+        private ulong groupType = (ulong)MSClusterGroupService.ClusterGroupTypes.Unknown;
         private MSClusterGroupService.ClusterGroupTypes clusterGroupType = MSClusterGroupService.ClusterGroupTypes.Unknown;
         public UInt64 AutoFailbackType { get; set; }
         public string Caption { get; set; }        
@@ -659,7 +659,7 @@ namespace RENRILIO.FENDABEX.Common
             DefaultOwner = 0;
             Description = ClusterConstants.NotAvailableStringConst;
             Flags = 0;
-            GroupType = 9999;
+            GroupType = (ulong)MSClusterGroupService.ClusterGroupTypes.Unknown;
             Id = ClusterConstants.NotAvailableStringConst;
             IsCore = false;
             DnsName = ClusterConstants.NotAvailableStringConst;
@@ -714,8 +714,7 @@ namespace RENRILIO.FENDABEX.Common
 
         public string ToInfoString()
         {
-            string info = "Name = " + Name + ", DnsName = " + DnsName + ", Caption = " + Caption + ", GroupType = " + ClusterGroupType.ToString() + ", Id = " + Id + ", OwnerNode = " + OwnerNode + ", Status = " + Status;
-            return info;
+            return "Name = " + Name + ", DnsName = " + DnsName + ", Caption = " + Caption + ", GroupType = " + ClusterGroupType.ToString() + ", Id = " + Id + ", OwnerNode = " + OwnerNode + ", Status = " + Status;
         }
     }
 }

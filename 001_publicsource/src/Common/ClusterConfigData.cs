@@ -500,7 +500,7 @@ namespace RENRILIO.FENDABEX.Common
                     {
                         // Get our data from the avCluster. 
                         // Note that these have already been saved to the registry by the plugin app during install
-                        // Get the server name and port to use for αAgentLocal 
+                        // Get the server name and port, and the agent local port
                         agentSettings.GarladexBackupDomain = clusterAgent.GarladexBackupDomain;
                         agentSettings.GarladexServerName = clusterAgent.GarladexServerName;
                         agentSettings.GarladexServerPortNumber = clusterAgent.GarladexServerPortNumber;
@@ -577,14 +577,14 @@ namespace RENRILIO.FENDABEX.Common
                     return null;
             }
 
-            // 是否处于使用测试数据的函数
+            // Unless the test data is used
             if (!USE_TEST_DATA)
             {
-                // 确保WMI类型符合规范
+                // Make sure the WMI data provider is valid
                 if (IsWmiDataProviderValid())
                 {
                     GarladexAgentFlags avAgentInfo = new GarladexAgentFlags(pinFile);
-                    // 会直接获得相应服务器的配置数据
+                    // Gets the configuration data of the server directly
                     wmiClusterDataProvider.AvAgentInfo = avAgentInfo;
                     GetClusterGroupAgentProperties();
 
@@ -592,7 +592,7 @@ namespace RENRILIO.FENDABEX.Common
                     {
                         if (DoesClusterAgentResourceExist())
                         {
-                            // 集群机器的基本备份IP、掩码，名字
+                            // The backup IP, mask and name of the cluster client
                             settings.BackupAgentIP = clusterAgent.BackupAgentIP;
                             settings.BackupAgentMask = clusterAgent.BackupAgentMask;
                             settings.BackupAgentName = clusterAgent.BackupAgentName;
@@ -610,7 +610,7 @@ namespace RENRILIO.FENDABEX.Common
 						Logging.LogCreate().Warn("Unable to set initial cluster client settings because our Cluster Agent is invalid. This is expected if the cluster has not yet been configured.");
 					}
 					
-					// 这部分是在集群组修改名字之后通过检查去赋予合适的名字
+					// After the cluster group was renamed, check and assign the proper names
                     settings.BackupAgentName = Helpers.IsStringUninitialized(settings.BackupAgentName) ? BackupAgentName : settings.BackupAgentName;
                     settings.ClusterGroup = Helpers.IsStringUninitialized(settings.ClusterGroup) ? ClusterGroup : settings.ClusterGroup;
                 }
@@ -646,12 +646,12 @@ namespace RENRILIO.FENDABEX.Common
             settings.GarladexClusterVarDir = string.Empty;    // This is populated by support dll, avscc.exe, so leave blank here.
             settings.GarladexClusterSysDir = string.Empty;    // This is populated by support dll, avscc.exe, so leave blank here.
 
-            int totalIs = 0;
+            int installedGroupCount = 0;
             foreach (AvailabilityGroup item in AvailabilityGroups)
             {
                 if (item.IsInstalled)
                 {
-                    totalIs++;
+                    installedGroupCount++;
                 }
             }
             if (AvailabilityGroups.Count == 0)
@@ -659,17 +659,17 @@ namespace RENRILIO.FENDABEX.Common
                 settings.IsInstalled = false;
                 settings.AvailabilityForInstall = false;
             }
-            else if (totalIs == 0)
+            else if (installedGroupCount == 0)
             {
                 settings.IsInstalled = false;
                 settings.AvailabilityForInstall = true;
             }
-            else if (totalIs < AvailabilityGroups.Count)
+            else if (installedGroupCount < AvailabilityGroups.Count)
             {
                 settings.IsInstalled = true;
                 settings.AvailabilityForInstall = true;
             }
-            else if (totalIs == AvailabilityGroups.Count)
+            else if (installedGroupCount == AvailabilityGroups.Count)
             {
                 settings.IsInstalled = true;
                 settings.AvailabilityForInstall = false;
@@ -695,12 +695,12 @@ namespace RENRILIO.FENDABEX.Common
                     settings.GarladexClusterVarDir = string.Empty;    // This is populated by support dll, avscc.exe, so leave blank here.
                     settings.GarladexClusterSysDir = string.Empty;    // This is populated by support dll, avscc.exe, so leave blank here.
 
-                    int totalIs = 0;
+                    int installedGroupCount = 0;
                     foreach (SharepointGroup item in SharepointGroups)
                     {
                         if (item.IsInstalled)
                         {
-                            totalIs++;
+                            installedGroupCount++;
                         }
                     }
                     if (sharepointGroups.Count == 0)
@@ -708,17 +708,17 @@ namespace RENRILIO.FENDABEX.Common
                         settings.IsInstalled = false;
                         settings.AvailabilityForInstall = false;
                     }
-                    else if (totalIs == 0)
+                    else if (installedGroupCount == 0)
                     {
                         settings.IsInstalled = false;
                         settings.AvailabilityForInstall = true;
                     }
-                    else if (totalIs < sharepointGroups.Count)
+                    else if (installedGroupCount < sharepointGroups.Count)
                     {
                         settings.IsInstalled = true;
                         settings.AvailabilityForInstall = true;
                     }
-                    else if (totalIs == sharepointGroups.Count)
+                    else if (installedGroupCount == sharepointGroups.Count)
                     {
                         settings.IsInstalled = true;
                         settings.AvailabilityForInstall = false;
@@ -792,12 +792,12 @@ namespace RENRILIO.FENDABEX.Common
             settings.GarladexClusterVarDir = string.Empty;    // This is populated by support dll, avscc.exe, so leave blank here.
             settings.GarladexClusterSysDir = string.Empty;    // This is populated by support dll, avscc.exe, so leave blank here.
 
-            int totalIs = 0;
+            int installedGroupCount = 0;
             foreach (SqlGroup item in SqlGroups)
             {
                 if (item.IsInstalled)
                 {
-                    totalIs++;
+                    installedGroupCount++;
                 }
             }
             if (SqlGroups.Count == 0)
@@ -805,17 +805,17 @@ namespace RENRILIO.FENDABEX.Common
                 settings.IsInstalled = false;
                 settings.AvailabilityForInstall = false;
             }
-            else if (totalIs == 0)
+            else if (installedGroupCount == 0)
             {
                 settings.IsInstalled = false;
                 settings.AvailabilityForInstall = true;
             }
-            else if (totalIs < SqlGroups.Count)
+            else if (installedGroupCount < SqlGroups.Count)
             {
                 settings.IsInstalled = true;
                 settings.AvailabilityForInstall = true;
             }
-            else if (totalIs == SqlGroups.Count)
+            else if (installedGroupCount == SqlGroups.Count)
             {
                 settings.IsInstalled = true;
                 settings.AvailabilityForInstall = false;
@@ -1570,7 +1570,7 @@ namespace RENRILIO.FENDABEX.Common
         ///<param>None</param>
         ///<returns>N/A</returns>
         ///<exceptions>None</exceptions>
-        private void RetriveClusterSqlGroupList()
+        private void RetrieveClusterSqlGroupList()
         {
             sqlGroups.Clear();
             if (wmiClusterDataProvider != null && wmiClusterDataProvider.WmiSqlGroupList != null)
@@ -1755,19 +1755,19 @@ namespace RENRILIO.FENDABEX.Common
              return;
           }
          
-            //  只有在内部和客户端允许
+            //  Only a network that allows both internal and client access
             // By default the cluster cluster provides a network for both Internal Cluster Communications and client access.
-            ClusterNetwork resultOne = null;
+            ClusterNetwork selectedNetwork = null;
             foreach (ClusterNetwork cn in ClusterNetworks)
             {
                 if (cn.Role == ClusterNetworkRole.ClusterNetworkRoleInternalAndClient)
                 {
-                    resultOne = cn;
+                    selectedNetwork = cn;
                 }
             }
-            if (resultOne == null)
+            if (selectedNetwork == null)
             {
-                resultOne = ClusterNetworks[0];
+                selectedNetwork = ClusterNetworks[0];
             }
 
             if (clusterAgent != null)
@@ -1782,30 +1782,30 @@ namespace RENRILIO.FENDABEX.Common
                         {
                             if (cn.Name.ToUpper().Equals(clusterAgent.SelectedClusterNetwork.ToUpper()))
                             {
-                                resultOne = cn;
-                                Logging.LogCreate().Debug("Setting selected cluster network as '" + resultOne.Name + "'");
+                                selectedNetwork = cn;
+                                Logging.LogCreate().Debug("Setting selected cluster network as '" + selectedNetwork.Name + "'");
                                 break;
                             }
                         }
                     }
                     catch (Exception Ex)
                     {
-                        Logging.LogCreate().Error("Unable to get the selected cluster network due to the following error: " + Ex.Message + ". We will use the first one found: '" + resultOne.Name + "'");
+                        Logging.LogCreate().Error("Unable to get the selected cluster network due to the following error: " + Ex.Message + ". We will use the first one found: '" + selectedNetwork.Name + "'");
                     }
                 }
                 else
                 {
-                    Logging.LogCreate().Warn("Unable to get the selected cluster network because the cluster group agent does not have a selected cluster network. We will use the first one found: '" + resultOne.Name + "'");
+                    Logging.LogCreate().Warn("Unable to get the selected cluster network because the cluster group agent does not have a selected cluster network. We will use the first one found: '" + selectedNetwork.Name + "'");
                 }
             }
             else
             {
-               Logging.LogCreate().Warn("Unable to get the selected cluster network because the cluster group agent is invalid.. We will use the first one found: '" + resultOne.Name + "'");
+               Logging.LogCreate().Warn("Unable to get the selected cluster network because the cluster group agent is invalid.. We will use the first one found: '" + selectedNetwork.Name + "'");
 
             }
 
-            Logging.LogCreate().Info("Setting selected cluster network '" + resultOne.Name + "'.");
-           selectedClusterNetwork = resultOne; // This is the resource that the avagent will be using
+            Logging.LogCreate().Info("Setting selected cluster network '" + selectedNetwork.Name + "'.");
+           selectedClusterNetwork = selectedNetwork; // This is the resource that the avagent will be using
         }
         #endregion Private_Methods
 
@@ -2116,7 +2116,7 @@ namespace RENRILIO.FENDABEX.Common
                 // Re-grab the SQL groups if after a refresh our list is reset
                 if (sqlGroups == null || sqlGroups.Count == 0)
                 {
-                    RetriveClusterSqlGroupList();   // Grabs the SQL groups from WMI
+                    RetrieveClusterSqlGroupList();   // Grabs the SQL groups from WMI
                 }
                 return sqlGroups;
             }

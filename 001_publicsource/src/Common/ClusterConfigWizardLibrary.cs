@@ -63,8 +63,7 @@ namespace RENRILIO.FENDABEX.Common
         {
             const string SUCCESSFUL = "successful";
             const string UNSUCCESSFUL = "unsuccessful";
-            string result = statusCode ? SUCCESSFUL : UNSUCCESSFUL;
-            return result;
+            return statusCode ? SUCCESSFUL : UNSUCCESSFUL;
         }
 
         /// <summary>
@@ -94,10 +93,10 @@ namespace RENRILIO.FENDABEX.Common
                 }
                 else
                 {
-                    string dealingFileLine = String.Empty;
+                    string fileLine = String.Empty;
                     DateTimeFormatInfo providerInfo;
                     DateTime result;
-                    Int64 dealingDateTimeTicks = 0;
+                    Int64 lineDateTimeTicks = 0;
                     Int64 dateTimeStartTicks = operationStartTime.Ticks;
                     Int64 dateTimeEndTicks = operationEndTime.Ticks;
                     int numCharInDatetimeFormat = 0;
@@ -121,22 +120,22 @@ namespace RENRILIO.FENDABEX.Common
                         {
                             // The reader buffers ahead of the stream, so the start of each line is counted from the bytes read
                             long lineStartPosition = linePosition;
-                            dealingFileLine = read.ReadLine();
-                            linePosition += read.CurrentEncoding.GetByteCount(dealingFileLine + Environment.NewLine);
-                            dealingFileLine = dealingFileLine.Trim();
-                            dealingDateTimeTicks = 0;
+                            fileLine = read.ReadLine();
+                            linePosition += read.CurrentEncoding.GetByteCount(fileLine + Environment.NewLine);
+                            fileLine = fileLine.Trim();
+                            lineDateTimeTicks = 0;
                             if (obtainDateOnly)
                             {
-                                if (dealingFileLine.Length <= numCharInDatetimeFormat)
+                                if (fileLine.Length <= numCharInDatetimeFormat)
                                 {
                                     continue;
                                 }
-                                string dateTime = dealingFileLine.Substring(0, numCharInDatetimeFormat);
+                                string dateTime = fileLine.Substring(0, numCharInDatetimeFormat);
                                 try
                                 {
                                     result = DateTime.Parse(dateTime);
-                                    dealingDateTimeTicks = result.Ticks;
-                                    if (dateTimeStartTicks == dealingDateTimeTicks && startTimePosition == 0)
+                                    lineDateTimeTicks = result.Ticks;
+                                    if (dateTimeStartTicks == lineDateTimeTicks && startTimePosition == 0)
                                         startTimePosition = lineStartPosition;
                                 }
                                 catch (Exception)
@@ -146,9 +145,9 @@ namespace RENRILIO.FENDABEX.Common
                                 }
                             }
 
-                            if (!obtainDateOnly || (dateTimeStartTicks <= dealingDateTimeTicks && dateTimeEndTicks >= dealingDateTimeTicks))
+                            if (!obtainDateOnly || (dateTimeStartTicks <= lineDateTimeTicks && dateTimeEndTicks >= lineDateTimeTicks))
                             {
-                                if (dealingFileLine.Contains(entryText))
+                                if (fileLine.Contains(entryText))
                                 {
                                     isFound = true;
                                     Logging.LogCreate().Info("Found the following text '" + entryText + "' in the file '" + logfilePath + "'.");
@@ -365,16 +364,16 @@ namespace RENRILIO.FENDABEX.Common
                 if (success)
                 {
                     instDir = regVal.ToString();
-                    int avagentFound = instDir.IndexOf(ClusterConstants.avAgentExeName);
-                    if (avagentFound != -1)
+                    int avagentIndex = instDir.IndexOf(ClusterConstants.avAgentExeName);
+                    if (avagentIndex != -1)
                     {
                         if (instDir[0] == '"')
                         {
-                            instDir = instDir.Substring(1, avagentFound - 1);
+                            instDir = instDir.Substring(1, avagentIndex - 1);
                         }
                         else
                         {
-                            instDir = instDir.Substring(0, avagentFound);
+                            instDir = instDir.Substring(0, avagentIndex);
                         }
                     }
 
@@ -428,16 +427,16 @@ namespace RENRILIO.FENDABEX.Common
             if (installPath != string.Empty)
             {
                 success = true;
-                int avagentFound = installPath.IndexOf(ClusterConstants.avAgentExeName);
-                if (avagentFound != -1)
+                int avagentIndex = installPath.IndexOf(ClusterConstants.avAgentExeName);
+                if (avagentIndex != -1)
                 {
                     if (installPath[0] == '"')
                     {
-                        installPath = installPath.Substring(1, avagentFound - 1);
+                        installPath = installPath.Substring(1, avagentIndex - 1);
                     }
                     else
                     {
-                        installPath = installPath.Substring(0, avagentFound);
+                        installPath = installPath.Substring(0, avagentIndex);
                     }
                 }
 
@@ -527,10 +526,10 @@ namespace RENRILIO.FENDABEX.Common
         internal static string clusterGroup = "Cluster Group";
 
         // File extensions
-        internal static string exeExtenstion = ".exe";
-        internal static string cmdExtenstion = ".cmd";
-        internal static string pinExtenstion = ".pin";
-        internal static string logExtenstion = ".log";
+        internal static string exeExtension = ".exe";
+        internal static string cmdExtension = ".cmd";
+        internal static string pinExtension = ".pin";
+        internal static string logExtension = ".log";
         internal static string vmrsExtension = ".VMRS";
         internal static string vmcxExtension = ".vmcx";
 
@@ -558,7 +557,7 @@ namespace RENRILIO.FENDABEX.Common
         internal static string sysDirParameter = "--sysdir=";
         internal static string pinIncludeParameter = "--pin_include=";
         internal static string hostNameParameter = "--hostname=";
-        internal static string mcsPortParemter = "--mcsport=";
+        internal static string mcsPortParameter = "--mcsport=";
         internal static string agentLocalPortParameter = "--agentlocalport=";
         internal static string disableNonLocalPortParameter = "--disable_nonlocal_listenport=";
         internal static string clusterNodeFlag = "--clusternode=";
@@ -647,7 +646,7 @@ namespace RENRILIO.FENDABEX.Common
         // avagent error mcs and gsan local mismatch problem
         internal static string AvagentMcsAndGsanErrorCode = "MCS#114";
         // avagent error client exists in another domain
-        internal static string AvagentClientExistsInAnotehrDomainErrorCode = "MCS#115";
+        internal static string AvagentClientExistsInAnotherDomainErrorCode = "MCS#115";
 
         internal static string ClusterStorage = "clusterstorage";
 

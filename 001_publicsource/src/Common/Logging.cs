@@ -22,7 +22,7 @@ namespace RENRILIO.FENDABEX.Common
         {
             string logDir = Path.GetDirectoryName(typeof(Logging).Assembly.Location);
             Assembly entryAssembly = Assembly.GetEntryAssembly();
-            string logName = (entryAssembly != null ? entryAssembly.GetName().Name : "av_cluster_config") + ClusterConstants.logExtenstion;
+            string logName = (entryAssembly != null ? entryAssembly.GetName().Name : "av_cluster_config") + ClusterConstants.logExtension;
             try
             {
                 logWriter = new StreamWriter(Path.Combine(logDir, logName), true);

@@ -51,7 +51,7 @@ namespace RENRILIO.FENDABEX.Common
         private FailoverClientSettings failoverClientSettings;
         private AlwaysonClientSettings alwaysonClientSettings;
         private FederatedClientSettings virtualClientSettings;
-        private SharepointClientSettings sharepointClientSetting;
+        private SharepointClientSettings sharepointClientSettings;
         private SqlClientSettings sqlClientSettings;
 
         #region Constructors
@@ -162,11 +162,11 @@ namespace RENRILIO.FENDABEX.Common
         {
             get
             {
-                return this.sharepointClientSetting;
+                return this.sharepointClientSettings;
             }
             set
             {
-                this.sharepointClientSetting = value;
+                this.sharepointClientSettings = value;
             }
         }
 
@@ -201,8 +201,8 @@ namespace RENRILIO.FENDABEX.Common
         internal bool RetrieveClientSettings(ClusterConfigData clusterConfigData, string defaultGarladexClusterVarDir)
         {
             bool isClientSettingsRead = false;
-            ClientSettingsBase inbuiltSettings = this.GetClientSettings();
-            if (inbuiltSettings != null && !(this.isCleared)) // if we have already done this and it has not been cleared, no need to do anything....
+            ClientSettingsBase existingSettings = this.GetClientSettings();
+            if (existingSettings != null && !(this.isCleared)) // if we have already done this and it has not been cleared, no need to do anything....
             {
                 return true;
             }

@@ -406,7 +406,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
         private string ServiceProgram
         {
-            get { return installPath + "bin\\" + ClusterConstants.winClusterSvcName + ClusterConstants.exeExtenstion; }
+            get { return installPath + "bin\\" + ClusterConstants.winClusterSvcName + ClusterConstants.exeExtension; }
         }
 
         public bool RunRegAsm(string node)
@@ -442,7 +442,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
         public bool removeLogFiles(string node)
         {
             bool removed = true;
-            foreach (string logFile in new[] { ClusterConstants.winClusterSvcName + ClusterConstants.logExtenstion, ClusterConstants.hypervLogFileName })
+            foreach (string logFile in new[] { ClusterConstants.winClusterSvcName + ClusterConstants.logExtension, ClusterConstants.hypervLogFileName })
             {
                 try
                 {

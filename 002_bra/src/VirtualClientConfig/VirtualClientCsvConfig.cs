@@ -13,7 +13,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
     /// </summary>
     public class VirtualClientCsvConfig : VirtualClientConfig
     {
-        private static string pinFile = "avhypervvss" + ClusterConstants.pinExtenstion;
+        private static string pinFile = "avhypervvss" + ClusterConstants.pinExtension;
 
         /// <summary>
         /// Seconds to wait for the agent to register once its group is started.
@@ -50,7 +50,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
             StringBuilder parameters = new StringBuilder(ClusterConstants.serviceParameter);
             parameters.Append(" " + ClusterConstants.mcsAddressParameter + garladexServerName);
-            parameters.Append(" " + ClusterConstants.mcsPortParemter + avamarportNumber);
+            parameters.Append(" " + ClusterConstants.mcsPortParameter + avamarportNumber);
             parameters.Append(" " + ClusterConstants.agentLocalPortParameter + (avamarportNumber + 2));
             parameters.Append(" " + ClusterConstants.netBindParameter + ".");
             parameters.Append(" " + ClusterConstants.dpnDomainParameter + garladexClientDomain);

@@ -1215,7 +1215,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
                         this.CurrentPlugIn.AlwaysonClientSettings.IpAddresses = ag.IpAddresses;
                         this.CurrentPlugIn.AlwaysonClientSettings.DnsNames = ag.DnsNames;
-                        this.CurrentPlugIn.AlwaysonClientSettings.AvailatilityGroupName = ag.Name;
+                        this.CurrentPlugIn.AlwaysonClientSettings.AvailabilityGroupName = ag.Name;
                         this.CurrentPlugIn.AlwaysonClientSettings.ClusterGroupNetworkName = ag.ResourceNetworkName;
                         this.CurrentPlugIn.AlwaysonClientSettings.ClusterGroupName = ag.ClusterGroup;
                         this.CurrentPlugIn.AlwaysonClientSettings.ServiceName = string.Format(Resource1.clusterServiceNamePrefix, Resource1.AppShortName) + ag.Listeners[0];                       
@@ -3796,7 +3796,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     Program.Logger.Warn(strStatusMsg);
                     Program.Logger.Warn(string.Format(Resource1.Warn_Refer_Guide, Resource1.AppShortName));
                 }
-                if (Helpers.ParseLogfileForText(agentLogFilePath, start, end, ClusterConstants.AvagentClientExistsInAnotehrDomainErrorCode, ref fileSize))
+                if (Helpers.ParseLogfileForText(agentLogFilePath, start, end, ClusterConstants.AvagentClientExistsInAnotherDomainErrorCode, ref fileSize))
                 {
                     resultStatus = false;
                     strStatusMsg = string.Format(Resource1.Warn_Note_Already_Registered_Diff_Domain, clientName, Resource1.AppShortName,
@@ -3845,7 +3845,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             string clusterVarDir = "\"" + this.ClientSettings.GarladexClusterVarDir.TrimEnd('\\') + "\"";
             string logFile = "\"" + this.ClientSettings.GarladexClusterVarDir.TrimEnd('\\') + "\\" + ClusterConstants.avagentLogFile + "\"";
             string clusterSysDir = "\"" + this.GarladexServerSettings.GarladexSysDir.TrimEnd('\\') + "\"";
-            string tmpNetBinIP = this.GarladexServerSettings.NetBinIP;
+            string tmpNetBindIP = this.GarladexServerSettings.NetBindIP;
 
             //Set up the service parameters               
             StringBuilder agentParameters = new StringBuilder();            
@@ -3858,7 +3858,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {                
                     agentParameters.Append(" " + ClusterConstants.mcsAddressParameter + this.GarladexServerSettings.GarladexServerIP);
             }            
-            agentParameters.Append(" " + ClusterConstants.netBindParameter + (Helpers.IsStringUninitialized(tmpNetBinIP) ? "." : tmpNetBinIP));
+            agentParameters.Append(" " + ClusterConstants.netBindParameter + (Helpers.IsStringUninitialized(tmpNetBindIP) ? "." : tmpNetBindIP));
             agentParameters.Append(" " + ClusterConstants.dpnDomainParameter + this.GarladexServerSettings.GarladexBackupDomain);
             agentParameters.Append(" " + ClusterConstants.varDirParameter + clusterVarDir);
             agentParameters.Append(" " + ClusterConstants.logfileParameter + logFile);

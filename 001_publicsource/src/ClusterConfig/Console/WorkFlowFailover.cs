@@ -212,7 +212,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             string avagentClusterVarDir = "\"" + ClientSettings.GarladexClusterVarDir.TrimEnd(new char[] { '\\' }) + "\"";
             string avagentClusterLogFile = "\"" + ClientSettings.GarladexClusterVarDir.TrimEnd(new char[] { '\\' }) + "\\" + ClusterConstants.avagentLogFile + "\"";
             string avagentClusterSysDir = "\"" + this.GarladexServerSettings.GarladexSysDir.TrimEnd(new char[] { '\\' }) + "\"";
-            string netBinIP = this.GarladexServerSettings.NetBinIP; // No address in the network information means '.'.
+            string netBindIP = this.GarladexServerSettings.NetBindIP; // No address in the network information means '.'.
             string disableApi = string.Empty;
             string disableWebRestart = string.Empty;
             string disableWebRestore = string.Empty;
@@ -248,8 +248,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             else
                 sb.Append(" " + ClusterConstants.mcsAddressParameter + GarladexServerSettings.GarladexServerIP);
 
-            sb.Append(" " + ClusterConstants.mcsPortParemter + GarladexServerSettings.GarladexServerPortNumber);
-            sb.Append(" " + ClusterConstants.netBindParameter + (Helpers.IsStringUninitialized(netBinIP) ? "." : netBinIP));
+            sb.Append(" " + ClusterConstants.mcsPortParameter + GarladexServerSettings.GarladexServerPortNumber);
+            sb.Append(" " + ClusterConstants.netBindParameter + (Helpers.IsStringUninitialized(netBindIP) ? "." : netBindIP));
             sb.Append(" " + ClusterConstants.dpnDomainParameter + GarladexServerSettings.GarladexBackupDomain);
             sb.Append(" " + ClusterConstants.varDirParameter + avagentClusterVarDir);
             sb.Append(" " + ClusterConstants.logfileParameter + avagentClusterLogFile);

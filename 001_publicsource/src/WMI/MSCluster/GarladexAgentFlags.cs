@@ -15,7 +15,7 @@ namespace RENRILIO.FENDABEX.WMI.MSCluster
         /// Garladex flags used to start an Garladex VM agent from client.
         /// </summary>
         public static readonly string flagMcsAddr = ClusterConstants.mcsAddressParameter.TrimStart(new char[] { '-' });
-        public static readonly string flagMcsPort = ClusterConstants.mcsPortParemter.TrimStart(new char[] { '-' });
+        public static readonly string flagMcsPort = ClusterConstants.mcsPortParameter.TrimStart(new char[] { '-' });
         public static readonly string flagLocalPort = ClusterConstants.agentLocalPortParameter.TrimStart(new char[] { '-' });
         public static readonly string flagDpnDomain = ClusterConstants.dpnDomainParameter.TrimStart(new char[] { '-' });
         public static readonly string flagVarDir = ClusterConstants.varDirParameter.TrimStart(new char[] { '-' });
