@@ -240,8 +240,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
         internal virtual void Init()
         {           
-            ClientSettingsBase tempSettings = this.CurrentPlugIn.GetClientSettings();
-            this.ClientSettings = tempSettings;
+            this.ClientSettings = this.CurrentPlugIn.GetClientSettings();
         }
 
         internal string ProductName
@@ -997,7 +996,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         //For installation only, does not apply to removal
         private bool AreAllPrerequisitesMet(ref string errStr)
         {
-            bool arePrereqMeet = true;            
+            bool arePrereqMet = true;            
             string msg = string.Empty;
                     
             //Need to check that the Garladex Windows Agent has been install first, and that the particular plugin has been installed               
@@ -1011,8 +1010,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             string.Format(Resource1.Official_Windows_Backup_Client_Description, Resource1.AppShortName));
                         errStr = msg;
                         Program.Logger.Error(msg);
-                        arePrereqMeet = false;
-                        return arePrereqMeet;
+                        arePrereqMet = false;
+                        return arePrereqMet;
                     }
                     break;
                 case ClusterConfigData.VirtualClientTypes.Failover:
@@ -1022,8 +1021,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             string.Format(Resource1.Official_Windows_Backup_Client_Description, Resource1.AppShortName));
                         errStr = msg;
                         Program.Logger.Error(msg);
-                        arePrereqMeet = false;
-                        return arePrereqMeet;
+                        arePrereqMet = false;
+                        return arePrereqMet;
                     }
                     break;
                 default:
@@ -1040,8 +1039,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         msg = string.Format(Resource1.Invalid_Prerequisite_Plugin_Not_Installed, this.CurrentPlugIn.OfficialName);
                         errStr = msg;
                         Program.Logger.Error(msg);
-                        arePrereqMeet = false;
-                        return arePrereqMeet;
+                        arePrereqMet = false;
+                        return arePrereqMet;
                     }
                     break;
                 case ClusterConfigData.VirtualClientTypes.Failover:
@@ -1050,8 +1049,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         msg = string.Format(Resource1.Invalid_Prerequisite_Plugin_Not_Installed, this.CurrentPlugIn.OfficialName);
                         errStr = msg;
                         Program.Logger.Error(msg);
-                        arePrereqMeet = false;
-                        return arePrereqMeet;
+                        arePrereqMet = false;
+                        return arePrereqMet;
                     }
                     break;
                 default:                    
@@ -1077,15 +1076,15 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         }
                     }
                     errStr = string.Format(Resource1.Invalid_Prerequisite_Env_Dirty, numExisting);
-                    arePrereqMeet = false;
+                    arePrereqMet = false;
                 }
             }
             #endregion
             if (ClusterConfigData.USE_TEST_DATA == true)
             {
-                arePrereqMeet = true;
+                arePrereqMet = true;
             }
-            return arePrereqMeet;
+            return arePrereqMet;
         }
 
         internal void ConstructClientSettings()
@@ -2420,19 +2419,19 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     Program.Logger.Error(string.Format(Resource1.Error_Is_Mandatory_Arg_DagClient, ConfigFlags.ArgType.DagClient.ToString()));
                     throw new Exception(string.Format(Resource1.Error_Is_Mandatory_Arg_DagClient, ConfigFlags.ArgType.DagClient.ToString()));
                 }
-                bool isDAGkValid = false;
+                bool isDAGValid = false;
                 foreach (MSClusterGroupAgent mga in this.CurrentClusterData.ClusterAgents)
                 {
                     if (mga.BackupAgentName.ToLower() == bf.FlagValue.ToLower())
                     {
-                        isDAGkValid = true;
+                        isDAGValid = true;
                         this.CurrentPlugIn.VirtualClientSettings.ClusterGroup = mga.ClusterGroup;
                         this.CurrentPlugIn.VirtualClientSettings.ClusterAgentServiceResource = mga.ClusterAgentServiceResource;
                         this.CurrentPlugIn.VirtualClientSettings.SelectedClusterNetwork = mga.SelectedClusterNetwork;
                         break;
                     }
                 }
-                if (!isDAGkValid)
+                if (!isDAGValid)
                 {
                     this.CurrentClusterData.ClearClusterData();
                     Program.Logger.Error(string.Format(Resource1.Error_Uninstall_No_BackupAgent_Found,bf.FlagValue));
@@ -2592,7 +2591,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         /// <returns></returns>
         protected virtual bool ValidateVarDirForExchangeDAG(string dirPath, ref string errorProviderMsg)
         {
-            bool bRetVale = false;
+            bool bRetVal = false;
             dirPath = dirPath.Trim();
             dirPath = dirPath.Replace("\"", String.Empty);
 
@@ -2654,17 +2653,17 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     {
                         if (checkForCidBinInVarDir(varDir) == false)
                         {
-                            bRetVale = false;
+                            bRetVal = false;
                             errorProviderMsg = Resources.Resource1.Console_ServerSettings_errorProviderMsg_OlderCidFile1;
                         }
                         else
                         {
-                            bRetVale = true;
+                            bRetVal = true;
                         }
                     }
                     else
                     {
-                        bRetVale = CreateFolder(dirPath, ref errorProviderMsg);
+                        bRetVal = CreateFolder(dirPath, ref errorProviderMsg);
                     }
                 }
             }
@@ -2673,13 +2672,13 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 errorProviderMsg = string.Format(Resources.Resource1.Console_ServerSettings_errorProviderMsg_minimalVarDir, Common.ClusterConstants.Max_Var_Dir_Length);
             }
 
-            if (bRetVale == false)
+            if (bRetVal == false)
             {
                 Common.Logging logger = Program.Logger;
                 logger.Error(errorProviderMsg);
             }
 
-            return bRetVale;
+            return bRetVal;
         }
 
         /// <summary>
@@ -2822,7 +2821,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
         private bool ValidateVarDirForFileSystem(string dirPath, ref string errorProviderMsg)
         {
-            bool bRetVale = false;
+            bool bRetVal = false;
             dirPath = dirPath.Trim().Replace("\"", String.Empty);
             errorProviderMsg = String.Format(Resources.Resource1.Wizard_ServerSettings_errorProviderMsg_InvalidFSVarDir, dirPath);
             string varDir = dirPath.ToLower();
@@ -2846,15 +2845,15 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 {
                     errorProviderMsg = string.Format(Resources.Resource1.Wizard_ServerSettings_errorProviderMsg_SameVarDir,
                         Resources.Resource1.AppShortName, this.GarladexInstVarDir);
-                    bRetVale = false;
+                    bRetVal = false;
                 }
                 else
                 {
                     if (Directory.Exists(varDir) == false)
                     {           
                         string tmpErrStr = string.Empty;
-                        bRetVale = CreateFolder(varDir, ref tmpErrStr);
-                        if (!bRetVale)
+                        bRetVal = CreateFolder(varDir, ref tmpErrStr);
+                        if (!bRetVal)
                         {
                             errorProviderMsg = string.Format(Resources.Resource1.Wizard_ServerSettings_errorProviderMsg_FailedCreateVar);
                             Program.Logger.Error(string.Format(Resources.Resource1.Wizard_ServerSettings_errorProviderMsg_VarDirNotExists, varDir, tmpErrStr));
@@ -2862,23 +2861,23 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     }
                     else if (checkForCidBinInVarDir(varDir) == false)
                     {
-                        bRetVale = false;
+                        bRetVal = false;
                         errorProviderMsg = Resources.Resource1.Wizard_ServerSettings_errorProviderMsg_OlderCidFile;
                     }
                     else
                     {
-                        bRetVale = true;
+                        bRetVal = true;
                     }
                 }
             }
 
-            if (bRetVale == false)
+            if (bRetVal == false)
             {
                 Common.Logging logger = Program.Logger;
                 logger.Error(errorProviderMsg);
             }
 
-            return bRetVale;
+            return bRetVal;
         }
 
         private bool checkForCidBinInVarDir(string usersVarDir)
@@ -3045,10 +3044,10 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             }
 
             //ping IP address, should be unique
-            Ping result = new Ping();
+            Ping pingSender = new Ping();
             if (agentIP != string.Empty)
             {
-                PingReply pingReply = result.Send(agentIP, 1000);
+                PingReply pingReply = pingSender.Send(agentIP, 1000);
                 if (pingReply.Status == IPStatus.Success)
                 {
                     errMsg = Resources.Resource1.IP_Is_Not_Unique;
@@ -3169,12 +3168,12 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             }
 
             //ping IP addr, should be unique
-            Ping result = new Ping();
+            Ping pingSender = new Ping();
             strNetAddr = serverIP;
 
             if (strNetAddr != string.Empty)
             {
-                PingReply pingReply = result.Send(strNetAddr, 1000);
+                PingReply pingReply = pingSender.Send(strNetAddr, 1000);
                 if (pingReply.Status == IPStatus.Success)
                 {
                     bRetVal = true;
@@ -3226,7 +3225,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         private bool ValidateSysDir(string dirPath, ref string errorProviderMsg)
         {
             Program.Logger.Debug(System.Reflection.MethodBase.GetCurrentMethod().ToString());
-            bool bRetVale = false;
+            bool bRetVal = false;
             dirPath = dirPath.Trim().Replace("\"", string.Empty);
             dirPath = Helpers.IsStringUninitialized(dirPath) ? string.Empty : dirPath;
             errorProviderMsg = string.Format(Resources.Resource1.ErrorProvider_Invalid_SYS_Dir, dirPath);
@@ -3266,8 +3265,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         if (System.IO.Directory.Exists(mCSysDirPath) == false)
                         {
                             string tmpErrStr = string.Empty;
-                            bRetVale = CreateFolder(mCSysDirPath, ref tmpErrStr);
-                            if (!bRetVale)
+                            bRetVal = CreateFolder(mCSysDirPath, ref tmpErrStr);
+                            if (!bRetVal)
                             {                                
                                 errorProviderMsg = String.Format(Resources.Resource1.ErrorProvider_Failed_Create_SysDirs);
                                 Program.Logger.Error(string.Format("The specified SYSDIR directory does not exist '{0}' and failed to create it. Exception- {1}", mCSysDirPath, tmpErrStr));
@@ -3275,17 +3274,17 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         }
                         else
                         {
-                            bRetVale = true;
+                            bRetVal = true;
                         }
                     }
                 }
                 else if (NativeMethods.PathIsNetworkPath(mCSysDirPath) == false)
                 {
                     //Directory path is on local drive
-                    if ((bRetVale == false) &&
+                    if ((bRetVal == false) &&
                         (CurrentPlugInType == PlugIn.PlugInTypes.SQL || CurrentPlugInType == PlugIn.PlugInTypes.SQLAlwaysOn))
                     {
-                        bRetVale = ValidateSysDirForLocalFolder(dirPath);
+                        bRetVal = ValidateSysDirForLocalFolder(dirPath);
                     }
                     else
                     {
@@ -3294,13 +3293,13 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 }
             }
 
-            if(bRetVale == false)
+            if(bRetVal == false)
             {
                 Common.Logging logger = Program.Logger;
                 logger.Error(errorProviderMsg);
             }
 
-            return bRetVale;
+            return bRetVal;
         }
 
         private bool ValidateSysDirForLocalFolder(string dirPath)
@@ -3474,8 +3473,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 string serviceDescription = String.Format(Resource1.clusterServiceDescriptionPrefix, Resource1.AppFullName) + cdata.ClusterName;
                 string startName = Helpers.IsStringUninitialized(this.clientSettings.ServiceStartName) ? ClusterConstants.SystemAccountName : this.clientSettings.ServiceStartName;
                 string startPassword = Helpers.IsStringUninitialized(this.clientSettings.ServicePassword) ? "" : this.clientSettings.ServicePassword;
-                string clusterGroupNetworkNodeName = cpi.VirtualClientSettings.BackupAgentName + "resource";
-                string clusterGroupNetworkResourceName = cpi.VirtualClientSettings.BackupAgentName + " address resource";
+                string clusterGroupNetworkResourceName = cpi.VirtualClientSettings.BackupAgentName + "resource";
+                string clusterGroupNetworkIpAddressResourceName = cpi.VirtualClientSettings.BackupAgentName + " address resource";
                 string clusterGroupNetworkFamily = string.Empty;
                 if (this.IsIPv4)
                 {
@@ -3504,9 +3503,9 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     cdata.ClusterGroup,
                     cpi.VirtualClientSettings.ClusterAgentServiceResource,
                     cpi.VirtualClientSettings.BackupAgentName.Trim(),
-                    clusterGroupNetworkNodeName,
-                    cpi.VirtualClientSettings.BackupAgentIP,
                     clusterGroupNetworkResourceName,
+                    cpi.VirtualClientSettings.BackupAgentIP,
+                    clusterGroupNetworkIpAddressResourceName,
                     cpi.VirtualClientSettings.SelectedClusterNetwork,
                     cpi.VirtualClientSettings.BackupAgentMask,
                     clusterGroupNetworkFamily,
@@ -3531,9 +3530,9 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     cdata.ClusterGroup,
                     cpi.VirtualClientSettings.ClusterAgentServiceResource,
                     cpi.VirtualClientSettings.BackupAgentName.Trim(),
-                    clusterGroupNetworkNodeName,
-                    cpi.VirtualClientSettings.BackupAgentIP,
                     clusterGroupNetworkResourceName,
+                    cpi.VirtualClientSettings.BackupAgentIP,
+                    clusterGroupNetworkIpAddressResourceName,
                     cpi.VirtualClientSettings.SelectedClusterNetwork,
                     cpi.VirtualClientSettings.BackupAgentMask,
                     clusterGroupNetworkFamily,
@@ -3640,10 +3639,10 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         )
         {
             string clusterGroupNetworkFamily = string.Empty;
-            IPAddress setTempIP;
+            IPAddress ipAddress;
             try
             {
-                setTempIP = IPAddress.Parse(clusterGroupNetworkIpAddress); //Ip was checked above
+                ipAddress = IPAddress.Parse(clusterGroupNetworkIpAddress); //Ip was checked above
             }
             catch (ArgumentNullException ex)
             {
@@ -3664,11 +3663,11 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 return false;
             }
 
-            if (setTempIP.AddressFamily == AddressFamily.InterNetwork)
+            if (ipAddress.AddressFamily == AddressFamily.InterNetwork)
             {
                 clusterGroupNetworkFamily = Resource1.IPAddr;
             }
-            else if (setTempIP.AddressFamily == AddressFamily.InterNetworkV6)
+            else if (ipAddress.AddressFamily == AddressFamily.InterNetworkV6)
             {
                 clusterGroupNetworkFamily = Resource1.IP6Addr;
             }
@@ -3971,7 +3970,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 return cidFilesList;
             }
 
-            string var = files[0];
+            string cidFilePath = files[0];
 
             if (nodes.Length == 0)
             {
@@ -3983,15 +3982,15 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 string cidFileName = string.Empty;
                 // file path is in a share
-                if (var.StartsWith(@"\\"))
+                if (cidFilePath.StartsWith(@"\\"))
                 {
                     string share = varFolder.Substring(2).Split('\\')[0];
-                    cidFileName = var.Replace(share, node);
+                    cidFileName = cidFilePath.Replace(share, node);
                 }
                 else //file path in local folder
                 {
-                    var = var.Replace(':', '$');
-                    cidFileName = @"\\" + node + @"\" + var;
+                    cidFilePath = cidFilePath.Replace(':', '$');
+                    cidFileName = @"\\" + node + @"\" + cidFilePath;
                 }
                 cidFilesList.Add(cidFileName);
             }
