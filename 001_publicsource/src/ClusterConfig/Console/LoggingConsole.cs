@@ -73,15 +73,15 @@
                 System.Console.WriteLine(msg);
             }
 
-            public static void DisplayMsgWithFormat(string arg1, string arg2, int len)
+            public static void DisplayMsgWithFormat(string label, string text, int width)
             {
-                System.Console.Write(arg1);
-                int diff = len - (arg1.Length);
+                System.Console.Write(label);
+                int diff = width - (label.Length);
                 for (int i = 0; i < diff; i++)
                 {
                     System.Console.Write(" ");
                 }
-                System.Console.WriteLine(arg2);
+                System.Console.WriteLine(text);
             }
         }
     }

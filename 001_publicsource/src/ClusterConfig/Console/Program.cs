@@ -308,11 +308,11 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                             {
                                 if (readLine.StartsWith("--avagent_registration_timeout="))
                                 {
-                                    int temp;
+                                    int timeout;
                                     string[] strList = readLine.Trim().Split(new char[] { '=' });
-                                    if (strList.Length > 1 && int.TryParse(strList[1].Trim(), out temp))
+                                    if (strList.Length > 1 && int.TryParse(strList[1].Trim(), out timeout))
                                     {
-                                        avagentRegistrationTimeout = temp;
+                                        avagentRegistrationTimeout = timeout;
                                     }
                                 }
                             }

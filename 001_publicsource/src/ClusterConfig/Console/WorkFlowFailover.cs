@@ -29,8 +29,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         internal override void Init()
         {
             base.Init();
-            ClientSettingsBase temp = this.CurrentPlugIn.GetClientSettings();
-            this.ClientSettings = (FailoverClientSettings)temp;
+            this.ClientSettings = (FailoverClientSettings)this.CurrentPlugIn.GetClientSettings();
         }
 
         internal WorkFlowFailover(string[] tempArgs)
@@ -348,10 +347,10 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
             try
             {
-                switch ((int)step)
+                switch (step)
                 {
-                    case (int)InstallSteps.CreateAvagentClusterResource:
-                    case (int)InstallSteps.CheckRegistration:
+                    case InstallSteps.CreateAvagentClusterResource:
+                    case InstallSteps.CheckRegistration:
                         // Remove the cluster resources if the permcheck failed
                         if (base.DeleteClusterResource(avagentClusterGroupResourceName))
                             resultMsg = string.Format(Resource1.Status_Successfully_Deleted_Resource, avagentClusterGroupResourceName);
@@ -377,7 +376,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         Program.Logger.Info(resultMsg);
                         break;
 
-                    case (int)InstallSteps.CreateAvagentService:
+                    case InstallSteps.CreateAvagentService:
                         // Remove the agent on all the nodes.
                         if (base.DeleteAgentServiceOnNodes(nodes, avagentServiceName))
                             resultMsg = string.Format(Resource1.Status_Deleting_Service_Success, avagentServiceName);
@@ -391,7 +390,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                         Program.Logger.Info(resultMsg);
                         break;
 
-                    case (int)InstallSteps.StartBackupAvagent:
+                    case InstallSteps.StartBackupAvagent:
                         break;
 
                     default:

@@ -85,8 +85,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         internal override void Init()
         {
             base.Init();
-            ClientSettingsBase cs = CurrentPlugIn.GetClientSettings();
-            ClientSettings = (FederatedClientSettings)cs;
+            ClientSettings = (FederatedClientSettings)CurrentPlugIn.GetClientSettings();
         }
 
         //Executes the main operations.
@@ -95,8 +94,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             ValidateEnvironment();
             GetProxyNodeDetails();
             ConstructClientSettings();
-            ClientSettingsBase cs = CurrentPlugIn.GetClientSettings();
-            ClientSettings = (FederatedClientSettings)cs;
+            ClientSettings = (FederatedClientSettings)CurrentPlugIn.GetClientSettings();
             //as the variables are reinitialized, we need to reinit the client wizard values to the new one
             //update this object's plugin after the construct
             this.Init();           
@@ -241,9 +239,9 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             bool isFound = false;
             if(nodeArg != null)
             {
-                foreach(ClusterNode i in ClusterNodes)
+                foreach(ClusterNode node in ClusterNodes)
                 {
-                    if(nodeArg.FlagValue.ToLower() == i.Name.ToLower())
+                    if(nodeArg.FlagValue.ToLower() == node.Name.ToLower())
                     {
                         isFound = true; 
                         ProxyNodeSelected = nodeArg.FlagValue;
@@ -259,9 +257,9 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 }
             }
             
-            foreach(ClusterNode i in ClusterNodes)
+            foreach(ClusterNode node in ClusterNodes)
             {
-                string selectedNode = i.Name;
+                string selectedNode = node.Name;
                 ProxyNodeExisting = string.Empty;
                 string sInstallPath = VarDirectoryPath(selectedNode);
                 if(sInstallPath != string.Empty && this.DoesConfigFlagExist(ClusterConstants.federatedFlag, sInstallPath))
@@ -310,10 +308,10 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             return InstallPath;
         }
 
-        public bool DoesConfigFlagExist(string cmdFileFlag, string VarDir)
+        public bool DoesConfigFlagExist(string cmdFileFlag, string varDir)
         {
-            bool Exist = false;
-            string pluginCmdFilepath = VarDir + "\\" + CurrentPlugIn.CmdFile;
+            bool exists = false;
+            string pluginCmdFilepath = varDir + "\\" + CurrentPlugIn.CmdFile;
             try
             {
                 if (File.Exists(pluginCmdFilepath))
@@ -322,10 +320,10 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                     {
                         while (!sr.EndOfStream)
                         {
-                            String cmdFilePath = sr.ReadLine();
-                            if(cmdFilePath.Equals(cmdFileFlag))
+                            String line = sr.ReadLine();
+                            if(line.Equals(cmdFileFlag))
                             {
-                                Exist = true;
+                                exists = true;
                                 break;
                             }
                         }
@@ -336,7 +334,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 Program.Logger.Error(ex.Message);
             }
-            return Exist;
+            return exists;
         }
 
         /// <summary>
@@ -495,7 +493,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 ClusterConstants.clusterConfigWizardNoCleanupFlag));
                 return ret;
             }
-            string status = Resource1.Status_Preformig_Federated_Cleanup;
+            string status = Resource1.Status_Performing_Federated_Cleanup;
             ClusterConfigData cldata = CurrentClusterData;
             Program.Logger.Info(status);
             try
@@ -564,7 +562,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             bool ret = false;
             try
             {
-                status = string.Format(Resource1.Status_Starting_Create_Respirce,
+                status = string.Format(Resource1.Status_Starting_Create_Resource,
                         clustergroup_agent_resourcename, ClientSettings.ClusterGroup);
                 Program.Logger.Info(status);
                 ret = CreateAgentResourceInClusterGroup(ClientSettings.ClusterGroup,
@@ -923,8 +921,8 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 if (!(String.IsNullOrEmpty(ProxyNodeExisting)))
                 {
-                    BaseFlag node = runflags.SearchArg(ConfigFlags.ArgType.ProxyNode);
-                    if (node.FlagValue.ToLower() == ProxyNodeExisting.ToLower())
+                    BaseFlag proxyNodeArg = runflags.SearchArg(ConfigFlags.ArgType.ProxyNode);
+                    if (proxyNodeArg.FlagValue.ToLower() == ProxyNodeExisting.ToLower())
                     {
                         CurrentClusterData.ClearClusterData();
                         Program.Logger.Error(Resource1.Error_Proxy_Node_Already_Configured);

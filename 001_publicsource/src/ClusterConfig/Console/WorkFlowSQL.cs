@@ -396,20 +396,20 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 if(false == dest.Equals (source))
                 {
-                    string var = Directory.GetParent(dest).ToString();
+                    string varDir = Directory.GetParent(dest).ToString();
                     try
                     {
-                        if (false == Directory.Exists(var))
+                        if (false == Directory.Exists(varDir))
                         {
-                            Program.Logger.Debug(String.Format("Try to create var directory '{0}'", var));
-                            Directory.CreateDirectory(var);
-                            msg = String.Format(Resources.Resource1.Info_Var_Successfully_Created, var, dest);
+                            Program.Logger.Debug(String.Format("Try to create var directory '{0}'", varDir));
+                            Directory.CreateDirectory(varDir);
+                            msg = String.Format(Resources.Resource1.Info_Var_Successfully_Created, varDir, dest);
                             Program.Logger.Info(msg);
                         }
                     }
                     catch (Exception ex)
                     {
-                        msg = String.Format(Resources.Resource1.Warn_Var_Couldnot_BeCreated, var, dest, ex.Message);
+                        msg = String.Format(Resources.Resource1.Warn_Var_Couldnot_BeCreated, varDir, dest, ex.Message);
                         Program.Logger.Warn(msg);
                         success = false;
                         continue;
@@ -541,9 +541,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
                 }
             }
 
-            bool success = base.Uninstall();
-            
-            return success;
+            return base.Uninstall();
         }
     }
 }

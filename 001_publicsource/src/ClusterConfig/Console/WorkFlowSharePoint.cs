@@ -23,8 +23,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
         {
             ValidateEnvironment();
             ConstructClientSettings();
-            ClientSettingsBase ClientSettingsBase = CurrentPlugIn.GetClientSettings();
-            ClientSettings = (SharepointClientSettings)ClientSettingsBase;
+            ClientSettings = (SharepointClientSettings)CurrentPlugIn.GetClientSettings();
             Init();
             switch (operation)
             {
@@ -93,8 +92,6 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
 
         internal override bool Uninstall()
         {
-            bool retval = false;
-
             if (ClientSettings == null)
             {
                 string message = Resources.Resource1.Status_Required_SharePoint_Client_Missing;
@@ -105,8 +102,7 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console
             {
                 ClientSettings.CidBinFiles = base.ConstructCidBinFileVector(ClientSettings.Nodes, ClientSettings.GarladexClusterVarDir);
             }
-            retval = base.Uninstall();
-            return retval;
+            return base.Uninstall();
         }
 
         protected bool InstallCleanup(WorkFlowFailover.InstallSteps step, string[] nodes)

@@ -2129,9 +2129,9 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console.Resources {
             }
         }
         
-        internal static string Status_Preformig_Federated_Cleanup {
+        internal static string Status_Performing_Federated_Cleanup {
             get {
-                return ResourceManager.GetString("Status_Preformig_Federated_Cleanup", resourceCulture);
+                return ResourceManager.GetString("Status_Performing_Federated_Cleanup", resourceCulture);
             }
         }
         
@@ -2258,12 +2258,6 @@ namespace RENRILIO.FENDABEX.ClusterConfig.Console.Resources {
         internal static string Status_Starting_Create_Resource {
             get {
                 return ResourceManager.GetString("Status_Starting_Create_Resource", resourceCulture);
-            }
-        }
-        
-        internal static string Status_Starting_Create_Respirce {
-            get {
-                return ResourceManager.GetString("Status_Starting_Create_Respirce", resourceCulture);
             }
         }
         
