@@ -47,11 +47,11 @@ namespace RENRILIO.FENDABEX.FileServer
             this.Size = 0;
         }
 
-        public FileOrFolder(string name, bool isFolder, long ld)
+        public FileOrFolder(string name, bool isFolder, long size)
         {
             this.Name = name;
             this.IsFolder = isFolder;
-            this.Size = ld;
+            this.Size = size;
         }
     }
 
@@ -146,7 +146,7 @@ namespace RENRILIO.FENDABEX.FileServer
             try
             {
                 
-                char[] charArray = new char[] { '\\' };
+                char[] pathSeparators = new char[] { '\\' };
                 //Get the folders
                 Logging.LogCreate().Debug("Start getting directories.");
                 string[] folders = Directory.GetDirectories(shareName);
@@ -154,7 +154,7 @@ namespace RENRILIO.FENDABEX.FileServer
 
                 foreach (string folder in folders)
                 {
-                    string[] items = folder.Split(charArray, StringSplitOptions.RemoveEmptyEntries);
+                    string[] items = folder.Split(pathSeparators, StringSplitOptions.RemoveEmptyEntries);
                     if (items.Length > 0)
                     {
                         string f = items[items.Length - 1];
@@ -170,7 +170,7 @@ namespace RENRILIO.FENDABEX.FileServer
                 foreach (string file in files)
                 {
                     
-                    string[] items = file.Split(charArray, StringSplitOptions.RemoveEmptyEntries);
+                    string[] items = file.Split(pathSeparators, StringSplitOptions.RemoveEmptyEntries);
                     if (items.Length > 0)
                     {
                         string f = items[items.Length - 1];
@@ -221,7 +221,7 @@ namespace RENRILIO.FENDABEX.FileServer
                 Dictionary<string, List<string>> generalFileServerDic = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
                 foreach (ClusterFileServer fileServer in fsList)
                 {
-                    if (int.Parse(fileServer.Type) == 100)
+                    if (int.Parse(fileServer.Type) == (int)FileServerType.FileServer)
                     {
                         if (generalFileServerDic.ContainsKey(fileServer.OwnerNode))
                         {
@@ -229,9 +229,9 @@ namespace RENRILIO.FENDABEX.FileServer
                         }
                         else
                         {
-                            List<string> fslist = new List<string>();
-                            fslist.Add(fileServer.Name);
-                            generalFileServerDic.Add(fileServer.OwnerNode, fslist);
+                            List<string> fileServerNames = new List<string>();
+                            fileServerNames.Add(fileServer.Name);
+                            generalFileServerDic.Add(fileServer.OwnerNode, fileServerNames);
 
                         }
                     }
@@ -249,8 +249,8 @@ namespace RENRILIO.FENDABEX.FileServer
                     {
                         Dictionary<string, List<FileShare>> fileSharesDic = cimv2Wmi.GetFileShares(node);
 
-                        List<string> nodelist = generalFileServerDic[node];
-                        foreach (string fs in nodelist)
+                        List<string> nodeFileServerNames = generalFileServerDic[node];
+                        foreach (string fs in nodeFileServerNames)
                         {
                             ClusterFileServer clusterFileServer = new ClusterFileServer();
                             clusterFileServer.Name = fs;
@@ -259,8 +259,7 @@ namespace RENRILIO.FENDABEX.FileServer
                             string key = fs.ToUpper();
                             if (fileSharesDic.ContainsKey(key))
                             {
-                                List<FileShare> fileSharesList = fileSharesDic[key];
-                                clusterFileServer.Shares = fileSharesList;
+                                clusterFileServer.Shares = fileSharesDic[key];
                                 result.Add(clusterFileServer);
                             }
                             else
@@ -318,8 +317,7 @@ namespace RENRILIO.FENDABEX.FileServer
                     string key = fileServer.Name.ToUpper();
                     if (fileSharesDic.ContainsKey(key))
                     {
-                        List<FileShare> fileSharesList = fileSharesDic[key];
-                        fileServer.Shares = fileSharesList;
+                        fileServer.Shares = fileSharesDic[key];
                     }
                     else
                     {

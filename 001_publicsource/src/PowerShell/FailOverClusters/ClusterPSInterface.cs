@@ -129,7 +129,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
             clusNetworks = pipeLine.Invoke();
         }
         //Retrieves the names of the specified cluster's nodes.
-        public void GetClusterNode(string clusterName, out Collection<PSObject> nodeName)
+        public void GetClusterNode(string clusterName, out Collection<PSObject> nodes)
         {
             Pipeline pipeLine = remoteRunSpace.CreatePipeline();
             Command cmd = new Command("Get-ClusterNode");
@@ -139,7 +139,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                 cmd.Parameters.Add(param);
             }
             pipeLine.Commands.Add(cmd);
-            nodeName = pipeLine.Invoke();
+            nodes = pipeLine.Invoke();
         }
 
 
@@ -184,7 +184,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                 Command cmd = new Command("Set-ClusterResourceDependency");
                 string propVal= "[" + resource2 + "]";
                   CommandParameter paramResource = new CommandParameter("Resource", resource1);
-                 CommandParameter paramDependancy = new CommandParameter("Dependency", propVal);
+                 CommandParameter paramDependency = new CommandParameter("Dependency", propVal);
 
                  if (clustername.Length != 0)
                 {
@@ -192,7 +192,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                     cmd.Parameters.Add(param);
                 }
                     cmd.Parameters.Add(paramResource);
-                    cmd.Parameters.Add(paramDependancy);
+                    cmd.Parameters.Add(paramDependency);
                     pipeLine.Commands.Add(cmd);
                     pipeLine.Invoke();
                    retValue = CheckForErrors(pipeLine);
@@ -205,7 +205,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
             return retValue;
         }
 
-        public bool NewVMGroup(String GroupName,string VMColletiontype,string groupowner, out string groupID)
+        public bool NewVMGroup(String GroupName,string vmCollectionType,string groupowner, out string groupID)
         {
             using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
 
@@ -222,11 +222,11 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                 {
                     Command cmd = new Command("New-VMGroup");
                     CommandParameter paramName = new CommandParameter("Name", GroupName);
-                    CommandParameter parambType = new CommandParameter("GroupType", VMColletiontype);
-                    CommandParameter dnsName = new CommandParameter("ComputerName", groupowner);
+                    CommandParameter paramGroupType = new CommandParameter("GroupType", vmCollectionType);
+                    CommandParameter paramComputerName = new CommandParameter("ComputerName", groupowner);
                     cmd.Parameters.Add(paramName);
-                    cmd.Parameters.Add(parambType);
-                    cmd.Parameters.Add(dnsName);
+                    cmd.Parameters.Add(paramGroupType);
+                    cmd.Parameters.Add(paramComputerName);
 
                     pipeline.Commands.Add(cmd);
                     Collection<PSObject> results = pipeline.Invoke();
@@ -336,14 +336,14 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
                 {
                     try
                     {
-                        using (Pipeline temp_pipeline = remoteRunSpace.CreatePipeline())
+                        using (Pipeline pipeline = remoteRunSpace.CreatePipeline())
                         {
                             string vmCmd = string.Format("(Get-VM -ComputerName '{0}' -ID '{1}')", QuoteLiteral(groupOwner), QuoteLiteral(vmid));
                             string vmGroupMemberCmd = string.Format("Remove-VMGroupMember -Name '{0}' -ComputerName '{1}' -VM {2}", QuoteLiteral(vmGroupName), QuoteLiteral(groupOwner), vmCmd);
-                            temp_pipeline.Commands.AddScript(vmGroupMemberCmd.ToString());
+                            pipeline.Commands.AddScript(vmGroupMemberCmd.ToString());
                             Console.WriteLine(vmGroupMemberCmd.ToString());
-                            temp_pipeline.Invoke();
-                            retValue = CheckForErrors(temp_pipeline) && retValue;
+                            pipeline.Invoke();
+                            retValue = CheckForErrors(pipeline) && retValue;
                         }
 
                     }
@@ -361,7 +361,7 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
         public bool RemoveVMGroup(string groupName, string groupOwner)
         {
             using Runspace remoteRunSpace = RunspaceFactory.CreateRunspace();
-            using Pipeline temp_pipeline = remoteRunSpace.CreatePipeline();
+            using Pipeline pipeline = remoteRunSpace.CreatePipeline();
             remoteRunSpace.Open();
 
 
@@ -370,10 +370,10 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
             try
             {
                 string cmd = string.Format("Remove-VMGroup -Name '{0}' -ComputerName '{1}' -Force", QuoteLiteral(groupName), QuoteLiteral(groupOwner));
-                temp_pipeline.Commands.AddScript(cmd.ToString());
+                pipeline.Commands.AddScript(cmd.ToString());
                 Console.WriteLine(cmd.ToString());
-                temp_pipeline.Invoke();
-                retValue = CheckForErrors(temp_pipeline);
+                pipeline.Invoke();
+                retValue = CheckForErrors(pipeline);
             }
 
             catch (Exception exp)
@@ -543,31 +543,31 @@ namespace RENRILIO.FENDABEX.PowerShell.FailOverClusters
 
         public void SetClusterIPResourceParams(string clusterName, string name, string ipAddress, string subnet)
         {
-            Pipeline parampipeLine = remoteRunSpace.CreatePipeline();
-            Command cmd2rParam = new Command("Get-ClusterResource");
-            CommandParameter param1 = new CommandParameter("Name", name);
+            Pipeline resourcePipeLine = remoteRunSpace.CreatePipeline();
+            Command getResourceCmd = new Command("Get-ClusterResource");
+            CommandParameter nameParam = new CommandParameter("Name", name);
             if (clusterName.Length != 0)
             {
-                CommandParameter param3 = new CommandParameter("Cluster", clusterName);
-                cmd2rParam.Parameters.Add(param3);
+                CommandParameter clusterParam = new CommandParameter("Cluster", clusterName);
+                getResourceCmd.Parameters.Add(clusterParam);
             }
                
-            cmd2rParam.Parameters.Add(param1);
-            parampipeLine.Commands.Add(cmd2rParam);
-            Collection<PSObject> clusterRes = parampipeLine.Invoke();
-            Pipeline paramipAdressipeLine = remoteRunSpace.CreatePipeline();
+            getResourceCmd.Parameters.Add(nameParam);
+            resourcePipeLine.Commands.Add(getResourceCmd);
+            Collection<PSObject> clusterRes = resourcePipeLine.Invoke();
+            Pipeline addressPipeLine = remoteRunSpace.CreatePipeline();
             Command cmdPropAddress = new Command("New-Object");
             CommandParameter typeName = new CommandParameter("type", "Microsoft.FailoverClusters.PowerShell.ClusterParameter");
             Collection<object> argument=new Collection<object>();
             argument.Add(clusterRes);
             argument.Add("Address");
             argument.Add(ipAddress);
-            CommandParameter arguList = new CommandParameter("ArgumentList", argument);
+            CommandParameter addressArgument = new CommandParameter("ArgumentList", argument);
             cmdPropAddress.Parameters.Add(typeName);
-            cmdPropAddress.Parameters.Add(arguList);
-            paramipAdressipeLine.Commands.Add(cmdPropAddress);
-            paramipAdressipeLine.Commands.Add(new Command("Set-ClusterParameter"));
-            paramipAdressipeLine.Invoke();
+            cmdPropAddress.Parameters.Add(addressArgument);
+            addressPipeLine.Commands.Add(cmdPropAddress);
+            addressPipeLine.Commands.Add(new Command("Set-ClusterParameter"));
+            addressPipeLine.Invoke();
             Pipeline paramSubnetPipeLine = remoteRunSpace.CreatePipeline();
             Command cmdPropSubnet = new Command("New-Object");
             Collection<object> subnetArgument = new Collection<object>();

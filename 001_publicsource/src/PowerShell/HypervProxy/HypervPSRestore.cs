@@ -31,12 +31,12 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
 
                 using (Pipeline pipeLine = remoteRunSpace.CreatePipeline())
                 {
-                    Command addPSsnapinCommand = new Command("Import-Module");
-                    CommandParameter psSnapInParameter = new CommandParameter("Name", "Hyper-V");
+                    Command importModuleCommand = new Command("Import-Module");
+                    CommandParameter moduleNameParameter = new CommandParameter("Name", "Hyper-V");
 
                     Logging.LogCreate().Debug(string.Format("Calling Import-Module for 'Hyper-V' module."));
-                    addPSsnapinCommand.Parameters.Add(psSnapInParameter);
-                    pipeLine.Commands.Add(addPSsnapinCommand);
+                    importModuleCommand.Parameters.Add(moduleNameParameter);
+                    pipeLine.Commands.Add(importModuleCommand);
                     pipeLine.Invoke();
                 }
             }
@@ -121,14 +121,14 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                     CommandParameter VMCmdId = new CommandParameter("Id", vm.VmGuidName.ToString());
                     CommandParameter VMCmdComputer = new CommandParameter("ComputerName", ComputerName);
                     Command cmd = new Command("Stop-VM");
-                    CommandParameter cmdpar = new CommandParameter("TurnOff");
-                    CommandParameter cmdpar2 = new CommandParameter("Force");
+                    CommandParameter turnOffParam = new CommandParameter("TurnOff");
+                    CommandParameter forceParam = new CommandParameter("Force");
 
                     Logging.LogCreate().Info(string.Format("Calling Get-VM -Id {0} -ComputerName {1}| Stop-VM -Force.", vm.VmGuidName.ToString(), ComputerName));
 
                     GetVMcmd.Parameters.Add(VMCmdId);
                     GetVMcmd.Parameters.Add(VMCmdComputer);
-                    cmd.Parameters.Add(cmdpar2);
+                    cmd.Parameters.Add(forceParam);
                     pipeLine.Commands.Add(GetVMcmd);
                     pipeLine.Commands.Add(cmd);
                     pipeLine.Invoke();
@@ -145,7 +145,7 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                         Logging.LogCreate().Info(string.Format("Calling Get-VM -Id {0} -ComputerName {1} | Stop-VM -Force -TurnOff ", vm.VmGuidName.ToString(), ComputerName));
                         using (Pipeline pipeLine2 = remoteRunSpace.CreatePipeline())
                         {
-                            cmd.Parameters.Add(cmdpar);
+                            cmd.Parameters.Add(turnOffParam);
                             pipeLine2.Commands.Add(GetVMcmd);
                             pipeLine2.Commands.Add(cmd);
                             pipeLine2.Invoke();
@@ -286,13 +286,13 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                         CommandParameter VMCmdId = new CommandParameter("Id", Vm.VmGuidName.ToString());
                         CommandParameter VMCmdComputer = new CommandParameter("ComputerName", ComputerName);
                         Command cmd = new Command("Remove-VM");
-                        CommandParameter cmdpar = new CommandParameter("Force");
+                        CommandParameter forceParam = new CommandParameter("Force");
 
                         Logging.LogCreate().Info(string.Format("Calling Get-VM -Id {0} -ComputerName {1}| Remove-VM -Force.", Vm.VmGuidName.ToString(), ComputerName));
 
                         GetVMcmd.Parameters.Add(VMCmdId);
                         GetVMcmd.Parameters.Add(VMCmdComputer);
-                        cmd.Parameters.Add(cmdpar);
+                        cmd.Parameters.Add(forceParam);
                         pipeLine.Commands.Add(GetVMcmd);
                         pipeLine.Commands.Add(cmd);
                         pipeLine.Invoke();
@@ -505,10 +505,10 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
             {
                 Command cmd = new Command("Get-VM");
                 CommandParameter VMCmdComputer = new CommandParameter("ComputerName", ComputerName);
-                CommandParameter VMCmdName = new CommandParameter("Id", VmGuidName);
+                CommandParameter VMCmdId = new CommandParameter("Id", VmGuidName);
 
                 cmd.Parameters.Add(VMCmdComputer);
-                cmd.Parameters.Add(VMCmdName);
+                cmd.Parameters.Add(VMCmdId);
 
                 Logging.LogCreate().Debug(string.Format("Calling Get-VM -ComputerName {0} -Id {1}.", ComputerName, VmGuidName));
 
@@ -554,13 +554,13 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                     Command cmd = new Command("Merge-VHD");
                     CommandParameter VMCmdComputer = new CommandParameter("ComputerName", ComputerName);
                     CommandParameter VMCmdPath = new CommandParameter("Path", Path);
-                    CommandParameter VHDPath = new CommandParameter("DestinationPath", DestinationPath);
+                    CommandParameter VMCmdDestinationPath = new CommandParameter("DestinationPath", DestinationPath);
 
                     Logging.LogCreate().Info(string.Format("Calling Merge-VHD with ComputerName={0}, Path={1}, DestinationPath={2}.", ComputerName, Path, DestinationPath));
 
                     cmd.Parameters.Add(VMCmdComputer);
                     cmd.Parameters.Add(VMCmdPath);
-                    cmd.Parameters.Add(VHDPath);
+                    cmd.Parameters.Add(VMCmdDestinationPath);
                     pipeLine.Commands.Add(cmd);
                     pipeLine.Invoke();
 
@@ -708,13 +708,13 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                 {
                     Command cmdGetVm = new Command("Get-VM");
                     CommandParameter paramVMGuid = new CommandParameter("Id", vm.VmGuidName.ToString());
-                    CommandParameter cmdpParamCompName2 = new CommandParameter("ComputerName", ComputerName);
+                    CommandParameter VMCmdComputer = new CommandParameter("ComputerName", ComputerName);
                     Command cmd = new Command("Get-VMHardDiskDrive");
 
                     Logging.LogCreate().Info(string.Format("Calling Get-VM -ComputerName {0} -Id {1} | GetVMHardDiskDrive", ComputerName, vm.VmGuidName.ToString()));
 
                     cmdGetVm.Parameters.Add(paramVMGuid);
-                    cmdGetVm.Parameters.Add(cmdpParamCompName2);
+                    cmdGetVm.Parameters.Add(VMCmdComputer);
                     pipeLine.Commands.Add(cmdGetVm);
                     pipeLine.Commands.Add(cmd);
                     results = pipeLine.Invoke();
@@ -890,8 +890,8 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                         {
                             foreach (XmlNode savedItems in savedstateNodeList)
                             {
-                                XmlNodeList chidlNodes = savedItems.ChildNodes;
-                                foreach (XmlNode itemNode in chidlNodes)
+                                XmlNodeList childNodes = savedItems.ChildNodes;
+                                foreach (XmlNode itemNode in childNodes)
                                 {
                                     if (itemNode.Name == "memlocation" || itemNode.Name == "vsvlocation")
                                     {
@@ -907,11 +907,11 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                             }//End foreach
                         }//End for
 
-                        XmlNodeList limNodeList = xmlDocument.GetElementsByTagName("slp_data_root");
-                        int limNum = limNodeList.Count;
-                        for (int i = 0; i < limNum; i++)
+                        XmlNodeList dataRootNodeList = xmlDocument.GetElementsByTagName("slp_data_root");
+                        int dataRootNodeCount = dataRootNodeList.Count;
+                        for (int i = 0; i < dataRootNodeCount; i++)
                         {
-                            limNodeList[i].InnerText = vm.TargetBaseConfigDirectory;
+                            dataRootNodeList[i].InnerText = vm.TargetBaseConfigDirectory;
                         }//End for
                     }
                     else
@@ -1145,7 +1145,7 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
 
         public bool GetClusterName(string hostName, out string clusterName)
         {
-            bool iSuccess = false;
+            bool isSuccess = false;
             clusterName = string.Empty;
             Logging.LogCreate().Debug(string.Format("===> GetClusterName."));
 
@@ -1161,7 +1161,7 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
                 {
                     clusterName = results[0].Properties["Name"].Value.ToString();
                     Logging.LogCreate().Debug(string.Format("clusterName: {0}", clusterName));
-                    iSuccess = true;
+                    isSuccess = true;
                 }
                 else
                 {
@@ -1171,12 +1171,12 @@ namespace RENRILIO.FENDABEX.PowerShell.HypervProxy
             catch (Exception ex)
             {
                 Logging.LogCreate().Error(string.Format("Exception in GetClusterName {0}", ex.Message));
-                iSuccess = false;
+                isSuccess = false;
             }
 
             Logging.LogCreate().Debug(string.Format("<=== GetClusterName."));
 
-            return iSuccess;
+            return isSuccess;
         }
 
         private void LogPowerShellError(string cmd, Pipeline pipeLine)
