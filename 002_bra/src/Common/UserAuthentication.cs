@@ -85,7 +85,7 @@ namespace RENRILIO.FENDABEX.Common
         ///     Function to display Win2K and above Credential dialog
         /// </remarks>
         [DllImport("credui.dll", CharSet = CharSet.Auto)]
-        private static extern int CredUIPromptForWindowsCredentials(ref CredUiInfo notUsedHere,
+        private static extern int CredUIPromptForWindowsCredentials(ref CredUiInfo uiInfo,
                                                                     int authError,
                                                                     ref uint authPackage,
                                                                     IntPtr InAuthBuffer,
@@ -272,14 +272,14 @@ namespace RENRILIO.FENDABEX.Common
                             username = username.Substring(pos + 1, username.Length - pos - 1);
                         }
 
-                        IntPtr token1;
+                        IntPtr token;
                         bool loggedOn = LogonUser(
                                                 username, // user name
                                                 domain, // domain name
                                                 inPasswordBuffer.ToString(), // password
                                                 3, // logon type - LOGON32_LOGON_NETWORK
                                                 0, // logon provider - LOGON32_PROVIDER_DEFAULT
-                                                out token1); // receives token handle on success
+                                                out token); // receives token handle on success
 
                         if (loggedOn == true)
                         {
@@ -297,7 +297,7 @@ namespace RENRILIO.FENDABEX.Common
                             }
                             finally
                             {
-                                CloseHandle(token1);
+                                CloseHandle(token);
                             }
 
                             if ((retval = AddPrivileges(nodename, username, "SeServiceLogonRight") && retval) != true)
@@ -397,7 +397,7 @@ namespace RENRILIO.FENDABEX.Common
                             domain = username.Substring(0, pos);
                             username = username.Substring(pos + 1, username.Length - pos - 1);
                         }
-                        IntPtr token1;
+                        IntPtr token;
 
                         bool loggedOn = LogonUser(
                                                 username, // user name
@@ -405,7 +405,7 @@ namespace RENRILIO.FENDABEX.Common
                                                 inPasswordBuffer.ToString(), // password
                                                 3, // logon type - LOGON32_LOGON_NETWORK
                                                 0, // logon provider - LOGON32_PROVIDER_DEFAULT
-                                                out token1); // receives token handle on success
+                                                out token); // receives token handle on success
                         if (loggedOn == true)
                         {
                             // obtain user name in the form of domain\username
@@ -431,7 +431,7 @@ namespace RENRILIO.FENDABEX.Common
                             }
                             finally
                             {
-                                CloseHandle(token1);
+                                CloseHandle(token);
                             }
                         }
                         else

@@ -20,7 +20,7 @@ namespace RENRILIO.FENDABEX.Common
         private const string Install = "Install";
         private const string InstallPath = "InstallPath";
 
-        enum util
+        enum DotNetInstallState
         {
             INSTALLED = 1
         }
@@ -130,15 +130,15 @@ namespace RENRILIO.FENDABEX.Common
         internal static string DotNetInstallPath()
         {
             string path = "";
-            int i = (int)(GetLocalMachineRegValue(DotNetClientKey, Install) ?? 0);
-            if (i == (int)util.INSTALLED)
+            int installValue = (int)(GetLocalMachineRegValue(DotNetClientKey, Install) ?? 0);
+            if (installValue == (int)DotNetInstallState.INSTALLED)
             {
                 path = (string)GetLocalMachineRegValue(DotNetClientKey, InstallPath);
                 return path;
             }
 
-            i = (int)(GetLocalMachineRegValue(DotNetFullKey, Install) ?? 0);
-            if (i == (int)util.INSTALLED)
+            installValue = (int)(GetLocalMachineRegValue(DotNetFullKey, Install) ?? 0);
+            if (installValue == (int)DotNetInstallState.INSTALLED)
             {
                 path = (string)GetLocalMachineRegValue(DotNetFullKey, InstallPath);
                 return path;

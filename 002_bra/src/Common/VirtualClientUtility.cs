@@ -129,10 +129,10 @@ namespace RENRILIO.FENDABEX.Common
             {
                 using (PrincipalContext oPrincipalContext = new PrincipalContext(ContextType.Domain, domain))
                 {
-                    using GroupPrincipal groupName3 = GroupPrincipal.FindByIdentity(oPrincipalContext, groupName);
-                    if (groupName3 != null)
+                    using GroupPrincipal group = GroupPrincipal.FindByIdentity(oPrincipalContext, groupName);
+                    if (group != null)
                     {
-                        foreach (Principal p in groupName3.GetMembers(true))
+                        foreach (Principal p in group.GetMembers(true))
                         {
                             for (int i = 0; i < nodes.Count; i++)
                             {
@@ -143,7 +143,7 @@ namespace RENRILIO.FENDABEX.Common
                                 }
                             }
                         }
-                        groupName3.Dispose();
+                        group.Dispose();
                     }
                 }
             }
@@ -182,13 +182,13 @@ namespace RENRILIO.FENDABEX.Common
 
                                     if (i + nodesWithAccess.Count == nodes.Count) //all nodes assessed break
                                         break;
-                                    if (slashPresent > 0 && dollarPresent > 0)//90210\MachineName$
+                                    if (slashPresent > 0 && dollarPresent > 0)//DOMAIN\MachineName$
                                     {
                                         string normalName = value.Substring(slashPresent + 1, dollarPresent - slashPresent - 1);
                                         machineAccountStatus(normalName); //this function adds machineName to the nodeswithAccess list
                                     }
 
-                                    if (dollarPresent <= 0)//not a machine Account. Should be groupName like 90210\Domain Admins
+                                    if (dollarPresent <= 0)//not a machine Account. Should be groupName like DOMAIN\Domain Admins
                                     {
                                         string groupName = value.Substring(slashPresent + 1, value.Length - slashPresent - 1);
                                         GroupNodes(groupName);//this function adds machineName to the nodeswithAccess list that are members of the groupName
@@ -225,8 +225,7 @@ namespace RENRILIO.FENDABEX.Common
 
         private ReturnValues VardirPermissionCheckHelper(string newPath)
         {
-            ReturnValues retVal = new ReturnValues();
-            retVal = ReturnValues.defaultReturn;
+            ReturnValues retVal = ReturnValues.defaultReturn;
 
             UNCConvert cv = new UNCConvert();
             
@@ -245,7 +244,7 @@ namespace RENRILIO.FENDABEX.Common
                 }
                 else
                 {
-                    DriveTypes driveType = isMappedDrive(newPath);
+                    DriveTypes driveType = GetPathDriveType(newPath);
                     if (driveType == DriveTypes.mappedDrive)
                     {
                         string destPathUNC = cv.convertToUNC(newPath, ref formatCheck);//converts the mapped drive to a UNC path
@@ -268,7 +267,7 @@ namespace RENRILIO.FENDABEX.Common
             return retVal;
         }
 
-        private DriveTypes isMappedDrive(string newpath)
+        private DriveTypes GetPathDriveType(string newpath)
         {
             //first check if mapped drive
             string driveName = newpath.Substring(0, 3);

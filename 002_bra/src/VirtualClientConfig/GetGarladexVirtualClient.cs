@@ -66,10 +66,10 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                         int i;
                         if (virtualclient.GetClusterNode())
                         {
-                            for (i = 0; i < virtualclient.nodename.Count; i++)
+                            for (i = 0; i < virtualclient.nodeNames.Count; i++)
                             {
-                                Logging.LogCreate().Info(string.Format("Node name[{0}]  : {1}", i, virtualclient.nodename[i]));
-                                WriteObject(string.Format("Node name[{0}]  : {1}",i, virtualclient.nodename[i]));
+                                Logging.LogCreate().Info(string.Format("Node name[{0}]  : {1}", i, virtualclient.nodeNames[i]));
+                                WriteObject(string.Format("Node name[{0}]  : {1}",i, virtualclient.nodeNames[i]));
                             }
                         }
                         string resName = string.Empty;

@@ -151,9 +151,9 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                         Logging.LogCreate().Error(string.Format("Invalid ClusterNetwork: {0} ", ClusterNetworkName));
                         string errorMsg = ("Invalid Cluster Network");
                         string clusterNetwork = "\r\nAvailable Cluster Networks: ";
-                        foreach (PSObject temp in virtualclient.clusterNetworks)
+                        foreach (PSObject network in virtualclient.clusterNetworks)
                         {
-                            clusterNetwork += " " + temp.ToString();
+                            clusterNetwork += " " + network.ToString();
                         }
                         Console.WriteLine(clusterNetwork);
                         ErrorRecord errorRecord = new ErrorRecord(new ArgumentException("Cluster Network Name"), errorMsg, ErrorCategory.InvalidData, ClusterNetworkName);

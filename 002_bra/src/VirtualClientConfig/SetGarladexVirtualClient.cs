@@ -138,7 +138,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                     throw new Exception("Failed to de-register from garladex server");
                 }
                 virtualclient.DeleteAvagentResource();
-                virtualclient.DeleteClusterResoruce();
+                virtualclient.DeleteClusterResource();
 
                 WriteProgress(new ProgressRecord(1, msgConfigure, "Configuring the virtual client"));
                 newclient.GetClusterName(Clustername);

@@ -45,7 +45,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
                         WriteProgress(new ProgressRecord(1, msgUninstall, "Removing cluster resources from the cluster group"));
 
-                        virtualclient.DeleteClusterResoruce();
+                        virtualclient.DeleteClusterResource();
                         virtualclient.RemoveClusterGroup();
                     }
                     else

@@ -34,8 +34,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
        
         public override Boolean createCmdFile()
         {
-            bool returnStatus = Utility.AddFlagToCmdFile(flagFederated, cmdfilename, vardir, errorString, false);
-            return returnStatus;
+            return Utility.AddFlagToCmdFile(flagFederated, cmdfilename, vardir, errorString, false);
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             string localserviceName = ClusterConstants.clusterServiceNamePrefix + clustername;
             List<MSClusterParameters> newProps = new List<MSClusterParameters>();
             newProps.Add(new MSClusterParameters("ServiceName", localserviceName, "string"));
-            string StartupPameters = "--service " + "--mcsaddr=" + garladexServerName +
+            string startupParameters = "--service " + "--mcsaddr=" + garladexServerName +
                                 " --mcsport=" + String.Format("{0}", avamarportNumber)
                                 + " --agentlocalport=" + String.Format("{0}", (avamarportNumber + 2))
                                 + " --netbind=" + "."                               
@@ -65,7 +64,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
                                        +" --disablegui=false"
                                        +" --federated ";
 
-            newProps.Add(new MSClusterParameters("StartupParameters", StartupPameters, "string"));
+            newProps.Add(new MSClusterParameters("StartupParameters", startupParameters, "string"));
 
             setClusterData(serviceResourceName, newProps);
            
@@ -112,17 +111,13 @@ namespace RENRILIO.Garladex.VirtualClientConfig
 
         public override Boolean createCmdFile(String flag, String filename)
         {
-            bool returnStatus = Utility.AddFlagToCmdFile(flag, filename, vardir, errorString, false);
-
-            return returnStatus;
+            return Utility.AddFlagToCmdFile(flag, filename, vardir, errorString, false);
         }
 
 
         public override Boolean createCmdFile(String flag, String filename, Boolean onNewLine)
         {
-            bool returnStatus = Utility.AddFlagToCmdFile(flag, filename, vardir, errorString, onNewLine);
-
-            return returnStatus;
+            return Utility.AddFlagToCmdFile(flag, filename, vardir, errorString, onNewLine);
         }
 
         public Boolean removeFlagFromCmdFile(string flag, string fileName)

@@ -41,7 +41,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
         /// The virtual client's network name.
         /// </summary>
         public string clusterNetworkName = string.Empty;
-        public List<string> nodename = new List<string>();
+        public List<string> nodeNames = new List<string>();
         public Collection<PSObject> clusterNetworks = new Collection<PSObject>();
         internal ClusterPSInterface clusterInterface;
 
@@ -166,8 +166,8 @@ namespace RENRILIO.Garladex.VirtualClientConfig
         {
             Collection<PSObject> nodes;
             clusterInterface.GetClusterNode(clustername, out nodes);
-            nodename = nodes.Select(node => node.Properties["Name"].Value.ToString()).ToList();
-            return nodename.Count > 0;
+            nodeNames = nodes.Select(node => node.Properties["Name"].Value.ToString()).ToList();
+            return nodeNames.Count > 0;
         }
 
         /// <summary>
@@ -233,11 +233,11 @@ namespace RENRILIO.Garladex.VirtualClientConfig
         {
             Cimv2DataProvider cimv2 = new Cimv2DataProvider();
             string serviceName = ClusterConstants.clusterServiceNamePrefix + clustername;
-            if (nodename.Count == 0 && !GetClusterNode())
+            if (nodeNames.Count == 0 && !GetClusterNode())
             {
                 return false;
             }
-            foreach (string node in nodename)
+            foreach (string node in nodeNames)
             {
                 string imagePath = AgentImagePath(node);
                 if (string.IsNullOrEmpty(imagePath) ||
@@ -354,7 +354,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
             string serviceName = new ClusterDataProvider().GetPropertyValue(agentResourceName, "ServiceName");
             clusterInterface.RemoveClusterResource(clustername, agentResourceName);
             Cimv2DataProvider cimv2 = new Cimv2DataProvider();
-            foreach (string node in nodename)
+            foreach (string node in nodeNames)
             {
                 cimv2.DeleteServiceOnNode(node, serviceName);
             }
@@ -363,7 +363,7 @@ namespace RENRILIO.Garladex.VirtualClientConfig
         /// <summary>
         /// Deletes the client's network name and IP address resources.
         /// </summary>
-        public void DeleteClusterResoruce()
+        public void DeleteClusterResource()
         {
             foreach (string resource in new[] { networkResourceName, ipResourceName }.Where(r => !string.IsNullOrEmpty(r)))
             {

@@ -49,9 +49,9 @@ namespace RENRILIO.FENDABEX.WMI
             catch (Exception e)
             {
                 scope = null;
-                string sWrong = (MethodBase.GetCurrentMethod().Name) + " : " + e.Message;
-                Logging.LogCreate().Error(string.Format("Error in connecting with the namespace: Exception '{0}'", sWrong));
-                throw new Exception(sWrong);
+                string errorMessage = (MethodBase.GetCurrentMethod().Name) + " : " + e.Message;
+                Logging.LogCreate().Error(string.Format("Error in connecting with the namespace: Exception '{0}'", errorMessage));
+                throw new Exception(errorMessage);
             }
             return scope;
         }
@@ -60,7 +60,7 @@ namespace RENRILIO.FENDABEX.WMI
         /// Connects to the host and Get the WMI namespace
         /// </summary>
         /// <param name="hostName">host to connect to</param>
-        /// <param name="nsName">namespace name like imgLib/cimv2</param>
+        /// <param name="nsName">namespace name like root/cimv2</param>
         /// <returns></returns>
         public ManagementScope GetWmiConnection(string hostName, string nsName)
         {
@@ -76,9 +76,9 @@ namespace RENRILIO.FENDABEX.WMI
             catch (Exception e)
             {
                 scope = null;
-                string sWrong = (MethodBase.GetCurrentMethod().Name) + " : " + e.Message;
-                Logging.LogCreate().Error(string.Format("Error in connecting with the namespace: Exception '{0}'", sWrong));
-                throw new Exception(sWrong);
+                string errorMessage = (MethodBase.GetCurrentMethod().Name) + " : " + e.Message;
+                Logging.LogCreate().Error(string.Format("Error in connecting with the namespace: Exception '{0}'", errorMessage));
+                throw new Exception(errorMessage);
             }
             return scope;
         }
@@ -87,7 +87,7 @@ namespace RENRILIO.FENDABEX.WMI
         /// Connects to the host and Get the WMI namespace
         /// </summary>
         /// <param name="hostName">host to connect to</param>
-        /// <param name="nsName">namespace name like imgLib/cimv2</param>
+        /// <param name="nsName">namespace name like root/cimv2</param>
         /// <param name="user">user with which to connect</param>
         /// <param name="password">password to be used for connection</param>
         /// <returns></returns>
@@ -106,8 +106,8 @@ namespace RENRILIO.FENDABEX.WMI
             catch (Exception e)
             {
                 scope = null;
-                string sWrong = (MethodBase.GetCurrentMethod().Name) + " : " + e.Message;
-                throw new Exception(sWrong);
+                string errorMessage = (MethodBase.GetCurrentMethod().Name) + " : " + e.Message;
+                throw new Exception(errorMessage);
             }
             return scope;
         }
@@ -139,9 +139,9 @@ namespace RENRILIO.FENDABEX.WMI
             }
             catch (Exception e)
             {
-                string sWrong = System.Reflection.MethodBase.GetCurrentMethod().Name + " : " + e.Message;
-                Logging.LogCreate().Error(string.Format("Problem in creating the instance of the class '{0}': Exception '{1}'", mgtClassName, sWrong));
-                throw new Exception(sWrong);
+                string errorMessage = System.Reflection.MethodBase.GetCurrentMethod().Name + " : " + e.Message;
+                Logging.LogCreate().Error(string.Format("Problem in creating the instance of the class '{0}': Exception '{1}'", mgtClassName, errorMessage));
+                throw new Exception(errorMessage);
             }
             return mgtObject;
         }
